@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class StageOneBoss : MonoBehaviour
+{
+    /// <summary>
+    /// Empty.
+    /// </summary>
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
