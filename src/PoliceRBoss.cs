@@ -95,7 +95,7 @@ public class PoliceRBoss : Enemy
         // handled by a later one in the same frame.
         if (!Manager.Instance.SceneLoad)
         {
-            BossDead();
+            BossDead<PoliceRBoss>();
             UpdateInvincibleTimer();
             ChangeState();
             CheckCollision();

@@ -615,14 +615,14 @@ public class Tsuwabuki : Enemy
         if (this._collidedPlayer)
         {
             // プレイヤーと向いている方向が違ったら
-            if (playerDir != this._direction && playerDir != Direction.Non)
+            if (playerDir != this._direction && playerDir != Direction.None)
             {
                 // プレイヤーと向かい合っているので併走する
                 this._movePower = _player.Rigid.velocity.x;
                 return;
             }
             // 壁に衝突してプレイヤーに行くのに行く手を阻まれていたら
-            else if (this._collidedWall && playerDir == Direction.Non)
+            else if (this._collidedWall && playerDir == Direction.None)
             {
                 this._movePower = 0.0f;
                 return;

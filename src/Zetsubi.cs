@@ -487,7 +487,7 @@ public class Zetsubi : Enemy
         if (this._collidedPlayer)
         {
             // プレイヤーと向いている方向が違ったら
-            if (this._direction != playerDir && playerDir != Direction.Non)
+            if (this._direction != playerDir && playerDir != Direction.None)
             {
                 // プレイヤーと向かい合っているので併走する
                 this._movePower = _player.Rigid.velocity.x; 

@@ -1,0 +1,162 @@
+// Stand-in for the Unity engine: the UI components, the EventSystem with its input modules, and
+// UnityEvent. They hold their values and raise their events; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events {
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEvent<T0> {
+        [NonSerialized] readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+
+        public void Invoke(T0 arg0) {
+            foreach (var call in _listeners.ToArray()) call(arg0);
+        }
+    }
+}
+
+namespace UnityEngine.UI {
+
+    public class Graphic : UIBehaviour {
+        public Color color = new Color(1f, 1f, 1f, 1f);
+    }
+
+    public class Text : Graphic {
+        public string text = "";
+    }
+
+    public class Image : Graphic {
+        public Sprite sprite;
+    }
+
+    public class Toggle : UIBehaviour {
+        public bool isOn;
+    }
+
+    public class Dropdown : UIBehaviour {
+        [Serializable]
+        public class OptionData {
+            public string text;
+        }
+
+        [Serializable]
+        public class DropdownEvent : Events.UnityEvent<int> { }
+
+        public List<OptionData> options = new List<OptionData>();
+        public DropdownEvent onValueChanged = new DropdownEvent();
+        int _value;
+        // The caption: the text of the chosen option.
+        [NonSerialized] internal string shown = "";
+
+        public int value {
+            get { return _value; }
+            set {
+                if (_value == value) return;
+                _value = value;
+                RefreshShownValue();
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public void RefreshShownValue() { shown = _value >= 0 && _value < options.Count ? options[_value].text : ""; }
+    }
+}
+
+namespace UnityEngine.EventSystems {
+
+    public class UIBehaviour : MonoBehaviour { }
+
+    public interface IEventSystemHandler { }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+
+    public class BaseEventData {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData {
+        public Vector2 position;
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+
+    public struct RaycastResult {
+        public GameObject gameObject;
+    }
+
+    public static class ExecuteEvents {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static EventFunction<ISelectHandler> selectHandler { get { return (h, d) => h.OnSelect(d); } }
+        public static EventFunction<IDeselectHandler> deselectHandler { get { return (h, d) => h.OnDeselect(d); } }
+        public static EventFunction<ISubmitHandler> submitHandler { get { return (h, d) => h.OnSubmit(d); } }
+        public static EventFunction<ICancelHandler> cancelHandler { get { return (h, d) => h.OnCancel(d); } }
+
+        // Calls the handler on each active and enabled component of the target that has it.
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {
+            if (target == null || !target.activeInHierarchy) return false;
+            var handlers = target._components.OfType<T>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();
+            foreach (var handler in handlers) functor(handler, eventData);
+            return handlers.Length > 0;
+        }
+    }
+
+    public class EventSystem : UIBehaviour {
+        public static EventSystem current { get; set; }
+
+        public GameObject currentSelectedGameObject { get; private set; }
+
+        public void SetSelectedGameObject(GameObject selected) {
+            if (currentSelectedGameObject == selected) return;
+            ExecuteEvents.Execute(currentSelectedGameObject, new BaseEventData(this), ExecuteEvents.deselectHandler);
+            currentSelectedGameObject = selected;
+            ExecuteEvents.Execute(selected, new BaseEventData(this), ExecuteEvents.selectHandler);
+        }
+
+        void OnEnable() { current = this; }
+
+        // The first enabled input module beside it takes the frame's input.
+        void Update() {
+            gameObject._components.OfType<BaseInputModule>().FirstOrDefault(m => m.enabled)?.Process();
+        }
+
+        // The active UI graphics under the pointer, the last drawn first.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) {
+            raycastResults.Clear();
+            foreach (var go in Engine.objects.AsEnumerable().Reverse())
+                if (go.activeInHierarchy && go.transform is RectTransform rect && rect.Contains(eventData.position)
+                    && go._components.OfType<UI.Graphic>().Any(g => g.enabled))
+                    raycastResults.Add(new RaycastResult { gameObject = go });
+        }
+    }
+
+    public abstract class BaseInputModule : UIBehaviour {
+        protected EventSystem eventSystem { get { return GetComponent<EventSystem>(); } }
+
+        public abstract void Process();
+    }
+
+    // Sends submit and cancel to the selected object when the named buttons go down.
+    public class StandaloneInputModule : BaseInputModule {
+        public string horizontalAxis = "Horizontal";
+        public string verticalAxis = "Vertical";
+        public string submitButton = "Submit";
+        public string cancelButton = "Cancel";
+
+        public override void Process() {
+            var selected = eventSystem.currentSelectedGameObject;
+            if (selected == null) return;
+            if (Pressed(submitButton)) ExecuteEvents.Execute(selected, new BaseEventData(eventSystem), ExecuteEvents.submitHandler);
+            else if (Pressed(cancelButton)) ExecuteEvents.Execute(selected, new BaseEventData(eventSystem), ExecuteEvents.cancelHandler);
+        }
+
+        static bool Pressed(string button) { return !string.IsNullOrEmpty(button) && Input.declared.Contains(button) && Input.GetButtonDown(button); }
+    }
+}

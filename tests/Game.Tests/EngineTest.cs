@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+// The engine is static: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests {
+
+    // A new engine for each test, with its own PlayerPrefs file and the host's scenes.
+    public abstract class EngineTest : IDisposable {
+        readonly string _prefs = Path.Combine(Path.GetTempPath(), "playerprefs-" + Guid.NewGuid() + ".json");
+        // A test whose job logs a script's exception says so.
+        protected bool expectErrors;
+
+        protected EngineTest() {
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", _prefs);
+            Restart();
+        }
+
+        // The engine starts again; PlayerPrefs are read back from the file.
+        protected static void Restart() {
+            Host.Reset();
+            Scenes.Register();
+        }
+
+        // Steps until the scene is active.
+        protected static void StepTo(string scene, int frames = 3600) {
+            Assert.True(Host.StepUntil(() => Host.ActiveScene == scene, frames), "still in " + Host.ActiveScene);
+        }
+
+        public void Dispose() {
+            File.Delete(_prefs);
+            if (!expectErrors) Assert.Empty(Host.Errors);
+        }
+    }
+}
