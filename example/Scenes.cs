@@ -27,12 +27,6 @@ namespace Example {
             Constants.PAUSE_BUTTON, Constants.UP_BUTTON, Constants.DOWN_BUTTON, Constants.RIGHT_BUTTON, Constants.LEFT_BUTTON,
         };
 
-        // The prefabs that CommonObjects keeps at hand.
-        static readonly string[] CommonPrefabs = {
-            "RocketShootEffect", "RocketCatchEffect", "ReadyMessage", "HitEffect", "StageResult", "StageClear",
-            "Police_Catch", "Police_Club", "PoliceR_Catch", "PoliceR_Club",
-        };
-
         static string[] Names(string format, int from, int to) {
             var names = new string[to - from + 1];
             for (int i = from; i <= to; i++) names[i - from] = string.Format(format, i);
@@ -44,18 +38,27 @@ namespace Example {
             Host.DeclareInput(PadAxes);
             Host.Scene("Logo", Logo);
             Host.Scene("Title", Title);
+            Host.Scene("Manual", () => new GameObject("ManualManager").AddComponent<ManualManager>());
+            Host.Scene("Init_A", Init);
+            Host.Scene("Init_B", Init);
+            Host.Scene("Stage_1", Stage);
         }
 
         // The boot scene: the objects that live on across scenes, and the logos.
         static void Logo() {
+            Persistent();
+            new GameObject("LogoManager").AddComponent<LogoManager>()
+                .Set("_logo", new[] { new Sprite("Logo_1"), new Sprite("Logo_2") });
+        }
+
+        // What the boot scene holds that lives on across scenes.
+        public static void Persistent() {
             new GameObject("OtherSetting").AddComponent<OtherSetting>();
             Fade();
             Sound();
             Gamepad();
-            foreach (var name in CommonPrefabs) Host.Prefab("Prefab/" + name, () => new GameObject(name));
+            Prefabs.Common();
             new GameObject("CommonObjects").AddComponent<CommonObjects>();
-            new GameObject("LogoManager").AddComponent<LogoManager>()
-                .Set("_logo", new[] { new Sprite("Logo_1"), new Sprite("Logo_2") });
         }
 
         // The fade overlay: FadeController on a child of a root object.
@@ -93,7 +96,9 @@ namespace Example {
             var manager = new GameObject("GamepadManager").AddComponent<GamepadManager>();
             manager.inputCodeList = Strings(InputCodes);
             manager.Set("_button", Strings(PadButtons)).Set("_axis", Strings(PadAxes));
-            new GameObject("Gamepad").AddComponent<global::Gamepad>();
+            var pad = new GameObject("Gamepad");
+            pad.transform.SetParent(manager.transform);
+            pad.AddComponent<global::Gamepad>();
         }
 
         static StringList Strings(string[] names) {
@@ -113,6 +118,35 @@ namespace Example {
             };
             for (int i = 0; i < buttons.Length; i++)
                 MenuButton.Create(buttons[i].label, new Vector2(0f, -60f * i), buttons[i].submit);
+        }
+
+        // Mode A and mode B start the same way: the manager, then the first stage after a wait.
+        static void Init() {
+            Manager();
+            var load = new GameObject("LoadScene").AddComponent<LoadScene>();
+            load.sceneName = "Stage_1";
+            load.waitTime = 1f;
+        }
+
+        // A stage: the stage's properties and background, the player on the ground, the UI canvas
+        // and the debug menu.
+        static void Stage() {
+            Manager();
+            new GameObject("Canvas").AddComponent<UICanvas>();
+            var background = new GameObject("Background");
+            background.AddComponent<Renderer>().sharedMaterial = new Material();
+            var scroll = background.AddComponent<Background>();
+            scroll.width = 100f;
+            scroll.tiling = new Vector2(0.25f, 1f);
+            new GameObject("StageProperties").AddComponent<StageProperties>().startPosition = "left";
+            var ground = new GameObject("Ground") { tag = Constants.GROUND_TAG };
+            ground.transform.position = new Vector3(0f, Player.ON_GROUND_Y - 1f, 0f);
+            var floor = ground.AddComponent<BoxCollider2D>();
+            floor.isTrigger = true;
+            floor.size = new Vector2(1000f, 1f);
+            Prefabs.Player();
+            new GameObject("DebugOption").AddComponent<DebugOption>();
+            Prefabs.Stage();
         }
 
         // The game's manager, as the stage scenes hold it, with the stages' scene names.

@@ -43,6 +43,15 @@ public class DebugOption : MonoBehaviour
     // 描画処理
     void OnGUI()
     {
+        DebugMenuButton();
+        if (_menu)
+        {
+            InstantDead(0);
+            AddScore(1);
+            StopAndRestart(2);
+            DeleteHighScore(3);
+            Mute(4);
+        }
     }
 
     // debug meun生成

@@ -82,9 +82,9 @@ namespace UnityEngine {
 
         public static void DeclareInput(params string[] names) { Input.declared.UnionWith(names); }
         public static void Hold(KeyCode key) { Input.keys.held.Add(key); }
-        public static void Release(KeyCode key) { Input.keys.held.Remove(key); }
+        public static void Release(KeyCode key) { Input.keys.Release(key); }
         public static void Hold(string button) { Input.buttons.held.Add(button); }
-        public static void Release(string button) { Input.buttons.held.Remove(button); }
+        public static void Release(string button) { Input.buttons.Release(button); }
 
         // Held for the next frame only.
         public static void Press(KeyCode key) {

@@ -53,9 +53,10 @@ namespace UnityEngine {
         Mouse2 = 325,
     }
 
-    // What is held now, and what went down or up at the start of this frame.
+    // What is held now, and what went down or up at the start of this frame. A key released and
+    // pressed again between two frames goes down again.
     internal sealed class Pressed<T> {
-        internal readonly HashSet<T> held = new HashSet<T>(), taps = new HashSet<T>();
+        internal readonly HashSet<T> held = new HashSet<T>(), taps = new HashSet<T>(), released = new HashSet<T>();
         HashSet<T> _previous = new HashSet<T>(), _down = new HashSet<T>(), _up = new HashSet<T>();
 
         internal bool Held(T key) { return held.Contains(key); }
@@ -63,20 +64,26 @@ namespace UnityEngine {
         internal bool Up(T key) { return _up.Contains(key); }
 
         internal void Begin() {
-            _down = new HashSet<T>(held.Except(_previous));
-            _up = new HashSet<T>(_previous.Except(held));
+            _down = new HashSet<T>(held.Where(k => !_previous.Contains(k) || released.Contains(k)));
+            _up = new HashSet<T>(_previous.Where(k => !held.Contains(k) || released.Contains(k)));
             _previous = new HashSet<T>(held);
+            released.Clear();
+        }
+
+        internal void Release(T key) {
+            if (held.Remove(key)) released.Add(key);
         }
 
         // A key pressed for one frame is released after it.
         internal void End() {
-            held.ExceptWith(taps);
+            foreach (var key in taps) Release(key);
             taps.Clear();
         }
 
         internal void Clear() {
             held.Clear();
             taps.Clear();
+            released.Clear();
             _previous.Clear();
             _down.Clear();
             _up.Clear();
@@ -95,7 +102,6 @@ namespace UnityEngine {
 
         public static bool GetKey(KeyCode key) { return keys.Held(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Down(key); }
-        public static bool GetKeyUp(KeyCode key) { return keys.Up(key); }
         public static bool GetMouseButtonDown(int button) { return keys.Down(KeyCode.Mouse0 + button); }
 
         public static bool GetButton(string buttonName) { return buttons.Held(Declared(buttonName)); }

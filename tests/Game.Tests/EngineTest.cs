@@ -31,6 +31,15 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => Host.ActiveScene == scene, frames), "still in " + Host.ActiveScene);
         }
 
+        // Boots, skips the logos and waits until the title has faded in.
+        protected static void ToTitle() {
+            Host.Boot("Logo");
+            Host.Step();
+            Host.Press(KeyCode.Escape);
+            StepTo("Title");
+            Assert.True(Host.StepUntil(() => FadeController.Instance.IsFullIn()));
+        }
+
         public void Dispose() {
             File.Delete(_prefs);
             if (!expectErrors) Assert.Empty(Host.Errors);
