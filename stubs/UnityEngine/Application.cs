@@ -65,10 +65,9 @@ namespace UnityEngine {
         public static CursorLockMode lockState { get; set; }
     }
 
+    // The player's log is the standard error.
     public static class Debug {
-        internal static readonly List<string> log = new List<string>();
-
-        public static void Log(object message) { log.Add(message?.ToString()); }
+        public static void Log(object message) { Console.Error.WriteLine(message); }
     }
 
     // Immediate-mode GUI: a button is true in the frame in which the host clicks the text it shows.

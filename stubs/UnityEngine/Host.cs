@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the host's side. What Unity's player, editor and the game's
 // assets would do and the scripts never call: advance frames, press input, declare the input
-// settings, register scene builders, prefabs and clip lengths, click IMGUI buttons, set the
+// settings, register scene builders and prefabs, click IMGUI buttons, set the
 // display and platform, and reset the engine.
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,6 @@ namespace UnityEngine {
             Resources.Reset();
             PlayerPrefs.Load();
             AudioSource.played.Clear();
-            Debug.log.Clear();
             GUI.click = null;
             GUI.shown.Clear();
             Random.InitState(0);
@@ -66,13 +65,11 @@ namespace UnityEngine {
             return Engine.prefabs[path] = root;
         }
 
-        public static void ClipLength(string path, float seconds) { Resources.lengths[path] = seconds; }
-
         public static void Step(int frames = 1, float frameTime = FrameTime) {
             for (int i = 0; i < frames; i++) Engine.Step(frameTime);
         }
 
-        // Steps until the scene is loaded, or gives up after frames.
+        // Steps until done is true, or gives up after frames.
         public static bool StepUntil(Func<bool> done, int frames = 3600) {
             for (int i = 0; i < frames && !done(); i++) Step();
             return done();
@@ -99,16 +96,16 @@ namespace UnityEngine {
 
         public static void Axis(string axis, float value) { Input.axes[axis] = value; }
         public static void Mouse(float x, float y) { Input.mousePosition = new Vector3(x, y, 0f); }
-        public static void Joysticks(params string[] names) { Input.joysticks = names; }
 
         // The IMGUI button with this text is true in the next frame.
         public static void Click(string text) { GUI.click = text; }
 
         // ---- display and platform
 
-        public static void Display(int desktopWidth, int desktopHeight, int width, int height, bool fullScreen, params Resolution[] sizes) {
+        // The desktop's size, which the display lists, and the window's.
+        public static void Display(int desktopWidth, int desktopHeight, int width, int height, bool fullScreen) {
             Screen.currentResolution = new Resolution { width = desktopWidth, height = desktopHeight };
-            Screen._resolutions = sizes.Length > 0 ? sizes : new[] { Screen.currentResolution };
+            Screen._resolutions = new[] { Screen.currentResolution };
             Screen.SetResolution(width, height, fullScreen);
         }
 

@@ -10,8 +10,8 @@ namespace UnityEngine {
         static float _timeScale = 1f, _deltaTime, _time, _fixedTime, _fixedDue;
 
         public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : _deltaTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float time { get { return Engine.inFixed ? _fixedTime : _time; } }
+        internal static float fixedDeltaTime { get; set; } = 0.02f;
+        internal static float time { get { return Engine.inFixed ? _fixedTime : _time; } }
 
         public static float timeScale {
             get { return _timeScale; }
@@ -40,7 +40,6 @@ namespace UnityEngine {
     }
 
     public enum KeyCode {
-        None = 0,
         Escape = 27,
         X = 120,
         Z = 122,
@@ -49,8 +48,6 @@ namespace UnityEngine {
         RightArrow = 275,
         LeftArrow = 276,
         Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325,
     }
 
     // What is held now, and what went down or up at the start of this frame. A key released and
@@ -96,7 +93,6 @@ namespace UnityEngine {
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         // The names that the input settings declare.
         internal static readonly HashSet<string> declared = new HashSet<string>();
-        internal static string[] joysticks = new string[0];
 
         public static Vector3 mousePosition { get; internal set; }
 
@@ -115,7 +111,8 @@ namespace UnityEngine {
             return buttons.Held(axisName) ? 1f : 0f;
         }
 
-        public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
+        // No pad is connected to this machine.
+        public static string[] GetJoystickNames() { return new string[0]; }
 
         static string Declared(string name) {
             if (!declared.Contains(name))
@@ -138,7 +135,6 @@ namespace UnityEngine {
             buttons.Clear();
             axes.Clear();
             declared.Clear();
-            joysticks = new string[0];
             mousePosition = Vector3.zero;
         }
     }

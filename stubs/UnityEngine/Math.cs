@@ -46,7 +46,7 @@ namespace UnityEngine {
     public struct Quaternion {
         public float x, y, z, w;
 
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
@@ -92,8 +92,6 @@ namespace UnityEngine {
 
     public struct Bounds {
         public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size) { this.size = size; }
     }
 
     public static class Mathf {

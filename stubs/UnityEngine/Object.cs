@@ -85,7 +85,7 @@ namespace UnityEngine {
             }
         }
 
-        public bool isActiveAndEnabled { get { return _enabled && _go != null && _go.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return _enabled && _go != null && _go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour {
@@ -111,8 +111,6 @@ namespace UnityEngine {
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) {
             this.name = name;
             _transform = new Transform { _go = this };
@@ -120,13 +118,8 @@ namespace UnityEngine {
             Engine.objects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name) {
-            foreach (var type in components) AddComponent(type);
-        }
-
         public Transform transform { get { return _transform; } }
         public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy { get { return !_asset && !_destroyed && ActiveChain; } }
 
         internal bool ActiveChain {
@@ -143,26 +136,23 @@ namespace UnityEngine {
             return default(T);
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-        public T GetComponentInChildren<T>(bool includeInactive) {
-            var all = GetComponentsInChildren<T>(includeInactive);
+        // Only the active objects are searched.
+        public T GetComponentInChildren<T>() {
+            var all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) {
+        public T[] GetComponentsInChildren<T>() {
             var found = new List<T>();
-            Collect(this, includeInactive, found);
+            Collect(this, found);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> found) {
-            if (!includeInactive && !go.ActiveChain) return;
+        static void Collect<T>(GameObject go, List<T> found) {
+            if (!go.ActiveChain) return;
             foreach (var c in go._components)
                 if (c is T t) found.Add(t);
-            foreach (var child in go._transform._children) Collect(child._go, includeInactive, found);
+            foreach (var child in go._transform._children) Collect(child._go, found);
         }
 
         public T GetComponentInParent<T>() {
@@ -173,9 +163,7 @@ namespace UnityEngine {
             return default(T);
         }
 
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-
-        public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
+        public T AddComponent<T>() where T : Component { return (T)Engine.AddComponent(this, typeof(T)); }
 
         public static GameObject Find(string name) {
             foreach (var go in Engine.objects)

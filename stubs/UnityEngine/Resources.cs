@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Resources and the assets it gives. Prefabs are the ones the host
 // registers; text files are read from the Resources folder beside the program; sprites, sounds and
-// animation clips are blank placeholders named after their path, whose length the host may set.
+// animation clips are blank placeholders named after their path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +19,7 @@ namespace UnityEngine {
     public class TextAsset : Object {
         public string text { get; }
 
-        public TextAsset(string text) { this.text = text; }
+        internal TextAsset(string text) { this.text = text; }
 
         public override string ToString() { return text; }
     }
@@ -51,7 +51,6 @@ namespace UnityEngine {
     }
 
     public static class Resources {
-        internal static readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
         static readonly Dictionary<(Type, string), Object> _placeholders = new Dictionary<(Type, string), Object>();
 
         internal static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
@@ -67,10 +66,9 @@ namespace UnityEngine {
             }
             if (!_placeholders.TryGetValue((type, path), out var asset)) {
                 var name = Path.GetFileName(path);
-                lengths.TryGetValue(path, out var length);
                 if (type == typeof(Sprite)) asset = new Sprite(name);
-                else if (type == typeof(AudioClip)) asset = new AudioClip(name, length);
-                else if (type == typeof(AnimationClip)) asset = new AnimationClip(name, length);
+                else if (type == typeof(AudioClip)) asset = new AudioClip(name, 0f);
+                else if (type == typeof(AnimationClip)) asset = new AnimationClip(name, 0f);
                 _placeholders[(type, path)] = asset;
             }
             return asset;
@@ -83,7 +81,6 @@ namespace UnityEngine {
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
         internal static void Reset() {
-            lengths.Clear();
             _placeholders.Clear();
         }
     }

@@ -12,7 +12,7 @@ namespace UnityEngine {
         Quaternion _localRotation = Quaternion.identity;
         Vector3 _localScale = new Vector3(1f, 1f, 1f);
 
-        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+        internal Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 
@@ -21,7 +21,7 @@ namespace UnityEngine {
             set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
         }
 
-        public Quaternion rotation {
+        internal Quaternion rotation {
             get { return _parent == null ? _localRotation : Quaternion.Multiply(_parent.rotation, _localRotation); }
             set { _localRotation = _parent == null ? value : Quaternion.Multiply(Quaternion.Inverse(_parent.rotation), value); }
         }

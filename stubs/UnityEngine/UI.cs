@@ -14,7 +14,7 @@ namespace UnityEngine.Events {
 
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
 
-        public void Invoke(T0 arg0) {
+        internal void Invoke(T0 arg0) {
             foreach (var call in _listeners.ToArray()) call(arg0);
         }
     }
