@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -89,9 +90,10 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void TheStartBootsToTheTitleOnTypedCommands() {
+        public void TheStartGoesFromTheBootThroughTheMenuOnTypedCommands() {
             var output = new StringWriter();
-            Console.SetIn(new StringReader("press nothing\nstep 500\nquit\n"));
+            Console.SetIn(new StringReader(
+                "press nothing\nstep 500\npress DownArrow\npress DownArrow\npress DownArrow\npress X\nstep 70\npress X\nstep 70\npress X\nstep 70\nquit\n"));
             Console.SetOut(output);
             try {
                 Program.Main();
@@ -101,7 +103,9 @@ namespace Game.Tests {
             var lines = output.ToString().Split('\n');
             Assert.Equal("scene: Logo", lines[1].Trim());
             Assert.Equal(Program.Usage, lines[2].Trim());
-            Assert.Contains("scene: Title", output.ToString());
+            var scenes = Array.FindAll(lines, l => l.StartsWith("scene: ")).Select(l => l.Trim().Substring(7)).ToList();
+            scenes = scenes.Where((scene, i) => i == 0 || scenes[i - 1] != scene).ToList();
+            Assert.Equal(new[] { "Logo", "Title", "Manual", "Title", "Init_A" }, scenes);
         }
     }
 }

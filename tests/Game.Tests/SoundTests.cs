@@ -52,6 +52,10 @@ namespace Game.Tests {
             Assert.False(sound.IsPlaySE());
 
             sound.PlayVoice("voice");
+            var voice = (AudioSource)Inspector.Get(sound, "_voiceAudio");
+            Assert.True(voice.isPlaying);
+            sound.StopVoice();
+            Assert.False(voice.isPlaying);
             sound.PlaySE("voice");
             sound.PlayBGM("none");
             Assert.Equal(new[] { "se", "bgm1", "bgm2", "se", "voice" }, Host.Played);
