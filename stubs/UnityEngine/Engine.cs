@@ -351,7 +351,6 @@ namespace UnityEngine {
             }
             var current = coroutine.routine.Current;
             coroutine.resumeFrame = frame + 1;
-            coroutine.resumeTime = current is WaitForSeconds wait ? Time.time + wait.seconds : 0f;
             coroutine.waitFor = current as Coroutine
                 ?? (current is IEnumerator nested ? StartCoroutine(coroutine.owner, nested) : null);
         }
@@ -368,8 +367,7 @@ namespace UnityEngine {
 
         static void RunCoroutines() {
             foreach (var coroutine in _coroutines.ToArray())
-                if (!coroutine.done && frame >= coroutine.resumeFrame && Time.time >= coroutine.resumeTime
-                    && (coroutine.waitFor == null || coroutine.waitFor.done))
+                if (!coroutine.done && frame >= coroutine.resumeFrame && (coroutine.waitFor == null || coroutine.waitFor.done))
                     Advance(coroutine);
         }
 

@@ -7,11 +7,10 @@ using System.Linq;
 namespace UnityEngine {
 
     public static class Time {
-        static float _timeScale = 1f, _deltaTime, _time, _fixedTime, _fixedDue;
+        static float _timeScale = 1f, _deltaTime, _fixedDue;
 
         public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : _deltaTime; } }
-        internal static float fixedDeltaTime { get; set; } = 0.02f;
-        internal static float time { get { return Engine.inFixed ? _fixedTime : _time; } }
+        internal const float fixedDeltaTime = 0.02f;
 
         public static float timeScale {
             get { return _timeScale; }
@@ -20,7 +19,6 @@ namespace UnityEngine {
 
         internal static void BeginFrame(float dt) {
             _deltaTime = dt * _timeScale;
-            _time += _deltaTime;
             _fixedDue += _deltaTime;
         }
 
@@ -28,14 +26,12 @@ namespace UnityEngine {
         internal static bool FixedStepDue() {
             if (_fixedDue < fixedDeltaTime - 1e-6f) return false;
             _fixedDue -= fixedDeltaTime;
-            _fixedTime += fixedDeltaTime;
             return true;
         }
 
         internal static void Reset() {
             _timeScale = 1f;
-            _deltaTime = _time = _fixedTime = _fixedDue = 0f;
-            fixedDeltaTime = 0.02f;
+            _deltaTime = _fixedDue = 0f;
         }
     }
 

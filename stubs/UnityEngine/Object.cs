@@ -187,14 +187,8 @@ namespace UnityEngine {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal Coroutine waitFor;
-        internal float resumeTime;
         internal int resumeFrame;
         internal bool done;
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -212,20 +206,11 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class MultilineAttribute : Attribute { }
 
-    public class UnityException : SystemException {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
-    }
+    public class UnityException : SystemException { }
 
-    public class MissingComponentException : SystemException {
-        public MissingComponentException(string message) : base(message) { }
-    }
+    public class MissingComponentException : SystemException { }
 
-    public class MissingReferenceException : SystemException {
-        public MissingReferenceException(string message) : base(message) { }
-    }
+    public class MissingReferenceException : SystemException { }
 
-    public sealed class PlayerPrefsException : Exception {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
+    public sealed class PlayerPrefsException : Exception { }
 }

@@ -43,7 +43,7 @@ namespace UnityEngine {
 
         static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
+        public Transform parent { get { return _parent; } }
 
         public Transform root { get { return _parent == null ? this : _parent.root; } }
 
