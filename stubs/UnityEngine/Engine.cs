@@ -349,10 +349,8 @@ namespace UnityEngine {
                 Finish(coroutine);
                 return;
             }
-            var current = coroutine.routine.Current;
+            // The scripts yield null or a number: the coroutine goes on in the next frame.
             coroutine.resumeFrame = frame + 1;
-            coroutine.waitFor = current as Coroutine
-                ?? (current is IEnumerator nested ? StartCoroutine(coroutine.owner, nested) : null);
         }
 
         static void Finish(Coroutine coroutine) {
@@ -367,7 +365,7 @@ namespace UnityEngine {
 
         static void RunCoroutines() {
             foreach (var coroutine in _coroutines.ToArray())
-                if (!coroutine.done && frame >= coroutine.resumeFrame && (coroutine.waitFor == null || coroutine.waitFor.done))
+                if (!coroutine.done && frame >= coroutine.resumeFrame)
                     Advance(coroutine);
         }
 

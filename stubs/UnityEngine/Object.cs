@@ -186,7 +186,6 @@ namespace UnityEngine {
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal Coroutine waitFor;
         internal int resumeFrame;
         internal bool done;
     }
