@@ -111,15 +111,6 @@ namespace UnityEngine.EventSystems {
     public class EventSystem : UIBehaviour {
         public static EventSystem current { get; set; }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) {
-            if (currentSelectedGameObject == selected) return;
-            ExecuteEvents.Execute(currentSelectedGameObject, new BaseEventData(this), ExecuteEvents.deselectHandler);
-            currentSelectedGameObject = selected;
-            ExecuteEvents.Execute(selected, new BaseEventData(this), ExecuteEvents.selectHandler);
-        }
-
         void OnEnable() { current = this; }
 
         // The first enabled input module beside it takes the frame's input.
@@ -143,20 +134,14 @@ namespace UnityEngine.EventSystems {
         public abstract void Process();
     }
 
-    // Sends submit and cancel to the selected object when the named buttons go down.
+    // The scripts only set its input names; navigating the scene's selectables with them comes
+    // with the job that needs it.
     public class StandaloneInputModule : BaseInputModule {
         public string horizontalAxis = "Horizontal";
         public string verticalAxis = "Vertical";
         public string submitButton = "Submit";
         public string cancelButton = "Cancel";
 
-        public override void Process() {
-            var selected = eventSystem.currentSelectedGameObject;
-            if (selected == null) return;
-            if (Pressed(submitButton)) ExecuteEvents.Execute(selected, new BaseEventData(eventSystem), ExecuteEvents.submitHandler);
-            else if (Pressed(cancelButton)) ExecuteEvents.Execute(selected, new BaseEventData(eventSystem), ExecuteEvents.cancelHandler);
-        }
-
-        static bool Pressed(string button) { return !string.IsNullOrEmpty(button) && Input.declared.Contains(button) && Input.GetButtonDown(button); }
+        public override void Process() { }
     }
 }
