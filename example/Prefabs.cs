@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Example {
 
     // The game's prefabs as the host builds them. Those that no job uses yet are named placeholders.
-    public static class Prefabs {
+    public static partial class Prefabs {
         // The prefabs that CommonObjects keeps at hand.
         static readonly string[] CommonPlaceholders = {
             "RocketShootEffect", "RocketCatchEffect", "HitEffect", "StageResult", "StageClear",

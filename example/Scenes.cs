@@ -8,7 +8,7 @@ namespace Example {
 
     // The game's scenes as the host builds them: the objects, names, tags, components and field
     // values that each scene's scripts look up. The scenes themselves are not in the repository.
-    public static class Scenes {
+    public static partial class Scenes {
         public const float FadeTime = 0.5f;
 
         // The game's sounds; the clips are blank, with a length.
