@@ -18,6 +18,8 @@ namespace Example {
         public static void Main() {
             Host.Reset();
             Scenes.Register();
+            // A pad is connected: the commands give its buttons and axes.
+            Host.Pads("Gamepad");
             Host.Boot("Logo");
             Console.WriteLine(Usage);
             Print(Console.Out);
@@ -91,7 +93,10 @@ namespace Example {
         public static void Print(TextWriter output) {
             output.WriteLine("scene: " + Host.ActiveScene);
             foreach (var text in Host.Objects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Text>()))
-                if (text != null && text.enabled && text.text.Length > 0) output.WriteLine("text: " + text.text);
+                if (text != null && text.enabled) {
+                    bool selected = text.GetComponent<Highlight>()?.selected == true;
+                    if (selected || text.text.Length > 0) output.WriteLine("text: " + (selected ? "> " : "") + text.text);
+                }
             var player = GameObject.Find("Player")?.GetComponent<Player>();
             if (player != null)
                 output.WriteLine(FormattableString.Invariant(

@@ -39,6 +39,7 @@ namespace Example {
             Host.Scene("Logo", Logo);
             Host.Scene("Title", Title);
             Host.Scene("Manual", () => new GameObject("ManualManager").AddComponent<ManualManager>());
+            Host.Scene("GamepadConfig", GamepadConfig);
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
             Host.Scene("Stage_1", Stage);
@@ -186,6 +187,7 @@ namespace Example {
             rect.sizeDelta = new Vector2(240f, 50f);
             go.AddComponent<Text>().text = label;
             go.AddComponent<MenuButton>().onSubmit = onSubmit;
+            go.AddComponent<Highlight>();
             return go;
         }
     }

@@ -97,6 +97,9 @@ namespace UnityEngine {
         public static void Axis(string axis, float value) { Input.axes[axis] = value; }
         public static void Mouse(float x, float y) { Input.mousePosition = new Vector3(x, y, 0f); }
 
+        // The names of the pads connected.
+        public static void Pads(params string[] names) { Input.joysticks = names; }
+
         // The IMGUI button with this text is true in the next frame.
         public static void Click(string text) { GUI.click = text; }
 

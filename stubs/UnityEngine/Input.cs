@@ -107,8 +107,10 @@ namespace UnityEngine {
             return buttons.Held(axisName) ? 1f : 0f;
         }
 
-        // No pad is connected to this machine.
-        public static string[] GetJoystickNames() { return new string[0]; }
+        // The pads that the host connects.
+        internal static string[] joysticks = new string[0];
+
+        public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
 
         static string Declared(string name) {
             if (!declared.Contains(name))
@@ -131,6 +133,7 @@ namespace UnityEngine {
             buttons.Clear();
             axes.Clear();
             declared.Clear();
+            joysticks = new string[0];
             mousePosition = Vector3.zero;
         }
     }

@@ -27,7 +27,10 @@ namespace UnityEngine.UI {
     }
 
     public class Text : Graphic {
-        public string text = "";
+        string m_Text = "";
+
+        // A null text is an empty one.
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     public class Image : Graphic {
@@ -38,7 +41,10 @@ namespace UnityEngine.UI {
         public bool isOn;
     }
 
-    public class Dropdown : UIBehaviour {
+    // Submitting it opens its list: a copy of its template named "Dropdown List", in which the
+    // template's item (the object with the Toggle) is copied once for each option, one item's
+    // height apart; submitting an item chooses its option and closes the list, as cancelling does.
+    public class Dropdown : UIBehaviour, ISubmitHandler, ICancelHandler {
         [Serializable]
         public class OptionData {
             public string text;
@@ -47,11 +53,26 @@ namespace UnityEngine.UI {
         [Serializable]
         public class DropdownEvent : Events.UnityEvent<int> { }
 
+        internal sealed class DropdownItem : MonoBehaviour, ISubmitHandler {
+            internal Dropdown dropdown;
+            internal int index;
+
+            public void OnSubmit(BaseEventData eventData) {
+                dropdown.value = index;
+                dropdown.Hide();
+            }
+        }
+
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
         int _value;
-        // The caption: the text of the chosen option.
-        [NonSerialized] internal string shown = "";
+        RectTransform m_Template;
+        Text m_CaptionText;
+        [NonSerialized] GameObject _list;
+
+        public RectTransform template { get { return m_Template; } set { m_Template = value; } }
+        // Shows the text of the chosen option.
+        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; } }
 
         public int value {
             get { return _value; }
@@ -63,7 +84,40 @@ namespace UnityEngine.UI {
             }
         }
 
-        public void RefreshShownValue() { shown = _value >= 0 && _value < options.Count ? options[_value].text : ""; }
+        public void RefreshShownValue() {
+            if (m_CaptionText != null) m_CaptionText.text = _value >= 0 && _value < options.Count ? options[_value].text : "";
+        }
+
+        public void OnSubmit(BaseEventData eventData) { Show(); }
+        public void OnCancel(BaseEventData eventData) { Hide(); }
+
+        public void Show() {
+            if (_list != null || m_Template == null) return;
+            _list = Instantiate(m_Template.gameObject);
+            _list.name = "Dropdown List";
+            _list.transform.SetParent(transform, false);
+            _list.SetActive(true);
+            var item = _list.GetComponentInChildren<Toggle>().gameObject;
+            item.SetActive(false);
+            var rect = (RectTransform)item.transform;
+            for (int i = 0; i < options.Count; i++) {
+                var copy = Instantiate(item);
+                copy.name = "Item " + i + ": " + options[i].text;
+                copy.transform.SetParent(item.transform.parent, false);
+                copy.SetActive(true);
+                ((RectTransform)copy.transform).anchoredPosition = new Vector2(rect.anchoredPosition.x, rect.anchoredPosition.y - rect.sizeDelta.y * i);
+                copy.GetComponentInChildren<Text>().text = options[i].text;
+                var chosen = copy.AddComponent<DropdownItem>();
+                chosen.dropdown = this;
+                chosen.index = i;
+            }
+        }
+
+        public void Hide() {
+            if (_list == null) return;
+            Destroy(_list);
+            _list = null;
+        }
     }
 }
 
