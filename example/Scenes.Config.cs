@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace Example {
 
     public static partial class Scenes {
-        public const float RowHeight = 60f, ColumnWidth = 250f;
+        public const float ConfigRowHeight = 60f, ConfigColumnWidth = 250f;
 
         // The config screen: the pad's nine codes, the axis toggle, the five sensitivities with
         // their label, the window size and full screen, then Save and Exit, a row each, in the
@@ -30,43 +30,44 @@ namespace Example {
                 (Constants.PAUSE_BUTTON, config.SetPause),
             };
             foreach (var (code, set) in codes) {
-                var entry = Entry(code, rows.Count, 0, set);
+                var entry = ConfigEntry(code, rows.Count, 0, set);
                 entry.transform.SetParent(buttons.transform);
                 rows.Add(new[] { entry });
             }
 
             Toggle useAxis = null;
-            rows.Add(new[] { Entry("Use Axis", rows.Count, 0, () => config.UseAxis(useAxis.isOn = !useAxis.isOn)) });
+            rows.Add(new[] { ConfigEntry("Use Axis", rows.Count, 0, () => config.UseAxis(useAxis.isOn = !useAxis.isOn)) });
             config.Set("_useAxis", useAxis = rows[rows.Count - 1][0].AddComponent<Toggle>());
 
             var thresholds = new Action[] { config.SetAxisThreshold_20, config.SetAxisThreshold_40, config.SetAxisThreshold_60, config.SetAxisThreshold_80, config.SetAxisThreshold_100 };
             var levels = new GameObject[thresholds.Length];
-            for (int i = 0; i < thresholds.Length; i++) levels[i] = Entry("[" + (5 - i) + "]", rows.Count, i, thresholds[i]);
+            for (int i = 0; i < thresholds.Length; i++) levels[i] = ConfigEntry("[" + (5 - i) + "]", rows.Count, i, thresholds[i]);
             rows.Add(levels);
             Prefabs.UI("ThresholdLabel").AddComponent<ThresholdLabel>().transform.SetParent(screen.transform);
 
-            var window = WindowSize(rows.Count);
+            var window = WindowSizeList(rows.Count);
             Toggle fullScreen = null;
-            rows.Add(new[] { window.gameObject, Entry("FullScreen", rows.Count, 1, () => window.ChangeFullScreen(!fullScreen.isOn)) });
+            rows.Add(new[] { window.gameObject, ConfigEntry("FullScreen", rows.Count, 1, () => window.ChangeFullScreen(!fullScreen.isOn)) });
             fullScreen = rows[rows.Count - 1][1].AddComponent<Toggle>();
             window.transform.SetParent(screen.transform);
 
-            rows.Add(new[] { Entry("Save", rows.Count, 0, config.Save), Entry("Exit", rows.Count, 1, config.Exit) });
+            rows.Add(new[] { ConfigEntry("Save", rows.Count, 0, config.Save), ConfigEntry("Exit", rows.Count, 1, config.Exit) });
             menu.targetList = rows.ConvertAll(row => new InputObject { objects = row });
         }
 
         // A menu entry of the config screen, tagged for the pointer.
-        static GameObject Entry(string label, int row, int column, Action submit) {
-            var entry = MenuButton.Create(label, new Vector2(ColumnWidth * column, -RowHeight * row), submit);
+        static GameObject ConfigEntry(string label, int row, int column, Action submit) {
+            var entry = MenuButton.Create(label, new Vector2(ConfigColumnWidth * column, -ConfigRowHeight * row), submit);
             entry.tag = "InputObject";
             return entry;
         }
 
-        // The window size dropdown showing its choice, with the template of its list below the menu.
-        static WindowConfig WindowSize(int row) {
+        // The window size dropdown showing its choice, with the template of its list, which opens beside
+        // the menu.
+        static WindowConfig WindowSizeList(int row) {
             var go = Prefabs.UI("WindowSize");
             go.tag = "InputObject";
-            ((RectTransform)go.transform).anchoredPosition = new Vector2(0f, -RowHeight * row);
+            ((RectTransform)go.transform).anchoredPosition = new Vector2(0f, -ConfigRowHeight * row);
             ((RectTransform)go.transform).sizeDelta = new Vector2(240f, 50f);
             go.AddComponent<Highlight>();
             var dropdown = go.AddComponent<Dropdown>();
@@ -81,7 +82,7 @@ namespace Example {
             content.transform.SetParent(viewport.transform);
             var item = Prefabs.UI("Item");
             item.tag = "InputObject";
-            ((RectTransform)item.transform).anchoredPosition = new Vector2(ColumnWidth * 2, 0f);
+            ((RectTransform)item.transform).anchoredPosition = new Vector2(ConfigColumnWidth * 2, 0f);
             ((RectTransform)item.transform).sizeDelta = new Vector2(240f, 50f);
             item.AddComponent<Toggle>();
             item.AddComponent<Highlight>();

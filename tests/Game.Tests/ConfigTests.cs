@@ -37,7 +37,7 @@ namespace Game.Tests {
 
         // Points at the entry in that row and column and clicks it.
         static void Click(int row, int column) {
-            Host.Mouse(Scenes.ColumnWidth * column, -Scenes.RowHeight * row);
+            Host.Mouse(Scenes.ConfigColumnWidth * column, -Scenes.ConfigRowHeight * row);
             Press(KeyCode.Mouse0);
         }
 
@@ -126,7 +126,7 @@ namespace Game.Tests {
             Assert.Equal(2, Menu.RowIndex);
             Host.Axis("Y Axis", 0f);
             Host.Step();
-            Host.Mouse(Scenes.ColumnWidth * 2, -Scenes.RowHeight * 10);
+            Host.Mouse(Scenes.ConfigColumnWidth * 2, -Scenes.ConfigRowHeight * 10);
             Host.Step();
             Assert.Equal((10, 2), (Menu.RowIndex, Menu.ColumnIndex));
             Press(KeyCode.RightArrow);
@@ -157,7 +157,7 @@ namespace Game.Tests {
             Assert.Null(GameObject.Find("Dropdown List"));
             Host.Axis("Y Axis", 0f);
             Press(KeyCode.X);
-            Host.Mouse(Scenes.ColumnWidth * 2, -50f * 3);
+            Host.Mouse(Scenes.ConfigColumnWidth * 2, -50f * 3);
             Press(KeyCode.Mouse0);
             Assert.Equal(3, WindowSize.value);
             Press(KeyCode.X);
