@@ -62,8 +62,8 @@ namespace Example {
             return entry;
         }
 
-        // The window size dropdown showing its choice, with the template of its list, which opens beside
-        // the menu.
+        // The window size dropdown showing its choice, with the template of its list, which opens
+        // beside the menu.
         static WindowConfig WindowSizeList(int row) {
             var go = Prefabs.UI("WindowSize");
             go.tag = "InputObject";
