@@ -42,6 +42,7 @@ namespace Example {
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
             Host.Scene("Stage_1", Stage);
+            Flow();
         }
 
         // The boot scene: the objects that live on across scenes, and the logos.
@@ -147,6 +148,7 @@ namespace Example {
             Prefabs.Player();
             new GameObject("DebugOption").AddComponent<DebugOption>();
             Prefabs.Stage();
+            StageFlow();
         }
 
         // The game's manager, as the stage scenes hold it, with the stages' scene names.
