@@ -1,4 +1,6 @@
+using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Example {
 
@@ -7,6 +9,30 @@ namespace Example {
         static void Flow() {
             Host.Scene("ShowRemaining", ShowRemaining);
             Host.Scene("TimeOver", () => new GameObject("ReturnStage").AddComponent<ReturnStage>());
+            Host.Scene("NextStage", () => new GameObject("LoadNextStageBefore").AddComponent<LoadNextStageBefore>());
+            for (int i = 1; i <= 5; i++) {
+                if (i > 1) Host.Scene("Stage_" + i, Stage);
+                Host.Scene("Story_" + i, () => Story("Before"));
+                Host.Scene("Story_" + i + "_After", () => Story("After"));
+            }
+        }
+
+        // A story scene: the message typed from the story file, its photo and the marker that
+        // blinks while it waits.
+        public static MessageDraw Story(string part, string resource = "Story") {
+            var photo = new GameObject("ScenePhoto");
+            photo.AddComponent<SpriteRenderer>();
+            photo.AddComponent<ScenePhotoController>();
+            var marker = new GameObject("NextMarker");
+            marker.AddComponent<Image>();
+            marker.AddComponent<NextMarker>();
+            Prefabs.UI("NextText").transform.SetParent(marker.transform);
+            var draw = new GameObject("MessageDraw").AddComponent<MessageDraw>()
+                .Set("_text", Prefabs.UI("Message").GetComponent<Text>())
+                .Set("_part", Enum.Parse(typeof(MessageDraw).GetNestedType("StagePart", System.Reflection.BindingFlags.NonPublic), part));
+            draw.resourceName = resource;
+            draw.interval = 0.05f;
+            return draw;
         }
 
         // The lives left, then back to the stage.

@@ -171,7 +171,7 @@ namespace Example {
         }
 
         static SceneData Stage(string stage, string before) {
-            return new SceneData { stage = stage, before = before, after = "NextStage" };
+            return new SceneData { stage = stage, before = before, after = before.Length > 0 ? before + "_After" : "NextStage" };
         }
     }
 

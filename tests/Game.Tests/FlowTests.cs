@@ -79,5 +79,94 @@ namespace Game.Tests {
             Assert.True(Manager.Instance == null);
             Assert.False(SoundManager.Instance.IsPlaySE());
         }
+    
+        [Fact]
+        public void NextStageCountsTheStageUpThenLoadsItsStory() {
+            var manager = Stage();
+            manager.TimerStart();
+            Host.Step(60);
+            SceneManager.LoadScene("NextStage");
+            Host.Step(2);
+            Assert.Equal(2, manager.StageNumber);
+            Host.Step(175);
+            Assert.Equal("NextStage", Host.ActiveScene);
+            StepTo("Story_2", 40);
+            Assert.Equal(500, manager.StageTime);
+        }
+
+        [Fact]
+        public void AfterTheLastStageTheRoundGoesUpAndAStageWithoutStoryLoadsItself() {
+            var manager = Stage();
+            manager.StageNumber = 7;
+            SceneManager.LoadScene("NextStage");
+            Host.Step(2);
+            Assert.Equal((1, 1, 0.2f), (manager.StageNumber, manager.Round, manager.AddDamageMagnification));
+            StepTo("Story_1", 300);
+            manager.StageNumber = 2;
+            SceneManager.LoadScene("NextStage");
+            StepTo("Bonus_1", 300);
+            Assert.Equal(3, manager.StageNumber);
+        }
+
+        static string Message { get { return GameObject.Find("Message").GetComponent<UnityEngine.UI.Text>().text; } }
+
+        static void Press(int frames = 1) {
+            Host.Press(KeyCode.X);
+            Host.Step(frames);
+        }
+
+        [Fact]
+        public void TheStoryTypesItsLinesAndGoesOnToTheStage() {
+            var manager = Stage();
+            manager.StageNumber = 2;
+            SceneManager.LoadScene("Story_2");
+            Host.Step(2);
+            var photo = GameObject.Find("ScenePhoto").GetComponent<SpriteRenderer>();
+            var marker = GameObject.Find("NextMarker").GetComponent<UnityEngine.UI.Image>();
+            Host.Step(12);
+            Assert.Equal("Firs", Message);
+            Press();
+            Assert.Equal("First line.", Message);
+            Assert.False(marker.enabled);
+            Host.Step(12);
+            Assert.True(marker.enabled);
+            Host.Played.Clear();
+            Press();
+            Assert.Equal(new[] { "14_Score" }, Host.Played);
+            Assert.Equal("Photo_1", photo.sprite.name);
+            Host.Step(8);
+            Assert.Equal("Sec", Message);
+            Host.Step(6);
+            Assert.Equal("Seco", Message);
+            Press(2);
+            Press(2);
+            Assert.Equal("Photo_2", photo.sprite.name);
+            Assert.Equal("T", Message);
+            Press(2);
+            Press();
+            Assert.Equal("Story_2", Host.ActiveScene);
+            StepTo("Stage_2", 40);
+        }
+
+        [Fact]
+        public void TheStoryAfterAStageLeadsToTheNextOrTheEnd() {
+            var manager = Stage();
+            foreach (var (stage, round, next) in new[] { (1, 0, "NextStage"), (7, 0, "Finish"), (7, 4, "Finish_Secret") }) {
+                Assert.True(Host.StepUntil(() => FadeController.Instance.IsFullIn()));
+                manager.StageNumber = stage;
+                manager.Round = round;
+                SceneManager.LoadScene("Story_1_After");
+                Host.Step(2);
+                for (int i = 0; i < 6; i++) Press(2);
+                StepTo(next, 40);
+            }
+
+            SceneManager.LoadScene("Empty");
+            Host.Step();
+            MessageDraw draw = null;
+            Host.Build(() => draw = Scenes.Story("Before", ""));
+            Host.Step();
+            Assert.True(draw == null);
+        }
     }
 }
