@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example {
@@ -44,6 +45,23 @@ namespace Example {
         // What a stage holds for its flow, beside the stage play.
         static void StageFlow() {
             Prefabs.Flow();
+            Pause();
+        }
+
+        // The pause menu: its overlay, label and buttons, top to bottom, on the menu's input module.
+        static void Pause() {
+            var events = new GameObject("EventSystem");
+            events.AddComponent<EventSystem>();
+            events.AddComponent<CustomInputModule>();
+            var pause = new GameObject("PauseController").AddComponent<PauseController>();
+            var label = Prefabs.UI("PauseLabel").GetComponent<Text>();
+            label.text = "Pause";
+            var buttons = new[] {
+                MenuButton.Create("Resume", new Vector2(0f, 0f), pause.Resume),
+                MenuButton.Create("Title", new Vector2(0f, -60f), pause.Title),
+                MenuButton.Create("GameQuit", new Vector2(0f, -120f), pause.GameQuit),
+            };
+            pause.Set("_background", new GameObject("PauseBackground").AddComponent<Image>()).Set("_label", label).Set("_useButtons", buttons);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Game.Tests {
         }
 
         static bool Shown(string text) {
-            return Host.Objects.Any(go => go.activeInHierarchy && go.GetComponent<UnityEngine.UI.Text>()?.text == text);
+            return Host.Objects.Any(go => go.activeInHierarchy && go.GetComponent<UnityEngine.UI.Text>() is var t && t != null && t.enabled && t.text == text);
         }
 
         [Fact]
@@ -167,6 +167,61 @@ namespace Game.Tests {
             Host.Build(() => draw = Scenes.Story("Before", ""));
             Host.Step();
             Assert.True(draw == null);
+        }
+    
+        static void Press(KeyCode key) {
+            Host.Press(key);
+            Host.Step();
+        }
+
+        [Fact]
+        public void EscapePausesTheStageAndTitleLeavesIt() {
+            var manager = Stage();
+            SoundManager.Instance.PlayBGM("21_Koganetan_BGM");
+            Press(KeyCode.Escape);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Shown("Pause") && Shown("Resume"));
+            Assert.False(SoundManager.Instance.IsPlayBGM());
+            Press(KeyCode.Escape);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Shown("Pause") || Shown("Resume"));
+            Assert.True(SoundManager.Instance.IsPlayBGM());
+
+            Press(KeyCode.Escape);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.X);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(manager.SceneLoad);
+            StepTo("Title", 40);
+            Assert.True(Manager.Instance == null);
+        }
+
+        [Theory]
+        [InlineData(RuntimePlatform.WindowsPlayer, true)]
+        [InlineData(RuntimePlatform.LinuxPlayer, false)]
+        public void ThePauseMenuResumesQuitsOnDesktopsAndWaitsOutSceneLoads(RuntimePlatform platform, bool quits) {
+            Host.Platform(platform);
+            var manager = Stage();
+            Press(KeyCode.Escape);
+            Press(KeyCode.X);
+            Host.Step();
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Shown("Resume"));
+
+            manager.AddScore(900);
+            Host.Step();
+            Press(KeyCode.Escape);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.X);
+            Assert.Equal(quits, Host.QuitRequested);
+            Assert.Equal(quits ? 900 : 0, PlayerPrefs.GetInt(Manager.HIGH_SCORE_KEY));
+            Press(KeyCode.Escape);
+
+            manager.SceneLoad = true;
+            Press(KeyCode.Escape);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Shown("Resume"));
         }
     }
 }
