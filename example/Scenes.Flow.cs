@@ -18,6 +18,28 @@ namespace Example {
             }
         }
 
+        // The other pause menu: its entries top to bottom, the cursor over them and the overlay,
+        // hidden until it pauses.
+        public static GamePause GamePause() {
+            var pause = new GameObject("GamePause").AddComponent<global::GamePause>();
+            pause.image = new Image[3];
+            for (int i = 0; i < pause.image.Length; i++) pause.image[i] = Picture("PauseMenu_" + i, new Vector2(0f, -60f * i));
+            pause.cursor = Picture("Cursor", Vector2.zero);
+            pause.useObject = Array.ConvertAll(pause.image, image => image.gameObject);
+            Array.Resize(ref pause.useObject, 4);
+            pause.useObject[3] = pause.cursor.gameObject;
+            foreach (var go in pause.useObject) go.SetActive(false);
+            pause.background = new GameObject("PauseBackground").AddComponent<Image>();
+            pause.background.enabled = false;
+            return pause;
+        }
+
+        static Image Picture(string name, Vector2 position) {
+            var go = new GameObject(name);
+            go.AddComponent<RectTransform>().anchoredPosition = position;
+            return go.AddComponent<Image>();
+        }
+
         // A story scene: the message typed from the story file, its photo and the marker that
         // blinks while it waits.
         public static MessageDraw Story(string part, string resource = "Story") {

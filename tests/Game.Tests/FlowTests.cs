@@ -223,5 +223,57 @@ namespace Game.Tests {
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Shown("Resume"));
         }
+    
+        static GamePause GamePause() {
+            Host.Build(Scenes.Persistent);
+            Host.Step();
+            GamePause pause = null;
+            Host.Build(() => {
+                Scenes.Manager();
+                pause = Scenes.GamePause();
+            });
+            Host.Step();
+            return pause;
+        }
+
+        [Fact]
+        public void GamePauseMovesItsCursorAndGoesBackToTheTitle() {
+            var pause = GamePause();
+            var cursor = (RectTransform)pause.cursor.transform;
+            SoundManager.Instance.PlayBGM("21_Koganetan_BGM");
+            Press(KeyCode.Escape);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(pause.background.enabled && pause.useObject.All(go => go.activeInHierarchy));
+            Assert.False(SoundManager.Instance.IsPlayBGM());
+            Press(KeyCode.UpArrow);
+            Assert.Equal(0f, cursor.anchoredPosition.y);
+            for (int i = 0; i < 3; i++) Press(KeyCode.DownArrow);
+            Assert.Equal(-120f, cursor.anchoredPosition.y);
+            Press(KeyCode.UpArrow);
+            Assert.Equal(-60f, cursor.anchoredPosition.y);
+            Manager.Instance.AddScore(400);
+            Press(KeyCode.X);
+            Assert.Equal(1f, Time.timeScale);
+            StepTo("Title", 40);
+            Assert.True(Manager.Instance == null);
+            Assert.Equal(400, PlayerPrefs.GetInt(Manager.HIGH_SCORE_KEY));
+        }
+
+        [Fact]
+        public void GamePauseResumesOnTheFirstEntryAndQuitsOnTheLast() {
+            var pause = GamePause();
+            Press(KeyCode.Escape);
+            Press(KeyCode.X);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(pause.background.enabled || pause.useObject.Any(go => go.activeInHierarchy));
+            Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
+            Assert.Equal(1f, Time.timeScale);
+            Press(KeyCode.Escape);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.X);
+            Assert.True(Host.QuitRequested);
+        }
     }
 }
