@@ -12,6 +12,7 @@ namespace Example {
 
         public static void Common() {
             foreach (var name in CommonPlaceholders) Host.Prefab("Prefab/" + name, () => new GameObject(name));
+            Clear();
             Host.Prefab("Prefab/ReadyMessage", () => {
                 var ready = UI("ReadyMessage");
                 ready.AddComponent<Ready>();
@@ -48,6 +49,7 @@ namespace Example {
             punch.transform.SetParent(player.transform);
             punch.AddComponent<PunchCollision>();
             punch.AddComponent<Damage>();
+            new GameObject("Collision") { tag = "Collision" }.AddComponent<BoxCollider2D>().transform.SetParent(player.transform);
             return player;
         }
     }

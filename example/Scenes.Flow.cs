@@ -64,10 +64,17 @@ namespace Example {
             new GameObject("ReturnStage").AddComponent<ReturnStage>();
         }
 
-        // What a stage holds for its flow, beside the stage play.
+        // What a stage holds for its flow, beside the stage play: the pause menu and the trigger at
+        // its end that clears it.
         static void StageFlow() {
             Prefabs.Flow();
             Pause();
+            var clear = new GameObject("StageClear");
+            clear.transform.position = new Vector3(6f, 0f, 0f);
+            var area = clear.AddComponent<BoxCollider2D>();
+            area.isTrigger = true;
+            area.size = new Vector2(1f, 20f);
+            clear.AddComponent<StageClear>();
         }
 
         // The pause menu: its overlay, label and buttons, top to bottom, on the menu's input module.

@@ -275,5 +275,83 @@ namespace Game.Tests {
             Press(KeyCode.X);
             Assert.True(Host.QuitRequested);
         }
+    
+        // The HUD's HP bar and time that the result counts down.
+        static Player Hud() {
+            Host.Build(() => {
+                new GameObject("HPBar").AddComponent<RectTransform>().gameObject.AddComponent<HPBar>();
+                Prefabs.UI("StageTime").AddComponent<StageTime>();
+            });
+            Host.Step(2);
+            return GameObject.Find("Player").GetComponent<Player>();
+        }
+
+        static GameObject Find(string name) { return Host.Objects.FirstOrDefault(go => go.name == name); }
+
+        [Fact]
+        public void ThePlayerAtTheStageEndClearsItAndTheResultFollowsTheSound() {
+            var manager = Stage();
+            var player = Hud();
+            manager.TimerStart();
+            SoundManager.Instance.PlayBGM("21_Koganetan_BGM");
+            manager.BossBattle = true;
+            player.transform.position = new Vector3(6f, Player.ON_GROUND_Y, 0f);
+            Host.Step(3);
+            Assert.False(manager.SceneLoad);
+            manager.BossBattle = false;
+            Host.Step(2);
+            Assert.True(manager.SceneLoad);
+            Assert.False(SoundManager.Instance.IsPlayBGM());
+            Assert.NotNull(Find("StageClear(Clone)"));
+            Assert.Equal("22_Koganetan_Clear", Host.Played.Last());
+            int time = manager.StageTime;
+            manager.SceneLoad = false;
+            Host.Step(50);
+            Assert.Equal(time, manager.StageTime);
+            Assert.False(manager.SceneLoad);
+            Assert.Null(Find("StageResult(Clone)"));
+            Host.Step(15);
+            Assert.NotNull(Find("StageResult(Clone)"));
+        }
+
+        [Fact]
+        public void TheResultAddsHpAndTimeToTheScoreThenTheStoryAfterLoads() {
+            var manager = Stage();
+            var player = Hud();
+            player.AddDamage(30);
+            manager.AddScore(1000);
+            Object.Instantiate(CommonObjects.GetResource("StageClear"));
+            Assert.True(Host.StepUntil(() => Find("StageResult(Clone)") != null, 90));
+            var result = Find("StageResult(Clone)").GetComponent<StageResult>();
+            Host.Step(2);
+            Assert.Equal(1000 + 2 * 125, manager.Score);
+            Assert.Equal(492, StageTime.Instance.ShowStageTime);
+            Host.Step(20);
+            Assert.InRange(HPBar.Instance.transform.localScale.x, 0.1f, 0.35f);
+            Assert.Contains("14_Score", Host.Played);
+            Assert.True(Host.StepUntil(() => result.finish, 110));
+            Assert.Equal(1000 + 20 * 500 + 500 * 10, manager.Score);
+            Assert.Equal(0, StageTime.Instance.ShowStageTime);
+            Host.Step(55);
+            Assert.Equal("Stage_1", Host.ActiveScene);
+            StepTo("Story_1_After", 40);
+            Assert.Equal(16000, PlayerPrefs.GetInt(Manager.HIGH_SCORE_KEY));
+        }
+
+        [Fact]
+        public void PunchSkipsTheCountAndTheScoreStopsAtTheCap() {
+            var manager = Stage();
+            Hud();
+            manager.AddScore(990000);
+            Object.Instantiate(CommonObjects.GetResource("StageClear"));
+            Assert.True(Host.StepUntil(() => Find("StageResult(Clone)") != null, 90));
+            var result = Find("StageResult(Clone)").GetComponent<StageResult>();
+            Host.Step(2);
+            Press(KeyCode.X);
+            Assert.Equal(Manager.MAX_SCORE, manager.Score);
+            Assert.Equal(0f, HPBar.Instance.transform.localScale.x);
+            Host.Step();
+            Assert.True(result.finish);
+        }
     }
 }
