@@ -64,8 +64,8 @@ namespace Example {
             new GameObject("ReturnStage").AddComponent<ReturnStage>();
         }
 
-        // What a stage holds for its flow, beside the stage play: the pause menu and the trigger at
-        // its end that clears it.
+        // What a stage holds for its flow, beside the stage play: the pause menu, the trigger at its
+        // end that clears it and the one below the ground where the dead fall out.
         static void StageFlow() {
             Prefabs.Flow();
             Pause();
@@ -75,6 +75,11 @@ namespace Example {
             area.isTrigger = true;
             area.size = new Vector2(1f, 20f);
             clear.AddComponent<StageClear>();
+            var bottom = new GameObject("DestroyArea") { tag = "Destroy" };
+            bottom.transform.position = new Vector3(0f, Player.ON_GROUND_Y - 8f, 0f);
+            var fall = bottom.AddComponent<BoxCollider2D>();
+            fall.isTrigger = true;
+            fall.size = new Vector2(1000f, 1f);
         }
 
         // The pause menu: its overlay, label and buttons, top to bottom, on the menu's input module.

@@ -43,10 +43,9 @@ namespace Game.Tests {
         public void TheStageTimeDecidesTimeOverAndTheStageCanBeReloaded() {
             var manager = Stage();
             manager.TimerStart();
-            Host.Step(600, 0.5f);
+            Host.Step(500, 0.5f);
             Assert.Equal(0, manager.StageTime);
-            manager.Over();
-            StepTo("TimeOver", 300);
+            StepTo("TimeOver", 400);
             StepTo("Stage_1", 150);
             Assert.Equal(500, manager.StageTime);
 
@@ -352,6 +351,53 @@ namespace Game.Tests {
             Assert.Equal(0f, HPBar.Instance.transform.localScale.x);
             Host.Step();
             Assert.True(result.finish);
+        }
+    
+        [Fact]
+        public void TheDeadPlayerFallsOutOfTheStageAndTriesItAgain() {
+            var manager = Stage();
+            var player = GameObject.Find("Player").GetComponent<Player>();
+            Assert.True(Host.StepUntil(() => player.ready, 600));
+            SoundManager.Instance.PlayBGM("21_Koganetan_BGM");
+            player.AddDamage(Player.MAX_HP);
+            Host.Step();
+            Assert.True(player.IsDead && manager.SceneLoad);
+            Assert.Equal("04_Dead", Host.Played.Last());
+            Assert.False(SoundManager.Instance.IsPlayBGM());
+            Assert.Equal(1f, DiedText.Instance.GetComponent<UnityEngine.UI.Text>().color.a);
+            int time = manager.StageTime;
+            Host.Step(30);
+            Assert.Equal(time, manager.StageTime);
+            Assert.True(player.transform.position.x < -2f && player.transform.position.y < Player.ON_GROUND_Y - 1f);
+            Assert.Equal(2, manager.Remaining);
+            Assert.True(Host.StepUntil(() => manager.Remaining == 1, 60));
+            Host.Step(60);
+            Assert.Equal(1, manager.Remaining);
+            StepTo("ShowRemaining", 240);
+            StepTo("Stage_1", 150);
+        }
+
+        [Fact]
+        public void TimeUpKillsTheLastLifeWithoutTextAndDeadEnemiesFallAway() {
+            var manager = Stage();
+            manager.Over();
+            Object.Destroy(GameObject.Find("LoadRemainingScene(Clone)"));
+            manager.TimerStart();
+            Host.Step(500, 0.5f);
+            Host.Step();
+            Assert.True(GameObject.Find("Player").GetComponent<Player>().IsDead);
+            Assert.True(DiedText.Instance == null);
+
+            GameObject enemy = null;
+            Host.Build(() => {
+                enemy = new GameObject("Enemy");
+                enemy.AddComponent<Rigidbody2D>();
+                enemy.AddComponent<BoxCollider2D>();
+                enemy.AddComponent<Dead>();
+            });
+            Host.Step(120);
+            Assert.True(enemy == null);
+            Assert.Equal(0, manager.Remaining);
         }
     }
 }
