@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -64,7 +66,7 @@ namespace Game.Tests {
         public void TheLastLifeLostEndsTheGameAtTheTitle() {
             var manager = Stage();
             manager.Over();
-            Object.Destroy(GameObject.Find("LoadRemainingScene(Clone)"));
+            UnityEngine.Object.Destroy(GameObject.Find("LoadRemainingScene(Clone)"));
             manager.AddScore(700);
             manager.Over();
             Assert.NotNull(GameObject.Find("GameOver(Clone)"));
@@ -319,7 +321,7 @@ namespace Game.Tests {
             var player = Hud();
             player.AddDamage(30);
             manager.AddScore(1000);
-            Object.Instantiate(CommonObjects.GetResource("StageClear"));
+            UnityEngine.Object.Instantiate(CommonObjects.GetResource("StageClear"));
             Assert.True(Host.StepUntil(() => Find("StageResult(Clone)") != null, 90));
             var result = Find("StageResult(Clone)").GetComponent<StageResult>();
             Host.Step(2);
@@ -342,7 +344,7 @@ namespace Game.Tests {
             var manager = Stage();
             Hud();
             manager.AddScore(990000);
-            Object.Instantiate(CommonObjects.GetResource("StageClear"));
+            UnityEngine.Object.Instantiate(CommonObjects.GetResource("StageClear"));
             Assert.True(Host.StepUntil(() => Find("StageResult(Clone)") != null, 90));
             var result = Find("StageResult(Clone)").GetComponent<StageResult>();
             Host.Step(2);
@@ -381,7 +383,7 @@ namespace Game.Tests {
         public void TimeUpKillsTheLastLifeWithoutTextAndDeadEnemiesFallAway() {
             var manager = Stage();
             manager.Over();
-            Object.Destroy(GameObject.Find("LoadRemainingScene(Clone)"));
+            UnityEngine.Object.Destroy(GameObject.Find("LoadRemainingScene(Clone)"));
             manager.TimerStart();
             Host.Step(500, 0.5f);
             Host.Step();
@@ -398,6 +400,23 @@ namespace Game.Tests {
             Host.Step(120);
             Assert.True(enemy == null);
             Assert.Equal(0, manager.Remaining);
+        }
+    
+        [Fact]
+        public void TheStartGoesFromADeathThroughTheLivesLeftBackIntoTheStage() {
+            var output = new StringWriter();
+            Console.SetIn(new StringReader("press Escape\nstep 100\npress X\nstep 500\nclick Debug\nclick Player : Instance dead\nstep 300\nstep 120\nstep 60\nquit\n"));
+            Console.SetOut(output);
+            try {
+                Program.Main();
+            } finally {
+                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            }
+            var lines = output.ToString().Split('\n').Select(l => l.Trim()).ToList();
+            int shown = lines.IndexOf("scene: ShowRemaining");
+            Assert.Equal("text: 1", lines[shown + 1]);
+            Assert.Equal("scene: Stage_1", lines[lines.FindLastIndex(l => l.StartsWith("scene: "))]);
+            Assert.Contains("lives=1 stage=1 round=0 time=500", lines.Last(l => l.StartsWith("manager: ")));
         }
     }
 }
