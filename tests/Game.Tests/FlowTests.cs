@@ -418,5 +418,25 @@ namespace Game.Tests {
             Assert.Equal("scene: Stage_1", lines[lines.FindLastIndex(l => l.StartsWith("scene: "))]);
             Assert.Contains("lives=1 stage=1 round=0 time=500", lines.Last(l => l.StartsWith("manager: ")));
         }
+    
+        [Fact]
+        public void TheGameGoesFromAClearThroughTheResultAndTheStoriesToTheNextStage() {
+            var manager = Stage();
+            var player = Hud();
+            Assert.True(Host.StepUntil(() => player.ready, 600));
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => manager.SceneLoad, 300));
+            Host.Release(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Find("StageResult(Clone)") != null, 90));
+            Host.Step();
+            Press(KeyCode.X);
+            StepTo("Story_1_After", 120);
+            for (int i = 0; i < 60 && Host.ActiveScene == "Story_1_After"; i++) Press(2);
+            StepTo("NextStage", 40);
+            StepTo("Story_2", 300);
+            for (int i = 0; i < 60 && Host.ActiveScene == "Story_2"; i++) Press(2);
+            StepTo("Stage_2", 40);
+            Assert.Equal(2, manager.StageNumber);
+        }
     }
 }
