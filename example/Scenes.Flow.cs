@@ -7,6 +7,8 @@ namespace Example {
 
     // The scenes between the tries and the stages, and what a stage holds for the game's flow.
     public static partial class Scenes {
+        // The scenes between the tries and the stages, the stages after the first, and the stories
+        // before and after each stage.
         static void Flow() {
             Host.Scene("ShowRemaining", ShowRemaining);
             Host.Scene("TimeOver", () => new GameObject("ReturnStage").AddComponent<ReturnStage>());
@@ -23,10 +25,10 @@ namespace Example {
         public static GamePause GamePause() {
             var pause = new GameObject("GamePause").AddComponent<global::GamePause>();
             pause.image = new Image[3];
-            for (int i = 0; i < pause.image.Length; i++) pause.image[i] = Picture("PauseMenu_" + i, new Vector2(0f, -60f * i));
+            pause.useObject = new GameObject[4];
+            for (int i = 0; i < pause.image.Length; i++)
+                pause.useObject[i] = (pause.image[i] = Picture("PauseMenu_" + i, new Vector2(0f, -60f * i))).gameObject;
             pause.cursor = Picture("Cursor", Vector2.zero);
-            pause.useObject = Array.ConvertAll(pause.image, image => image.gameObject);
-            Array.Resize(ref pause.useObject, 4);
             pause.useObject[3] = pause.cursor.gameObject;
             foreach (var go in pause.useObject) go.SetActive(false);
             pause.background = new GameObject("PauseBackground").AddComponent<Image>();
@@ -42,7 +44,7 @@ namespace Example {
 
         // A story scene: the message typed from the story file, its photo and the marker that
         // blinks while it waits.
-        public static MessageDraw Story(string part, string resource = "Story") {
+        static void Story(string part) {
             var photo = new GameObject("ScenePhoto");
             photo.AddComponent<SpriteRenderer>();
             photo.AddComponent<ScenePhotoController>();
@@ -53,9 +55,8 @@ namespace Example {
             var draw = new GameObject("MessageDraw").AddComponent<MessageDraw>()
                 .Set("_text", Prefabs.UI("Message").GetComponent<Text>())
                 .Set("_part", Enum.Parse(typeof(MessageDraw).GetNestedType("StagePart", System.Reflection.BindingFlags.NonPublic), part));
-            draw.resourceName = resource;
+            draw.resourceName = "Story";
             draw.interval = 0.05f;
-            return draw;
         }
 
         // The lives left, then back to the stage.
@@ -69,6 +70,7 @@ namespace Example {
         static void StageFlow() {
             Prefabs.Flow();
             Pause();
+            // The stage starts on the left, so it ends at the right of the screen.
             var clear = new GameObject("StageClear");
             clear.transform.position = new Vector3(6f, 0f, 0f);
             var area = clear.AddComponent<BoxCollider2D>();

@@ -9,9 +9,9 @@ using Xunit;
 namespace Game.Tests {
 
     public class FlowTests : EngineTest {
-        static Manager Stage(string scene = "Stage_1") {
+        static Manager Stage() {
             Host.Build(Scenes.Persistent);
-            SceneManager.LoadScene(scene);
+            SceneManager.LoadScene("Stage_1");
             Host.Step(2);
             return Manager.Instance;
         }
@@ -80,7 +80,7 @@ namespace Game.Tests {
             Assert.True(Manager.Instance == null);
             Assert.False(SoundManager.Instance.IsPlaySE());
         }
-    
+
         [Fact]
         public void NextStageCountsTheStageUpThenLoadsItsStory() {
             var manager = Stage();
@@ -165,11 +165,12 @@ namespace Game.Tests {
             SceneManager.LoadScene("Empty");
             Host.Step();
             MessageDraw draw = null;
-            Host.Build(() => draw = Scenes.Story("Before", ""));
+            Host.Build(() => draw = new GameObject("MessageDraw").AddComponent<MessageDraw>()
+                .Set("_text", Prefabs.UI("Message").GetComponent<UnityEngine.UI.Text>()));
             Host.Step();
             Assert.True(draw == null);
         }
-    
+
         static void Press(KeyCode key) {
             Host.Press(key);
             Host.Step();
@@ -224,7 +225,7 @@ namespace Game.Tests {
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Shown("Resume"));
         }
-    
+
         static GamePause GamePause() {
             Host.Build(Scenes.Persistent);
             Host.Step();
@@ -276,7 +277,7 @@ namespace Game.Tests {
             Press(KeyCode.X);
             Assert.True(Host.QuitRequested);
         }
-    
+
         // The HUD's HP bar and time that the result counts down.
         static Player Hud() {
             Host.Build(() => {
@@ -354,7 +355,7 @@ namespace Game.Tests {
             Host.Step();
             Assert.True(result.finish);
         }
-    
+
         [Fact]
         public void TheDeadPlayerFallsOutOfTheStageAndTriesItAgain() {
             var manager = Stage();
@@ -401,7 +402,7 @@ namespace Game.Tests {
             Assert.True(enemy == null);
             Assert.Equal(0, manager.Remaining);
         }
-    
+
         [Fact]
         public void TheStartGoesFromADeathThroughTheLivesLeftBackIntoTheStage() {
             var output = new StringWriter();
@@ -418,7 +419,7 @@ namespace Game.Tests {
             Assert.Equal("scene: Stage_1", lines[lines.FindLastIndex(l => l.StartsWith("scene: "))]);
             Assert.Contains("lives=1 stage=1 round=0 time=500", lines.Last(l => l.StartsWith("manager: ")));
         }
-    
+
         [Fact]
         public void TheGameGoesFromAClearThroughTheResultAndTheStoriesToTheNextStage() {
             var manager = Stage();
