@@ -43,6 +43,7 @@ namespace Example {
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
             Host.Scene("Stage_1", Stage);
+            Flow();
         }
 
         // The boot scene: the objects that live on across scenes, and the logos.
@@ -148,6 +149,7 @@ namespace Example {
             Prefabs.Player();
             new GameObject("DebugOption").AddComponent<DebugOption>();
             Prefabs.Stage();
+            StageFlow();
         }
 
         // The game's manager, as the stage scenes hold it, with the stages' scene names.
@@ -170,7 +172,7 @@ namespace Example {
         }
 
         static SceneData Stage(string stage, string before) {
-            return new SceneData { stage = stage, before = before, after = "NextStage" };
+            return new SceneData { stage = stage, before = before, after = before.Length > 0 ? before + "_After" : "NextStage" };
         }
     }
 
