@@ -42,6 +42,8 @@ namespace Example {
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
             Host.Scene("Stage_1", Stage);
+            Host.Scene("Bonus_1", Bonus);
+            Host.Scene("Bonus_2", Bonus);
         }
 
         // The boot scene: the objects that live on across scenes, and the logos.
