@@ -44,6 +44,8 @@ namespace Example {
             Host.Scene("Stage_1", Stage);
             Host.Scene("Bonus_1", Bonus);
             Host.Scene("Bonus_2", Bonus);
+            Host.Scene("Finish", Credits);
+            Host.Scene("Finish_Secret", Credits);
         }
 
         // The boot scene: the objects that live on across scenes, and the logos.

@@ -4,6 +4,7 @@
 // display and platform, and reset the engine.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine {
 
@@ -63,6 +64,12 @@ namespace UnityEngine {
                 Engine.MakeAsset(root);
             });
             return Engine.prefabs[path] = root;
+        }
+
+        // An animation event of a clip: calls the function on each script of the animator's object.
+        public static void Event(Animator animator, string function, params object[] args) {
+            foreach (var script in animator.gameObject._components.OfType<MonoBehaviour>().ToArray())
+                if (script._awoken) Engine.Send(script, function, args);
         }
 
         public static void Step(int frames = 1, float frameTime = FrameTime) {
