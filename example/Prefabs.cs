@@ -6,12 +6,13 @@ namespace Example {
     public static partial class Prefabs {
         // The prefabs that CommonObjects keeps at hand.
         static readonly string[] CommonPlaceholders = {
-            "RocketShootEffect", "RocketCatchEffect", "HitEffect", "StageResult", "StageClear",
+            "RocketShootEffect", "RocketCatchEffect", "StageResult", "StageClear",
             "Police_Catch", "Police_Club", "PoliceR_Catch", "PoliceR_Club",
         };
 
         public static void Common() {
             foreach (var name in CommonPlaceholders) Host.Prefab("Prefab/" + name, () => new GameObject(name));
+            Host.Prefab("Prefab/HitEffect", HitEffect);
             Host.Prefab("Prefab/ReadyMessage", () => {
                 var ready = UI("ReadyMessage");
                 ready.AddComponent<Ready>();
