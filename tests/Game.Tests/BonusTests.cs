@@ -14,6 +14,12 @@ namespace Game.Tests {
 
         static int Count(string se) { return Host.Played.Count(name => name == se); }
 
+        // Whether a knife lamp of that number is lit: the path, then the attack and the guard lamps.
+        static bool Lit(int number) {
+            return GameObject.FindGameObjectsWithTag(BonusStageManager.ENEMY_TAG)
+                .Any(go => go.GetComponent<SpriteController>().number == number && go.GetComponent<SpriteRenderer>().color.a == 1f);
+        }
+
         // Boots, then loads the scene at the stage number, as NextStage does.
         static void Load(string scene, int stage) {
             Host.Boot("Logo");
@@ -39,7 +45,10 @@ namespace Game.Tests {
 
             Assert.True(Host.StepUntil(() => Count("15_SwingTheBat") > 0));
             Assert.True(Bonus.Target.GetCurrentAnimatorStateInfo(0).IsName("Damage"));
+            Assert.True(Lit(3));
             Assert.Equal("29000", Text("addScoreText").text);
+            Assert.True(Host.StepUntil(() => Count("07_KnockDown") > 0));
+            Assert.True(Lit(4));
             Assert.True(Host.StepUntil(() => Text("finishText").enabled));
             Assert.Equal("0", Text("timeText").text);
             int misses = Count("15_SwingTheBat");
@@ -54,7 +63,7 @@ namespace Game.Tests {
             Assert.Equal("0", Text("addScoreText").text);
             StepTo("NextStage", 120);
         }
-    
+
         [Theory]
         [InlineData("Bonus_1", 3, "BonusStage_1")]
         [InlineData("Bonus_2", 6, "BonusStage_2")]

@@ -46,7 +46,7 @@ namespace Game.Tests {
             Assert.True(x[12] > x[13] && x[13] > x[14]);
             StepTo("NextStage", 60);
         }
-    
+
         [Fact]
         public void PunchOrXLeavesOnlyAfterTheWaitAndWhenARoundIsPlayed() {
             Host.Platform(RuntimePlatform.WindowsPlayer);

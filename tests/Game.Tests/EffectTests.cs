@@ -75,7 +75,7 @@ namespace Game.Tests {
             Host.Step();
             Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("FadeOut"));
         }
-    
+
         [Fact]
         public void TheBoardShiversAndHopsAboutItsStartAndChangesItsSprite() {
             var board = Build<BoardAction>("Board", go => {
