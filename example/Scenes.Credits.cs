@@ -36,8 +36,9 @@ namespace Example {
             return go.AddComponent<CreditCharacter>();
         }
 
-        // The staff: each is named as the text fades in and moves on as it fades out; the last
-        // one's clip ends the credits.
+        // The staff: each is named as the text fades in and the next comes as it fades out; the
+        // last one's clip ends the credits. A clip's event near its end starts the clip's last part
+        // ("_End").
         static Animator Person() {
             var go = Prefabs.UI("CreditPerson");
             var animator = go.AddComponent<Animator>();
