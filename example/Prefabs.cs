@@ -6,12 +6,12 @@ namespace Example {
     public static partial class Prefabs {
         // The prefabs that CommonObjects keeps at hand.
         static readonly string[] CommonPlaceholders = {
-            "RocketShootEffect", "RocketCatchEffect", "HitEffect", "StageResult", "StageClear",
-            "Police_Catch", "Police_Club", "PoliceR_Catch", "PoliceR_Club",
+            "StageResult", "StageClear", "Police_Catch", "PoliceR_Catch", "PoliceR_Club",
         };
 
         public static void Common() {
             foreach (var name in CommonPlaceholders) Host.Prefab("Prefab/" + name, () => new GameObject(name));
+            Fight();
             Host.Prefab("Prefab/ReadyMessage", () => {
                 var ready = UI("ReadyMessage");
                 ready.AddComponent<Ready>();
@@ -34,21 +34,6 @@ namespace Example {
             go.AddComponent<RectTransform>();
             go.AddComponent<UnityEngine.UI.Text>();
             return go;
-        }
-
-        // The hero: its body on layer 10, and the punch's reach on a child.
-        public static GameObject Player() {
-            var player = new GameObject(Constants.PLAYER_OBJECT_NAME) { tag = Constants.PLAYER_TAG, layer = 10 };
-            player.AddComponent<SpriteRenderer>();
-            player.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
-            player.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
-            player.AddComponent<Animator>();
-            player.AddComponent<global::Player>();
-            var punch = new GameObject("PunchCollision");
-            punch.transform.SetParent(player.transform);
-            punch.AddComponent<PunchCollision>();
-            punch.AddComponent<Damage>();
-            return player;
         }
     }
 }

@@ -128,27 +128,6 @@ namespace Example {
             load.waitTime = 1f;
         }
 
-        // A stage: the stage's properties and background, the player on the ground, the UI canvas
-        // and the debug menu.
-        static void Stage() {
-            Manager();
-            new GameObject("Canvas").AddComponent<UICanvas>();
-            var background = new GameObject("Background");
-            background.AddComponent<Renderer>().sharedMaterial = new Material();
-            var scroll = background.AddComponent<Background>();
-            scroll.width = 100f;
-            scroll.tiling = new Vector2(0.25f, 1f);
-            new GameObject("StageProperties").AddComponent<StageProperties>().startPosition = "left";
-            var ground = new GameObject("Ground") { tag = Constants.GROUND_TAG };
-            ground.transform.position = new Vector3(0f, Player.ON_GROUND_Y - 1f, 0f);
-            var floor = ground.AddComponent<BoxCollider2D>();
-            floor.isTrigger = true;
-            floor.size = new Vector2(1000f, 1f);
-            Prefabs.Player();
-            new GameObject("DebugOption").AddComponent<DebugOption>();
-            Prefabs.Stage();
-        }
-
         // The game's manager, as the stage scenes hold it, with the stages' scene names.
         public static GameObject Manager() {
             var go = new GameObject("Manager") { tag = "GameManager" };

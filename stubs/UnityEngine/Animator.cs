@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Animator and the controller that the host builds in place of an
 // animator controller asset: states with a length, transitions on a trigger, a bool or the end
-// of a state, and what entering or leaving a state does (what the clips animate in the game).
+// of a state, and what entering, playing (each frame) or leaving a state does (what the clips
+// animate in the game).
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +11,7 @@ namespace UnityEngine {
         internal sealed class StateData {
             internal string name;
             internal float length, speed;
-            internal Action<Animator> enter, exit;
+            internal Action<Animator> enter, exit, playing;
         }
 
         internal sealed class TransitionData {
@@ -23,8 +24,8 @@ namespace UnityEngine {
 
         // The first state added is the default one.
         public RuntimeAnimatorController State(string name, float length, Action<Animator> enter = null, Action<Animator> exit = null,
-                                               float speed = 1f) {
-            states.Add(new StateData { name = name, length = length, enter = enter, exit = exit, speed = speed });
+                                               float speed = 1f, Action<Animator> playing = null) {
+            states.Add(new StateData { name = name, length = length, enter = enter, exit = exit, speed = speed, playing = playing });
             return this;
         }
 
@@ -93,7 +94,9 @@ namespace UnityEngine {
         internal void Advance(float deltaTime) {
             Enter();
             if (_state == null) return;
-            _time += deltaTime * speed * _state.speed;
+            float step = deltaTime * speed * _state.speed;
+            _time += step;
+            if (step > 0f) _state.playing?.Invoke(this);
             foreach (var t in _controller.transitions) {
                 if (t.from != null ? t.from != _state.name : t.to == _state.name) continue;
                 if (t.trigger != null && !_triggers.Contains(t.trigger)) continue;
