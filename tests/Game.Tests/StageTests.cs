@@ -25,6 +25,17 @@ namespace Game.Tests {
             return GameObject.Find("Player").GetComponent<Player>();
         }
 
+        // A stage without enemies, once the hero is ready; then one physics step a frame.
+        static Player Ready(string start = "left") {
+            Host.Scene("Plain", () => Scenes.StageScene(start, 30f));
+            var player = Stage("Plain", 2);
+            Assert.True(Host.StepUntil(() => player.ready, 400));
+            Host.Step();
+            return player;
+        }
+
+        static void Steps(int steps) { Host.Step(steps, 0.02f); }
+
         [Fact]
         public void AfterTheFadeTheHeroSaysHisLineWalksInAndGetsReady() {
             var player = Stage();
@@ -60,6 +71,74 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => player.Rigid.velocity.x != 0f, 120));
             Assert.Equal(-4.5f, player.Rigid.velocity.x);
             Assert.Equal(new[] { "19_Walk" }, Host.Played);
+        }
+    
+        [Fact]
+        public void HeldRightScrollsTheBackgroundToItsEndThenWalksToTheWall() {
+            var player = Ready();
+            var material = GameObject.Find("Background").GetComponent<Renderer>().sharedMaterial;
+            Host.Hold(KeyCode.RightArrow);
+            Steps(3);
+            Assert.Equal(4.5f, player.ScrollX);
+            Assert.Equal(0f, player.Position.x);
+            Assert.Equal(3f / 30f * 0.75f, material.GetTextureOffset("_MainTex").x, 5);
+            Steps(17);
+            Assert.Equal(30f, player.ScrollX);
+            Assert.False(StageProperties.Instance.CanScroll);
+            Steps(5);
+            Assert.Equal(7.5f, player.Rigid.velocity.x);
+            Steps(60);
+            Assert.True(player.wall);
+            Assert.Equal(0f, player.Rigid.velocity.x);
+            Assert.InRange(player.Position.x, 8f, Scenes.WallX - 0.5f);
+            Host.Release(KeyCode.RightArrow);
+            Host.Hold(KeyCode.LeftArrow);
+            Steps(80);
+            Assert.False(player.wall);
+            Assert.Equal(30f, player.ScrollX);
+            Assert.Equal(-7.5f, player.Rigid.velocity.x);
+            Assert.True(player.Position.x < 0f);
+        }
+    
+        [Fact]
+        public void UpJumpsOnceAHoldKeepingTheTakeoffDirectionAndDownCrouches() {
+            var player = Ready();
+            Host.Hold(KeyCode.RightArrow);
+            Host.Hold(KeyCode.UpArrow);
+            Steps(2);
+            Assert.True(player.jump);
+            Host.Release(KeyCode.RightArrow);
+            Host.Hold(KeyCode.LeftArrow);
+            Steps(5);
+            Assert.Equal(23f * (0.08f + 0.06f + 0.04f + 0.02f) + 11.5f, player.Rigid.velocity.y, 3);
+            Assert.False(player.onGround);
+            float top = player.Position.y;
+            Assert.True(Host.StepUntil(() => {
+                top = System.Math.Max(top, player.Position.y);
+                return player.onGround;
+            }, 60));
+            Assert.Equal(Player.ON_GROUND_Y, player.Position.y);
+            Assert.InRange(top, 0f, 1f);
+            Assert.Equal(30f, player.ScrollX);
+            Host.Release(KeyCode.LeftArrow);
+            Assert.False(Host.StepUntil(() => player.Position.y > Player.ON_GROUND_Y, 40));
+            Host.Release(KeyCode.UpArrow);
+            Steps(1);
+            Host.Press(KeyCode.UpArrow);
+            Steps(3);
+            Assert.True(player.Position.y > Player.ON_GROUND_Y);
+            Assert.True(Host.StepUntil(() => player.Position.y == Player.ON_GROUND_Y, 60));
+
+            Host.Hold(KeyCode.DownArrow);
+            Host.Hold(KeyCode.LeftArrow);
+            Steps(10);
+            Assert.True(player.crouch);
+            Assert.Equal(Direction.None, player.Horizontal);
+            Assert.Equal(Vector2.zero, player.Rigid.velocity);
+            Host.Release(KeyCode.DownArrow);
+            Steps(2);
+            Assert.False(player.crouch);
+            Assert.Equal(Direction.Left, player.Horizontal);
         }
     }
 }
