@@ -76,7 +76,7 @@ namespace Example {
 
         static GameObject Child(GameObject parent, string name, string tag, int layer) {
             var child = new GameObject(name) { tag = tag, layer = layer };
-            child.transform.SetParent(parent.transform);
+            child.transform.SetParent(parent.transform, false);
             return child;
         }
 

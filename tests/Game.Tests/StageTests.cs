@@ -2,6 +2,7 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
@@ -32,6 +33,14 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => player.ready, 400));
             Host.Step();
             return player;
+        }
+
+        // A grunt as the generators place it, facing the hero.
+        static Enemy Grunt(float x) {
+            var enemy = Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
+            enemy.Position = new Vector3(x, -2.23f, 0f);
+            enemy.SetDirection(x > 0f ? "right" : "left");
+            return enemy;
         }
 
         static void Steps(int steps) { Host.Step(steps, 0.02f); }
@@ -139,6 +148,56 @@ namespace Game.Tests {
             Steps(2);
             Assert.False(player.crouch);
             Assert.Equal(Direction.Left, player.Horizontal);
+        }
+    
+        [Fact]
+        public void APunchHitsTheNearestGruntAndItsDeathScoresWithAPopUp() {
+            var player = Ready();
+            Enemy near = Grunt(1.5f), far = Grunt(2.2f);
+            Host.Step();
+            Host.Press(KeyCode.X);
+            Host.Step();
+            Assert.True(player.punch);
+            Assert.Equal(1, near.HP);
+            Assert.Equal(2, far.HP);
+            Assert.Equal("10_MiddleAttack", Host.Played.Last());
+            var effect = GameObject.Find("HitEffect(Clone)");
+            Assert.True(effect.transform.position == new Vector3(near.Position.x, Player.ON_GROUND_Y, 0f));
+            Host.Step(2);
+            Assert.Equal(1, near.HP);
+            Assert.True(Host.StepUntil(() => !player.punch, 20));
+            Assert.True(Host.StepUntil(() => effect == null, 10));
+            int anger = player.Anger;
+            Host.Press(KeyCode.X);
+            Host.Step(2);
+            Assert.Equal(0, near.HP);
+            Assert.Equal(2, far.HP);
+            Assert.NotNull(near.GetComponent<Dead>());
+            Assert.False(near.GetComponent<ClubMan>().enabled);
+            Assert.Equal(anger + 4, player.Anger);
+            Assert.Equal(100, Manager.Instance.Score);
+            var popUp = GameObject.Find("ScorePopUp(Clone)").GetComponent<ScorePopUp>();
+            Host.Step();
+            Assert.Equal("100", popUp.GetComponent<Text>().text);
+            Assert.True(Host.StepUntil(() => near == null, 120));
+        }
+    
+        [Fact]
+        public void AnAirPunchHitsEachGruntInReachOnceForThreeAndScoresMiddle() {
+            var player = Ready();
+            Enemy near = Grunt(1.5f), far = Grunt(2.2f), away = Grunt(-2f);
+            near.SetHP(3);
+            far.SetHP(7);
+            Host.Press(KeyCode.UpArrow);
+            Assert.True(Host.StepUntil(() => !player.onGround, 20));
+            Host.Press(KeyCode.X);
+            Steps(1);
+            Assert.Equal("01_JumpAttack", Host.Played.Last());
+            Assert.True(Host.StepUntil(() => !player.punch, 20));
+            Assert.Equal(0, near.HP);
+            Assert.Equal(4, far.HP);
+            Assert.Equal(2, away.HP);
+            Assert.Equal(300, Manager.Instance.Score);
         }
     }
 }
