@@ -199,5 +199,46 @@ namespace Game.Tests {
             Assert.Equal(2, away.HP);
             Assert.Equal(300, Manager.Instance.Score);
         }
+    
+        [Fact]
+        public void FullAngerGlowsAndFiresTheRocketPunchWhichReturnsFromTheWallToTheHero() {
+            var player = Ready();
+            var bar = GameObject.Find("AngerBar").transform;
+            var flash = GameObject.Find("AngerFlash").GetComponent<FlashingEffect>();
+            Host.Step(20, 1f);
+            Host.Step();
+            Assert.InRange(player.Anger, 19, 21);
+            Assert.Equal(player.Anger / 40f, bar.localScale.x);
+            Host.Press(KeyCode.Z);
+            Host.Step();
+            Assert.False(player.rocketPunch);
+            Host.Step(18, 1f);
+            Host.Played.Clear();
+            Assert.True(Host.StepUntil(() => player.Anger == Player.MAX_ANGER, 130));
+            Host.Step(20);
+            Assert.Equal(new[] { "20_AngerMax", "20_AngerMax" }, Host.Played);
+            Assert.True(flash.CanDraw);
+            Assert.Equal(1f, bar.localScale.x);
+
+            Enemy right = Grunt(3f), left = Grunt(-4f);
+            Host.Press(KeyCode.Z);
+            Host.Step();
+            Assert.True(player.rocketPunch);
+            Assert.Equal(0, player.Anger);
+            var rocket = GameObject.Find("RocketPunch(Clone)");
+            Assert.Equal(Prefabs.PunchReach, rocket.transform.position.x);
+            Assert.Equal("24_RocketPunch", Host.Played.Last());
+            player.AddDamage(10);
+            Assert.Equal(Player.MAX_HP, player.HP);
+            Assert.True(Host.StepUntil(() => rocket.transform.position.x < 0f, 120));
+            Assert.Equal(0, right.HP);
+            Assert.Equal(2, left.HP);
+            Assert.True(Host.StepUntil(() => rocket == null, 120));
+            Assert.Equal(0, left.HP);
+            Assert.True(player.rocketPunch);
+            Assert.True(Host.StepUntil(() => !player.rocketPunch, 30));
+            Assert.Equal(1000, Manager.Instance.Score);
+            Assert.False(flash.CanDraw);
+        }
     }
 }
