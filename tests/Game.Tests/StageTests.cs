@@ -240,5 +240,54 @@ namespace Game.Tests {
             Assert.Equal(1000, Manager.Instance.Score);
             Assert.False(flash.CanDraw);
         }
+    
+        [Fact]
+        public void DamageIsScaledAndStunsThePushBackSlowsTowardTheCentreAndPressesFreeAGrab() {
+            var player = Ready();
+            Manager.Instance.AddDamageMagnification = 0.3f;
+            player.AddDamage(2);
+            Assert.Equal(47, player.HP);
+            player.DamageAction();
+            Host.Hold(KeyCode.RightArrow);
+            Host.Step();
+            Assert.True(player.damage);
+            float scroll = player.ScrollX;
+            Steps(5);
+            Assert.Equal(Direction.None, player.Horizontal);
+            Assert.Equal(scroll, player.ScrollX);
+            Assert.True(Host.StepUntil(() => !player.damage, 20));
+            Host.Release(KeyCode.RightArrow);
+
+            player.Position = new Vector3(3f, Player.ON_GROUND_Y, 0f);
+            player.SetPushBack();
+            Host.Step(2);
+            Assert.True(player.pushBack);
+            Assert.Equal(-35f, player.Rigid.velocity.x);
+            Host.Step();
+            Assert.Equal(-30f, player.Rigid.velocity.x);
+            Assert.True(Host.StepUntil(() => !player.pushBack, 10));
+            Assert.Equal(-5f, player.Rigid.velocity.x);
+            Assert.InRange(player.Position.x, 0f, 1f);
+
+            var grunt = Grunt(2f);
+            grunt.catchAttack = true;
+            CatchManager.Instance.catchEnemies.Add(grunt);
+            player.bind = true;
+            var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
+            for (int i = 0; i < 14; i++) {
+                Host.Press(keys[i % keys.Length]);
+                Host.Step();
+            }
+            Assert.True(player.bind);
+            Assert.False(player.punch);
+            Host.Press(KeyCode.X);
+            Host.Step();
+            Assert.False(player.bind);
+            Assert.False(grunt.catchAttack);
+            Assert.Empty(CatchManager.Instance.catchEnemies);
+
+            player.AddDamage(100);
+            Assert.Equal(0, player.HP);
+        }
     }
 }
