@@ -289,5 +289,38 @@ namespace Game.Tests {
             player.AddDamage(100);
             Assert.Equal(0, player.HP);
         }
+    
+        static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
+
+        [Fact]
+        public void TheHudShowsTheManagersTheHerosAndTheBosssValues() {
+            var player = Ready();
+            Manager.Instance.AddScore(1200);
+            Manager.Instance.Round = 3;
+            player.AddDamage(10);
+            var boss = Grunt(6f);
+            boss.SetHP(8);
+            Host.Step();
+            BossHPBar.Instance.SetBoss(boss);
+            boss.AddDamage(2);
+            Host.Step(2);
+            Assert.Equal(new[] { "1200", "1200", "2", "3", "2", Manager.Instance.StageTime.ToString() },
+                new[] { "Score", "HighScore", "Remaining", "Round", "Stage", "StageTime" }.Select(Text));
+            Assert.Equal("StageNumber_2", GameObject.Find("StageNumber").GetComponent<Image>().sprite.name);
+            Assert.Equal(0.8f, GameObject.Find("HPBar").transform.localScale.x);
+            Assert.Equal(0.75f, GameObject.Find("BossHPBar").transform.localScale.x);
+        }
+
+        [Theory]
+        [InlineData(2, "2"), InlineData(3, "Bonus 1"), InlineData(4, "3"), InlineData(6, "Bonus 2"), InlineData(7, "5")]
+        public void TheStageTextSkipsTheBonusStages(int stage, string text) {
+            Host.Build(() => {
+                Scenes.Manager();
+                Prefabs.UI("Stage").AddComponent<global::Stage>();
+            });
+            Manager.Instance.StageNumber = stage;
+            Host.Step();
+            Assert.Equal(text, Text("Stage"));
+        }
     }
 }
