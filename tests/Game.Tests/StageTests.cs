@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -37,7 +39,7 @@ namespace Game.Tests {
 
         // A grunt as the generators place it, facing the hero.
         static Enemy Grunt(float x) {
-            var enemy = Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
+            var enemy = UnityEngine.Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
             enemy.Position = new Vector3(x, -2.23f, 0f);
             enemy.SetDirection(x > 0f ? "right" : "left");
             return enemy;
@@ -321,6 +323,32 @@ namespace Game.Tests {
             Manager.Instance.StageNumber = stage;
             Host.Step();
             Assert.Equal(text, Text("Stage"));
+        }
+    
+        [Fact]
+        public void FromTheTitleTypedCommandsWalkInScrollAndPunchAGruntDown() {
+            var output = new StringWriter();
+            Console.SetIn(new StringReader("press Escape\nstep 100\npress X\nstep 500\nhold RightArrow\nstep 60\nrelease RightArrow\n"
+                + "step 180\npress X\nstep 20\npress X\nstep 2\nquit\n"));
+            Console.SetOut(output);
+            try {
+                Program.Main();
+            } finally {
+                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            }
+            var printouts = output.ToString().Split("scene: ");
+            Assert.StartsWith("Title", printouts[4]);
+            Assert.StartsWith("Stage_1", printouts[5]);
+            Assert.Contains("player: x=0.00 ScrollX=0.00 HP=50 anger=0 ready=True", printouts[5]);
+            Assert.Contains("ScrollX=75.00", printouts[7]);
+            Assert.Contains("enemy: Police_Club x=1.90 HP=2", printouts[9]);
+            Assert.Contains("manager: score=0 ", printouts[9]);
+            Assert.Contains("enemy: Police_Club x=1.90 HP=1", printouts[10]);
+            var last = printouts.Last();
+            Assert.StartsWith("Stage_1", last);
+            Assert.Contains("enemy: Police_Club x=2.00 HP=0", last);
+            Assert.Contains("text: 100", last);
+            Assert.Contains("manager: score=100 high=100 lives=2 stage=1", last);
         }
     }
 }
