@@ -8,7 +8,7 @@ namespace Example {
         public const float PunchReach = 1.2f;
 
         // The effects and the grunt that CommonObjects keeps at hand.
-        static void Fight() {
+        static void Effects() {
             Host.Prefab("Prefab/HitEffect", () => Effect("HitEffect", a => a.GetComponent<OneShotEffect>().HitSE()));
             Host.Prefab("Prefab/RocketShootEffect", () => Effect("RocketShootEffect", null));
             Host.Prefab("Prefab/RocketCatchEffect", () => Effect("RocketCatchEffect", null));
@@ -39,11 +39,11 @@ namespace Example {
             return enemy;
         }
 
-        // What a stage's enemies load.
-        public static void Fighting() {
+        // The popup of a grunt's score, which it loads.
+        public static void ScorePopUp() {
             Host.Prefab("Prefab/ScorePopUp", () => {
                 var popUp = UI("ScorePopUp");
-                popUp.AddComponent<ScorePopUp>();
+                popUp.AddComponent<global::ScorePopUp>();
                 return popUp;
             });
         }

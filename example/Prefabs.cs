@@ -11,7 +11,7 @@ namespace Example {
 
         public static void Common() {
             foreach (var name in CommonPlaceholders) Host.Prefab("Prefab/" + name, () => new GameObject(name));
-            Fight();
+            Effects();
             Host.Prefab("Prefab/ReadyMessage", () => {
                 var ready = UI("ReadyMessage");
                 ready.AddComponent<Ready>();

@@ -37,7 +37,7 @@ namespace Example {
             Prefabs.Player();
             new GameObject("DebugOption").AddComponent<DebugOption>();
             Prefabs.Stage();
-            Prefabs.Fighting();
+            Prefabs.ScorePopUp();
         }
 
         static void Box(GameObject go, Vector2 position, Vector2 size, bool trigger) {

@@ -29,8 +29,8 @@ namespace Game.Tests {
         }
 
         // A stage without enemies, once the hero is ready; then one physics step a frame.
-        static Player Ready(string start = "left") {
-            Host.Scene("Plain", () => Scenes.StageScene(start, 30f));
+        static Player Ready() {
+            Host.Scene("Plain", () => Scenes.StageScene("left", 30f));
             var player = Stage("Plain", 2);
             Assert.True(Host.StepUntil(() => player.ready, 400));
             Host.Step();
@@ -72,7 +72,7 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void ARightStartStandsRightFacingLeftAndLaterStagesHaveNoLine() {
+        public void ARightStartStandsRightFacingLeftScrollsBackToZeroAndLaterStagesHaveNoLine() {
             Host.Scene("Right", () => Scenes.StageScene("right", 60f));
             var player = Stage("Right", 2);
             Host.Step();
@@ -82,8 +82,16 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => player.Rigid.velocity.x != 0f, 120));
             Assert.Equal(-4.5f, player.Rigid.velocity.x);
             Assert.Equal(new[] { "19_Walk" }, Host.Played);
+            Assert.True(Host.StepUntil(() => player.ready, 200));
+            Host.Hold(KeyCode.LeftArrow);
+            Steps(39);
+            Assert.Equal(1.5f, player.ScrollX);
+            Assert.True(StageProperties.Instance.CanScroll);
+            Steps(2);
+            Assert.Equal(0f, player.ScrollX);
+            Assert.False(StageProperties.Instance.CanScroll);
         }
-    
+
         [Fact]
         public void HeldRightScrollsTheBackgroundToItsEndThenWalksToTheWall() {
             var player = Ready();
@@ -110,7 +118,7 @@ namespace Game.Tests {
             Assert.Equal(-7.5f, player.Rigid.velocity.x);
             Assert.True(player.Position.x < 0f);
         }
-    
+
         [Fact]
         public void UpJumpsOnceAHoldKeepingTheTakeoffDirectionAndDownCrouches() {
             var player = Ready();
@@ -151,7 +159,7 @@ namespace Game.Tests {
             Assert.False(player.crouch);
             Assert.Equal(Direction.Left, player.Horizontal);
         }
-    
+
         [Fact]
         public void APunchHitsTheNearestGruntAndItsDeathScoresWithAPopUp() {
             var player = Ready();
@@ -181,9 +189,14 @@ namespace Game.Tests {
             var popUp = GameObject.Find("ScorePopUp(Clone)").GetComponent<ScorePopUp>();
             Host.Step();
             Assert.Equal("100", popUp.GetComponent<Text>().text);
+            // 72 canvas points a unit: the camera shows 10 units of the canvas's 720.
+            var shown = popUp.GetComponent<RectTransform>().anchoredPosition;
+            Assert.Equal(near.Position.x * 72f, shown.x, 3);
+            Assert.Equal((near.Position.y + 2f) * 72f, shown.y, 3);
+            Assert.True(Host.StepUntil(() => popUp == null, 31));
             Assert.True(Host.StepUntil(() => near == null, 120));
         }
-    
+
         [Fact]
         public void AnAirPunchHitsEachGruntInReachOnceForThreeAndScoresMiddle() {
             var player = Ready();
@@ -201,7 +214,7 @@ namespace Game.Tests {
             Assert.Equal(2, away.HP);
             Assert.Equal(300, Manager.Instance.Score);
         }
-    
+
         [Fact]
         public void FullAngerGlowsAndFiresTheRocketPunchWhichReturnsFromTheWallToTheHero() {
             var player = Ready();
@@ -242,7 +255,7 @@ namespace Game.Tests {
             Assert.Equal(1000, Manager.Instance.Score);
             Assert.False(flash.CanDraw);
         }
-    
+
         [Fact]
         public void DamageIsScaledAndStunsThePushBackSlowsTowardTheCentreAndPressesFreeAGrab() {
             var player = Ready();
@@ -324,7 +337,7 @@ namespace Game.Tests {
             Host.Step();
             Assert.Equal(text, Text("Stage"));
         }
-    
+
         [Fact]
         public void FromTheTitleTypedCommandsWalkInScrollAndPunchAGruntDown() {
             var output = new StringWriter();
