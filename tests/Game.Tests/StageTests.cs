@@ -234,6 +234,8 @@ namespace Game.Tests {
             Assert.Equal(new[] { "20_AngerMax", "20_AngerMax" }, Host.Played);
             Assert.True(flash.CanDraw);
             Assert.Equal(1f, bar.localScale.x);
+            Host.Step(2, 1f);
+            Assert.Equal(Player.MAX_ANGER, player.Anger);
 
             Enemy right = Grunt(3f), left = Grunt(-4f);
             Host.Press(KeyCode.Z);
