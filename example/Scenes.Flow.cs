@@ -65,23 +65,18 @@ namespace Example {
             new GameObject("ReturnStage").AddComponent<ReturnStage>();
         }
 
-        // What a stage holds for its flow, beside the stage play: the pause menu, the trigger at its
-        // end that clears it and the one below the ground where the dead fall out.
-        static void StageFlow() {
+        // What a stage holds for its flow, beside the stage play: the pause menu and the trigger at its
+        // end that clears it.
+        static void StageFlow(string startPosition) {
             Prefabs.Flow();
             Pause();
-            // The stage starts on the left, so it ends at the right of the screen.
+            // The stage ends before the wall on the side away from its start.
             var clear = new GameObject("StageClear");
-            clear.transform.position = new Vector3(6f, 0f, 0f);
+            clear.transform.position = new Vector3(startPosition == "left" ? WallX - 1f : 1f - WallX, 0f, 0f);
             var area = clear.AddComponent<BoxCollider2D>();
             area.isTrigger = true;
             area.size = new Vector2(1f, 20f);
             clear.AddComponent<StageClear>();
-            var bottom = new GameObject("DestroyArea") { tag = "Destroy" };
-            bottom.transform.position = new Vector3(0f, Player.ON_GROUND_Y - 8f, 0f);
-            var fall = bottom.AddComponent<BoxCollider2D>();
-            fall.isTrigger = true;
-            fall.size = new Vector2(1000f, 1f);
         }
 
         // The pause menu: its overlay, label and buttons, top to bottom, on the menu's input module.

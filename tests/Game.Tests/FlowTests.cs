@@ -278,12 +278,7 @@ namespace Game.Tests {
             Assert.True(Host.QuitRequested);
         }
 
-        // The HUD's HP bar and time that the result counts down.
         static Player Hud() {
-            Host.Build(() => {
-                new GameObject("HPBar").AddComponent<RectTransform>().gameObject.AddComponent<HPBar>();
-                Prefabs.UI("StageTime").AddComponent<StageTime>();
-            });
             Host.Step(2);
             return GameObject.Find("Player").GetComponent<Player>();
         }
@@ -297,7 +292,7 @@ namespace Game.Tests {
             manager.TimerStart();
             SoundManager.Instance.PlayBGM("21_Koganetan_BGM");
             manager.BossBattle = true;
-            player.transform.position = new Vector3(6f, Player.ON_GROUND_Y, 0f);
+            player.transform.position = new Vector3(Scenes.WallX - 1f, Player.ON_GROUND_Y, 0f);
             Host.Step(3);
             Assert.False(manager.SceneLoad);
             manager.BossBattle = false;
@@ -369,9 +364,9 @@ namespace Game.Tests {
             Assert.False(SoundManager.Instance.IsPlayBGM());
             Assert.Equal(1f, DiedText.Instance.GetComponent<UnityEngine.UI.Text>().color.a);
             int time = manager.StageTime;
-            Host.Step(30);
+            Assert.True(Host.StepUntil(() => player.transform.position.y < Player.ON_GROUND_Y - 1f, 60));
             Assert.Equal(time, manager.StageTime);
-            Assert.True(player.transform.position.x < -2f && player.transform.position.y < Player.ON_GROUND_Y - 1f);
+            Assert.Equal(-5f * (int)player.direction, player.Rigid.velocity.x);
             Assert.Equal(2, manager.Remaining);
             Assert.True(Host.StepUntil(() => manager.Remaining == 1, 60));
             Host.Step(60);
