@@ -7,14 +7,12 @@ namespace Example {
 
     // The scenes between the tries and the stages, and what a stage holds for the game's flow.
     public static partial class Scenes {
-        // The scenes between the tries and the stages, the stages after the first, and the stories
-        // before and after each stage.
+        // The scenes between the tries and the stages, and the stories before and after each stage.
         static void Flow() {
             Host.Scene("ShowRemaining", ShowRemaining);
             Host.Scene("TimeOver", () => new GameObject("ReturnStage").AddComponent<ReturnStage>());
             Host.Scene("NextStage", () => new GameObject("LoadNextStageBefore").AddComponent<LoadNextStageBefore>());
             for (int i = 1; i <= 5; i++) {
-                if (i > 1) Host.Scene("Stage_" + i, Stage);
                 Host.Scene("Story_" + i, () => Story("Before"));
                 Host.Scene("Story_" + i + "_After", () => Story("After"));
             }

@@ -14,6 +14,22 @@ namespace Example {
             Generator(EnemyGenerator.LEFT, Pattern(4f, "Police_Club", 1f));
         }
 
+        static void StageTwo() {
+            StageScene("left", 100f);
+        }
+
+        static void StageThree() {
+            StageScene("left", 100f);
+        }
+
+        static void StageFour() {
+            StageScene("left", 100f);
+        }
+
+        static void StageFive() {
+            StageScene("left", 100f);
+        }
+
         // What every stage holds: the manager, the camera, the HUD on the UI canvas, the stage's
         // properties and background (width: how far it scrolls), the ground, the walls, the floor
         // below that takes what falls, the catch manager, the player and the debug menu.

@@ -43,6 +43,10 @@ namespace Example {
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
             Host.Scene("Stage_1", Stage);
+            Host.Scene("Stage_2", StageTwo);
+            Host.Scene("Stage_3", StageThree);
+            Host.Scene("Stage_4", StageFour);
+            Host.Scene("Stage_5", StageFive);
             Flow();
             Host.Scene("Bonus_1", Bonus);
             Host.Scene("Bonus_2", Bonus);
