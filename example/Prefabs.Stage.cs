@@ -23,21 +23,6 @@ namespace Example {
             return effect;
         }
 
-        // The police grunt with a club, on the ground (held in y until it dies).
-        static GameObject ClubMan() {
-            var enemy = new GameObject("Police_Club") { tag = Constants.ENEMY_TAG, layer = 9 };
-            enemy.AddComponent<SpriteRenderer>();
-            enemy.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
-            enemy.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
-            enemy.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
-                .State("Walk", 1f)
-                .State("Dead", 1f)
-                .Transition(null, "Dead", trigger: "dead");
-            enemy.AddComponent<global::ClubMan>()
-                .Set("_hitPoint", 2).Set("_angerPoint", 4).Set("_minScore", 100).Set("_middleScore", 300).Set("_maxScore", 500);
-            return enemy;
-        }
-
         // The popup of a grunt's score, which it loads.
         public static void ScorePopUp() {
             Host.Prefab("Prefab/ScorePopUp", () => {

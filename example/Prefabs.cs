@@ -4,14 +4,9 @@ namespace Example {
 
     // The game's prefabs as the host builds them. Those that no job uses yet are named placeholders.
     public static partial class Prefabs {
-        // The prefabs that CommonObjects keeps at hand.
-        static readonly string[] CommonPlaceholders = {
-            "Police_Catch", "PoliceR_Catch", "PoliceR_Club",
-        };
-
         public static void Common() {
-            foreach (var name in CommonPlaceholders) Host.Prefab("Prefab/" + name, () => new GameObject(name));
             Effects();
+            Enemies();
             Clear();
             Host.Prefab("Prefab/HitEffect", HitEffect);
             Host.Prefab("Prefab/ReadyMessage", () => {

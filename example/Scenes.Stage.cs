@@ -45,7 +45,7 @@ namespace Example {
             scroll.width = width;
             scroll.tiling = new Vector2(0.25f, 1f);
             new GameObject("StageProperties").AddComponent<StageProperties>().startPosition = startPosition;
-            Box(new GameObject("Ground") { tag = Constants.GROUND_TAG }, new Vector2(0f, Player.ON_GROUND_Y - 1f), new Vector2(1000f, 1f), true);
+            Box(new GameObject("Ground") { tag = Constants.GROUND_TAG }, new Vector2(0f, Player.ON_GROUND_Y - 1f), new Vector2(1000f, 1f), false);
             Box(new GameObject("RightWall") { tag = Constants.WALL_TAG, layer = 8 }, new Vector2(WallX, 0f), new Vector2(1f, 20f), false);
             Box(new GameObject("LeftWall") { tag = Constants.WALL_TAG, layer = 8 }, new Vector2(-WallX, 0f), new Vector2(1f, 20f), false);
             Box(new GameObject("Destroy") { tag = "Destroy" }, new Vector2(0f, -10f), new Vector2(1000f, 1f), true);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the host's side. What Unity's player, editor and the game's
 // assets would do and the scripts never call: advance frames, press input, declare the input
-// settings, register scene builders and prefabs, click IMGUI buttons, set the
+// settings, register scene builders, prefabs and clip lengths, click IMGUI buttons, set the
 // display and platform, and reset the engine.
 using System;
 using System.Collections.Generic;
@@ -65,6 +65,9 @@ namespace UnityEngine {
             });
             return Engine.prefabs[path] = root;
         }
+
+        // The length of the animation clip at a Resources path.
+        public static void Clip(string path, float length) { Resources.Clip(path, length); }
 
         // An animation event of a clip: calls the function on each script of the animator's object.
         public static void Event(Animator animator, string function, params object[] args) {

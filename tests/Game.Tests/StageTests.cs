@@ -29,7 +29,7 @@ namespace Game.Tests {
         }
 
         // A stage without enemies, once the hero is ready; then one physics step a frame.
-        static Player Ready() {
+        internal static Player Ready() {
             Host.Scene("Plain", () => Scenes.StageScene("left", 30f));
             var player = Stage("Plain", 2);
             Assert.True(Host.StepUntil(() => player.ready, 400));
@@ -347,7 +347,7 @@ namespace Game.Tests {
         public void FromTheTitleTypedCommandsWalkInScrollAndPunchAGruntDown() {
             var output = new StringWriter();
             Console.SetIn(new StringReader("press Escape\nstep 100\npress X\nstep 500\nhold RightArrow\nstep 60\nrelease RightArrow\n"
-                + "step 180\npress X\nstep 20\npress X\nstep 2\nquit\n"));
+                + "step 84\npress X\nstep 20\npress X\nstep 2\nquit\n"));
             Console.SetOut(output);
             try {
                 Program.Main();

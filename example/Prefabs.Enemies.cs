@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+
+namespace Example {
+
+    // The enemies' prefabs: the bat, knife and grabbing police, and what is thrown or fired.
+    public static partial class Prefabs {
+        public const float GroundY = -2.23f;
+
+        // The enemies that CommonObjects keeps at hand or the generators load, with their clips' lengths.
+        static void Enemies() {
+            Host.Clip("Animations/BUBUKI_Police/Police@Attack", 0.5f);
+            Host.Clip("Animations/KnifeMan/KnifeMan@UpAttack", 0.4f);
+            Host.Clip("Animations/KnifeMan/KnifeMan@DownAttack", 0.4f);
+            Host.Prefab("Prefab/PoliceR_Club", () => ClubMan("PoliceR_Club", 3, 3));
+            Host.Prefab("Prefab/Police_Catch", () => CatchMan("Police_Catch", 2, 1));
+            Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 2));
+            Host.Prefab("Prefab/KnifeMan", KnifeMan);
+            Host.Prefab("Prefab/Knife", () => Thrown("Knife", 1));
+            Host.Prefab("Prefab/Bullet", () => Thrown("Bullet", 2));
+        }
+
+        // An enemy on layer 9 that falls to its ground height, with the values its prefab holds;
+        // its clips' states end in its death.
+        static T Enemy<T>(string name, int hp, int score, RuntimeAnimatorController clips) where T : global::Enemy {
+            var enemy = new GameObject(name) { tag = Constants.ENEMY_TAG, layer = 9 };
+            enemy.AddComponent<SpriteRenderer>();
+            var body = enemy.AddComponent<Rigidbody2D>();
+            body.constraints = RigidbodyConstraints2D.FreezeRotation;
+            body.gravityScale = 5f;
+            enemy.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            enemy.AddComponent<Animator>().runtimeAnimatorController = clips.State("Dead", 1f).Transition(null, "Dead", trigger: "dead");
+            return enemy.AddComponent<T>().Set("_hitPoint", hp).Set("_angerPoint", 4).Set("_onGroundY", GroundY)
+                .Set("_minScore", score).Set("_middleScore", 3 * score).Set("_maxScore", 5 * score);
+        }
+
+        static GameObject ClubMan() { return ClubMan("Police_Club", 2, 2); }
+
+        // The bat police: its swing sounds and switches on the Club in front of it.
+        static GameObject ClubMan(string name, int hp, int damage) {
+            Func<Animator, BoxCollider2D> club = a => a.transform.FindChild("Club").GetComponent<BoxCollider2D>();
+            var enemy = Enemy<global::ClubMan>(name, hp, 100 * hp - 100, new RuntimeAnimatorController()
+                .State("Walk", 1f)
+                .State("Attack", 0.5f, a => {
+                    Host.Event(a, "SwingSE");
+                    club(a).enabled = true;
+                }, a => club(a).enabled = false)
+                .Transition("Walk", "Attack", boolName: "attack")
+                .Transition("Attack", "Walk", boolName: "attack", boolValue: false)).gameObject;
+            var bat = Child(enemy, "Club", "Untagged", 9);
+            bat.transform.position = new Vector3(1f, 0f, 0f);
+            Trigger(bat, Vector2.zero, new Vector2(1.2f, 0.6f)).enabled = false;
+            bat.AddComponent<Club>().damage = damage;
+            return enemy;
+        }
+
+        // The grabbing police.
+        static GameObject CatchMan(string name, int hp, int damage) {
+            return Enemy<global::CatchMan>(name, hp, 100 * hp, new RuntimeAnimatorController()
+                .State("Walk", 1f)
+                .State("Catch", 1f)
+                .Transition("Walk", "Catch", boolName: "attack")
+                .Transition("Catch", "Walk", boolName: "attack", boolValue: false)).Set("_catchDamage", damage).gameObject;
+        }
+
+        // The knife thrower: each throw's clip throws the knife at its height.
+        static GameObject KnifeMan() {
+            Action<Animator> knife = a => Host.Event(a, "CreateThrowObject");
+            return Enemy<global::KnifeMan>("KnifeMan", 2, 200, new RuntimeAnimatorController()
+                .State("Walk", 1f)
+                .State("UpAttack", 0.4f, knife)
+                .State("DownAttack", 0.4f, knife)
+                .Transition("Walk", "UpAttack", trigger: "upAttack")
+                .Transition("Walk", "DownAttack", trigger: "downAttack")
+                .Transition("UpAttack", "Walk", atEnd: true)
+                .Transition("DownAttack", "Walk", atEnd: true)).gameObject;
+        }
+
+        // A thrown knife or a fired bullet: a trigger that flies.
+        static GameObject Thrown(string name, int damage) {
+            var thrown = new GameObject(name) { tag = "ThrowObject" };
+            thrown.AddComponent<SpriteRenderer>();
+            thrown.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            Trigger(thrown, Vector2.zero, new Vector2(0.8f, 0.2f));
+            thrown.AddComponent<ThrowObject>().Set("_damage", damage);
+            return thrown;
+        }
+    }
+}
