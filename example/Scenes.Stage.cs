@@ -16,23 +16,33 @@ namespace Example {
 
         static void StageTwo() {
             StageScene("left", 100f);
+            Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f), Pattern(6f, "Police_Catch", 2f));
+            Generator(EnemyGenerator.LEFT, Pattern(5f, "Police_Catch", 1f));
         }
 
         static void StageThree() {
             StageScene("left", 100f);
+            Generator(EnemyGenerator.RIGHT, Pattern(2f, "KnifeMan", 1f), Pattern(4f, "Police_Club", 1f, 2f));
+            Generator(EnemyGenerator.LEFT, Pattern(5f, "Police_Catch", 1f, 3f));
         }
 
         static void StageFour() {
             StageScene("left", 100f);
+            Generator(EnemyGenerator.RIGHT, Pattern(2f, "PoliceR_Club", 1f, 2f), Pattern(5f, "KnifeMan", 1f));
+            Generator(EnemyGenerator.LEFT, Pattern(4f, "PoliceR_Catch", 1f));
+            Trap(3f, 6f);
         }
 
         static void StageFive() {
             StageScene("left", 100f);
+            Generator(EnemyGenerator.RIGHT, Pattern(2f, "PoliceR_Club", 1f, 2f), Pattern(4f, "PoliceR_Catch", 1f));
+            Generator(EnemyGenerator.LEFT, Pattern(3f, "KnifeMan", 1f), Pattern(5f, "PoliceR_Catch", 2f));
+            Trap(2f, 5f, true);
         }
 
         // What every stage holds: the manager, the camera, the HUD on the UI canvas, the stage's
         // properties and background (width: how far it scrolls), the ground, the walls, the floor
-        // below that takes what falls, the catch manager, the player and the debug menu.
+        // below that takes what falls, the catch manager, the edges, the player and the debug menu.
         public static void StageScene(string startPosition, float width) {
             Manager();
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -50,6 +60,7 @@ namespace Example {
             Box(new GameObject("LeftWall") { tag = Constants.WALL_TAG, layer = 8 }, new Vector2(-WallX, 0f), new Vector2(1f, 20f), false);
             Box(new GameObject("Destroy") { tag = "Destroy" }, new Vector2(0f, -10f), new Vector2(1000f, 1f), true);
             new GameObject("CatchManager").AddComponent<CatchManager>();
+            Edges();
             Prefabs.Player();
             new GameObject("DebugOption").AddComponent<DebugOption>();
             Prefabs.Stage();

@@ -14,6 +14,82 @@ namespace Game.Tests {
             return enemy;
         }
 
+        static GameObject[] Enemies() { return GameObject.FindGameObjectsWithTag(Constants.ENEMY_TAG); }
+
+        // A stage with generators on the right, the left and in the centre, from its start.
+        static Player Waves(params GeneratePattern[] patterns) {
+            var sides = new[] { EnemyGenerator.RIGHT, EnemyGenerator.LEFT, EnemyGenerator.CENTER };
+            Host.Scene("Waves", () => {
+                Scenes.StageScene("left", 30f);
+                for (int i = 0; i < patterns.Length; i++) Scenes.Generator(sides[i], patterns[i]);
+            });
+            return StageTests.Stage("Waves", 2);
+        }
+
+        [Fact]
+        public void OnceTheHeroHasWalkedInEachPatternWaitsItsTimeThenSpawnsByNameAtItsSideFacingIn() {
+            var player = Waves(Scenes.Pattern(1f, "Police_Club", 0.5f, 0.5f), Scenes.Pattern(0.5f, "KnifeMan", 0.5f));
+            Assert.True(Host.StepUntil(() => !player.Play, 400));
+            Assert.Empty(Enemies());
+            Assert.False(Host.StepUntil(() => Enemies().Any(), 55));
+            Assert.True(Host.StepUntil(() => Enemies().Any(), 10));
+            var knife = Enemies().Single().GetComponent<Enemy>();
+            Assert.Equal("KnifeMan", knife.name);
+            Assert.Equal(-11f, knife.Position.x, 0.2f);
+            Assert.Equal(1f, knife.Scale.x);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 2, 35));
+            var club = GameObject.Find("Police_Club").GetComponent<Enemy>();
+            Assert.Equal(11f, club.Position.x, 0.2f);
+            Assert.Equal(-1f, club.Scale.x);
+            Assert.False(Host.StepUntil(() => Enemies().Length == 3, 25));
+            Assert.True(Host.StepUntil(() => Enemies().Length == 3, 10));
+            // Each run over, its pattern waits its time again.
+            Assert.True(Host.StepUntil(() => Enemies().Length == 4, 40));
+        }
+
+        [Fact]
+        public void WavesKeepUnderTheCapStopWhenToldOnlyTheStartSideGoesOnOnceScrollingStopsAndNoneInTheBossBattle() {
+            var player = Waves(Scenes.Pattern(0f, "Police_Club", 0.1f), Scenes.Pattern(0f, "Police_Catch", 0.1f), Scenes.Pattern(0f, "KnifeMan", 0.1f));
+            Manager.Instance.Set("_maxEnemies", 3);
+            Assert.True(Host.StepUntil(() => !player.Play, 400));
+            Host.Step(60);
+            Assert.Equal(3, Enemies().Length);
+            foreach (var enemy in Enemies()) Object.Destroy(enemy);
+            GameObject.Find("EnemyGenerator").GetComponent<EnemyGenerator>().StopGenerateCoroutine();
+            StageProperties.Instance.CanScroll = false;
+            Host.Step(60);
+            // The centre's run under way ends with its spawn.
+            Assert.Equal(new[] { "KnifeMan", "Police_Catch", "Police_Catch" }, Enemies().Select(e => e.name).OrderBy(n => n));
+            foreach (var enemy in Enemies()) Object.Destroy(enemy);
+            Manager.Instance.BossBattle = true;
+            Host.Step(60);
+            Assert.Empty(Enemies());
+        }
+
+        [Fact]
+        public void EnemiesFallToTheirGroundCloseFasterAgainstTheScrollSlowerWithItDriftWhenStoppedAndArePushed() {
+            var player = StageTests.Ready();
+            ClubMan ahead = Spawn<ClubMan>("Police_Club", 11f), behind = Spawn<ClubMan>("Police_Club", -11f);
+            ahead.Position = new Vector3(11f, -1f, 0f);
+            ahead.SetHP(-1);
+            Assert.Equal(2, ahead.HP);
+            Host.Step(2);
+            Assert.Equal(-7f, ahead.Rigid.velocity.x);
+            Assert.Equal(7f, behind.Rigid.velocity.x);
+            Assert.True(Host.StepUntil(() => ahead.Position.y == Prefabs.GroundY, 70));
+            Host.Hold(KeyCode.RightArrow);
+            Host.Step(2);
+            Assert.True(player.IsScroll);
+            Assert.Equal(-7f * 1.7f, ahead.Rigid.velocity.x, 3);
+            Assert.Equal(7f * 0.5f, behind.Rigid.velocity.x, 3);
+            Assert.True(Host.StepUntil(() => ahead.attackWait, 60));
+            Host.Step();
+            Assert.Equal(-7f, ahead.Rigid.velocity.x);
+            Assert.True(Host.StepUntil(() => ahead.Position.x < 1f, 20));
+            Host.Step();
+            Assert.Equal(player.Rigid.velocity.x, ahead.Rigid.velocity.x);
+        }
+
         [Fact]
         public void TheBatPoliceWalksUpWaitsSwingsHittingOnceAndBacksOff() {
             var player = StageTests.Ready();

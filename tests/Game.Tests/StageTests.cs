@@ -12,7 +12,7 @@ namespace Game.Tests {
     public class StageTests : EngineTest {
         // The stage after the boot scene's objects (and the manager, when the test sets its
         // stage), faded in as the game loads it; one frame in.
-        static Player Stage(string scene = "Stage_1", int stage = 1) {
+        internal static Player Stage(string scene = "Stage_1", int stage = 1) {
             Host.Build(() => {
                 Scenes.Persistent();
                 Scenes.Manager();
