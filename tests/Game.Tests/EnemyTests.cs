@@ -119,5 +119,73 @@ namespace Game.Tests {
             Assert.Equal(7f, club.Rigid.velocity.x);
             Assert.False(club.attack);
         }
+
+        [Fact]
+        public void TheKnifeThrowerComesWithinRangeWaitsThenThrowsAKnifeHighOrLowThatHurtsAndGoes() {
+            var player = StageTests.Ready();
+            var thrower = Spawn<KnifeMan>("KnifeMan", 8f);
+            Host.Step(2);
+            Assert.Equal(-5f, thrower.Rigid.velocity.x);
+            Assert.True(Host.StepUntil(() => thrower.wait, 60));
+            Assert.InRange(thrower.Position.x, 3.5f, 4.5f);
+            Host.Step(2);
+            Assert.Equal(0f, thrower.Rigid.velocity.x);
+            Host.Played.Clear();
+            Assert.False(Host.StepUntil(() => thrower.attack, 44));
+            Assert.True(Host.StepUntil(() => thrower.attack, 4));
+            Host.Step();
+            Assert.Equal(new[] { "Damage_02" }, Host.Played);
+            var knife = GameObject.Find("Knife(Clone)");
+            Assert.Contains(knife.transform.position.y, new[] { -1.8f, -3.26f });
+            Assert.Equal(-10f, knife.GetComponent<Rigidbody2D>().velocity.x);
+            Assert.True(Host.StepUntil(() => knife == null, 30));
+            Assert.Equal(49, player.HP);
+            Assert.True(player.damage);
+            Assert.NotNull(GameObject.Find("HitEffect(Clone)"));
+            // Within 3 it backs off.
+            Assert.True(Host.StepUntil(() => thrower.walk, 30));
+            Assert.True(Host.StepUntil(() => thrower.Rigid.velocity.x == 5f, 30));
+            Assert.InRange(thrower.Position.x, 2.9f, 3.1f);
+        }
+
+        [Fact]
+        public void TheGrabbingPoliceGrabsAfterAFifthOfASecondHurtsEachPointNineAndLetsGoWhenStruggledFree() {
+            var player = StageTests.Ready();
+            var grabber = Spawn<CatchMan>("Police_Catch", 3f);
+            Assert.True(Host.StepUntil(() => grabber.Collider.IsTouchingLayers(1 << 10), 30));
+            Assert.False(Host.StepUntil(() => player.bind, 10));
+            Assert.True(Host.StepUntil(() => player.bind, 4));
+            Assert.True(grabber.catchAttack);
+            Assert.Equal(new Enemy[] { grabber }, CatchManager.Instance.catchEnemies);
+            Assert.False(Host.StepUntil(() => player.HP < 50, 53));
+            Assert.True(Host.StepUntil(() => player.HP == 49, 3));
+            var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
+            for (int i = 0; i < 15; i++) {
+                Host.Press(keys[i % keys.Length]);
+                Host.Step();
+            }
+            Assert.False(player.bind);
+            Assert.Equal(0, grabber.HP);
+            Host.Step();
+            Assert.NotNull(grabber.GetComponent<Dead>());
+            Assert.Empty(CatchManager.Instance.catchEnemies);
+        }
+
+        [Fact]
+        public void AGrabEndsWithTheGrabbersDeathAndInABossBattleOnlyABosssFollowerGrabs() {
+            var player = StageTests.Ready();
+            var grabber = Spawn<CatchMan>("Police_Catch", 1.2f);
+            Assert.True(Host.StepUntil(() => player.bind, 30));
+            grabber.AddDamage(2);
+            Assert.True(Host.StepUntil(() => !player.bind, 200));
+            Assert.Empty(CatchManager.Instance.catchEnemies);
+            CatchMan follower = Spawn<CatchMan>("Police_Catch", 1.2f), other = Spawn<CatchMan>("Police_Catch", -1.2f);
+            follower.IsBoss = true;
+            Manager.Instance.BossBattle = true;
+            Host.Step(30);
+            Assert.True(player.bind);
+            Assert.Equal(new Enemy[] { follower }, CatchManager.Instance.catchEnemies);
+            Assert.Equal(-8f, other.Rigid.velocity.x);
+        }
     }
 }
