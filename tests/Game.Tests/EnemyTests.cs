@@ -187,5 +187,87 @@ namespace Game.Tests {
             Assert.Equal(new Enemy[] { follower }, CatchManager.Instance.catchEnemies);
             Assert.Equal(-8f, other.Rigid.velocity.x);
         }
+
+        static GameObject Bullet() { return GameObject.Find("Bullet(Clone)"); }
+
+        [Fact]
+        public void TheTrapFiresFromTheFarSideHighOrLowEachRandomWaitFromRoundTwoUntilTheBossBattle() {
+            Host.Scene("Trapped", () => {
+                Scenes.StageScene("left", 30f);
+                Scenes.Trap(1f, 2f, true);
+            });
+            var player = StageTests.Stage("Trapped", 2);
+            Assert.True(Host.StepUntil(() => player.ready, 400));
+            Assert.False(Host.StepUntil(() => Bullet() != null, 150));
+            Manager.Instance.Round = 1;
+            Host.Played.Clear();
+            Assert.False(Host.StepUntil(() => Bullet() != null, 55));
+            Assert.True(Host.StepUntil(() => Bullet() != null, 70));
+            Assert.Equal(new[] { "06_Knife" }, Host.Played);
+            var bullet = Bullet().transform;
+            Assert.Equal(10f, bullet.position.x, 0.2f);
+            Assert.Contains(bullet.position.y, new[] { -0.68f, -2.75f });
+            Assert.True(Host.StepUntil(() => bullet == null, 60));
+            Assert.True(player.damage);
+            Manager.Instance.BossBattle = true;
+            Assert.False(Host.StepUntil(() => Bullet() != null, 150));
+        }
+
+        // A hazard's trigger at x on the hero's ground.
+        static GameObject Hazard(float x) {
+            var hazard = new GameObject("Hazard");
+            hazard.transform.position = new Vector3(x, Player.ON_GROUND_Y, 0f);
+            hazard.AddComponent<BoxCollider2D>().isTrigger = true;
+            return hazard;
+        }
+
+        [Fact]
+        public void HazardsPushBackOrHurtTheHeroTheEdgesTakeWhatLeavesAndAroundDamageHurtsEnemiesAndTakesKnives() {
+            var player = StageTests.Ready();
+            player.rocketPunch = true;
+            var push = Hazard(0.8f).AddComponent<PushBackTrigger>().Set("_damage", 3).gameObject;
+            Host.Step();
+            Assert.Equal(50, player.HP);
+            player.rocketPunch = false;
+            Object.Destroy(push);
+            Host.Step();
+            push = Hazard(0.8f).AddComponent<PushBackTrigger>().Set("_damage", 3).gameObject;
+            Host.Step(2);
+            Assert.True(player.pushBack);
+            Assert.Equal(47, player.HP);
+            Object.Destroy(push);
+            Assert.True(Host.StepUntil(() => !player.pushBack, 20));
+
+            Host.Build(() => {
+                var clud = Hazard(5f).AddComponent<NonstandardClud>().Set("damage", 4);
+                var points = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f) };
+                var first = clud.gameObject.AddComponent<PolygonCollider2D>();
+                first.points = points;
+                var second = clud.gameObject.AddComponent<PolygonCollider2D>();
+                second.points = points.Select(p => new Vector2(p.x - 5f, p.y)).ToArray();
+                clud.Set("_collider_f", first).Set("_collider_s", second);
+            });
+            Host.Step(2);
+            Assert.Equal(43, player.HP);
+            Assert.True(player.damage);
+            Host.Step(60);
+            Assert.Equal(43, player.HP);
+
+            ClubMan boss = Spawn<ClubMan>("Police_Club", Scenes.EdgeX), grunt = Spawn<ClubMan>("Police_Club", Scenes.EdgeX);
+            boss.IsBoss = true;
+            var thrown = Object.Instantiate(Resources.Load<GameObject>("Prefab/Knife"));
+            thrown.transform.position = new Vector3(-Scenes.EdgeX, -1.8f, 0f);
+            Hazard(-5f).AddComponent<AroundDamage>();
+            var hurt = Spawn<ClubMan>("Police_Club", -5f);
+            hurt.SetHP(10);
+            var knife = Hazard(-5f);
+            knife.name = "Knife";
+            knife.tag = Constants.ENEMY_TAG;
+            knife.AddComponent<Rigidbody2D>();
+            Host.Step(2);
+            Assert.True(grunt == null && thrown == null && knife == null);
+            Assert.False(boss == null);
+            Assert.Equal(4, hurt.HP);
+        }
     }
 }
