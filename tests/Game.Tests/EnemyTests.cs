@@ -26,25 +26,25 @@ namespace Game.Tests {
             return StageTests.Stage("Waves", 2);
         }
 
+        // Stage 3: a knife thrower from the right after 2 + 1 s, bat police from the right after
+        // 4 + 1 s, grabbing police from the left after 5 + 1 s.
         [Fact]
         public void OnceTheHeroHasWalkedInEachPatternWaitsItsTimeThenSpawnsByNameAtItsSideFacingIn() {
-            var player = Waves(Scenes.Pattern(1f, "Police_Club", 0.5f, 0.5f), Scenes.Pattern(0.5f, "KnifeMan", 0.5f));
+            var player = StageTests.Stage("Stage_3", 4);
             Assert.True(Host.StepUntil(() => !player.Play, 400));
             Assert.Empty(Enemies());
-            Assert.False(Host.StepUntil(() => Enemies().Any(), 55));
+            Assert.False(Host.StepUntil(() => Enemies().Any(), 175));
             Assert.True(Host.StepUntil(() => Enemies().Any(), 10));
-            var knife = Enemies().Single().GetComponent<Enemy>();
-            Assert.Equal("KnifeMan", knife.name);
-            Assert.Equal(-11f, knife.Position.x, 0.2f);
-            Assert.Equal(1f, knife.Scale.x);
-            Assert.True(Host.StepUntil(() => Enemies().Length == 2, 35));
-            var club = GameObject.Find("Police_Club").GetComponent<Enemy>();
-            Assert.Equal(11f, club.Position.x, 0.2f);
-            Assert.Equal(-1f, club.Scale.x);
-            Assert.False(Host.StepUntil(() => Enemies().Length == 3, 25));
-            Assert.True(Host.StepUntil(() => Enemies().Length == 3, 10));
-            // Each run over, its pattern waits its time again.
-            Assert.True(Host.StepUntil(() => Enemies().Length == 4, 40));
+            var thrower = Enemies().Single().GetComponent<Enemy>();
+            Assert.Equal("KnifeMan", thrower.name);
+            Assert.Equal(11f, thrower.Position.x, 0.2f);
+            Assert.Equal(-1f, thrower.Scale.x);
+            Assert.False(Host.StepUntil(() => GameObject.Find("Police_Club") != null, 115));
+            Assert.True(Host.StepUntil(() => GameObject.Find("Police_Club") != null, 10));
+            Assert.True(Host.StepUntil(() => GameObject.Find("Police_Catch") != null, 65));
+            var grabber = GameObject.Find("Police_Catch").GetComponent<Enemy>();
+            Assert.Equal(-11f, grabber.Position.x, 0.2f);
+            Assert.Equal(1f, grabber.Scale.x);
         }
 
         [Fact]
