@@ -6,15 +6,16 @@ namespace Example {
     // The enemies' prefabs: the bat, knife and grabbing police, and what is thrown or fired.
     public static partial class Prefabs {
         public const float GroundY = -2.23f;
+        const float SwingTime = 0.5f, ThrowTime = 0.4f;
 
         // The enemies that CommonObjects keeps at hand or the generators load, with their clips' lengths.
         static void Enemies() {
-            Host.Clip("Animations/BUBUKI_Police/Police@Attack", 0.5f);
-            Host.Clip("Animations/KnifeMan/KnifeMan@UpAttack", 0.4f);
-            Host.Clip("Animations/KnifeMan/KnifeMan@DownAttack", 0.4f);
-            Host.Prefab("Prefab/PoliceR_Club", () => ClubMan("PoliceR_Club", 3, 3));
-            Host.Prefab("Prefab/Police_Catch", () => CatchMan("Police_Catch", 2, 1));
-            Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 2));
+            Host.Clip("Animations/BUBUKI_Police/Police@Attack", SwingTime);
+            Host.Clip("Animations/KnifeMan/KnifeMan@UpAttack", ThrowTime);
+            Host.Clip("Animations/KnifeMan/KnifeMan@DownAttack", ThrowTime);
+            Host.Prefab("Prefab/PoliceR_Club", () => ClubMan("PoliceR_Club", 3, 200, 3));
+            Host.Prefab("Prefab/Police_Catch", () => CatchMan("Police_Catch", 2, 200, 1));
+            Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 300, 2));
             Host.Prefab("Prefab/KnifeMan", KnifeMan);
             Host.Prefab("Prefab/Knife", () => Thrown("Knife", 1));
             Host.Prefab("Prefab/Bullet", () => Thrown("Bullet", 2));
@@ -34,14 +35,14 @@ namespace Example {
                 .Set("_minScore", score).Set("_middleScore", 3 * score).Set("_maxScore", 5 * score);
         }
 
-        static GameObject ClubMan() { return ClubMan("Police_Club", 2, 2); }
+        static GameObject ClubMan() { return ClubMan("Police_Club", 2, 100, 2); }
 
         // The bat police: its swing sounds and switches on the Club in front of it.
-        static GameObject ClubMan(string name, int hp, int damage) {
+        static GameObject ClubMan(string name, int hp, int score, int damage) {
             Func<Animator, BoxCollider2D> club = a => a.transform.FindChild("Club").GetComponent<BoxCollider2D>();
-            var enemy = Enemy<global::ClubMan>(name, hp, 100 * hp - 100, new RuntimeAnimatorController()
+            var enemy = Enemy<global::ClubMan>(name, hp, score, new RuntimeAnimatorController()
                 .State("Walk", 1f)
-                .State("Attack", 0.5f, a => {
+                .State("Attack", SwingTime, a => {
                     Host.Event(a, "SwingSE");
                     club(a).enabled = true;
                 }, a => club(a).enabled = false)
@@ -55,8 +56,8 @@ namespace Example {
         }
 
         // The grabbing police.
-        static GameObject CatchMan(string name, int hp, int damage) {
-            return Enemy<global::CatchMan>(name, hp, 100 * hp, new RuntimeAnimatorController()
+        static GameObject CatchMan(string name, int hp, int score, int damage) {
+            return Enemy<global::CatchMan>(name, hp, score, new RuntimeAnimatorController()
                 .State("Walk", 1f)
                 .State("Catch", 1f)
                 .Transition("Walk", "Catch", boolName: "attack")
@@ -68,8 +69,8 @@ namespace Example {
             Action<Animator> knife = a => Host.Event(a, "CreateThrowObject");
             return Enemy<global::KnifeMan>("KnifeMan", 2, 200, new RuntimeAnimatorController()
                 .State("Walk", 1f)
-                .State("UpAttack", 0.4f, knife)
-                .State("DownAttack", 0.4f, knife)
+                .State("UpAttack", ThrowTime, knife)
+                .State("DownAttack", ThrowTime, knife)
                 .Transition("Walk", "UpAttack", trigger: "upAttack")
                 .Transition("Walk", "DownAttack", trigger: "downAttack")
                 .Transition("UpAttack", "Walk", atEnd: true)
