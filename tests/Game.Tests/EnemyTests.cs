@@ -48,13 +48,17 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void WavesKeepUnderTheCapStopWhenToldOnlyTheStartSideGoesOnOnceScrollingStopsAndNoneInTheBossBattle() {
+        public void WavesKeepUnderTheCapWaitOutASceneLoadStopWhenToldOnlyTheStartSideGoesOnOnceScrollingStopsAndNoneInTheBossBattle() {
             var player = Waves(Scenes.Pattern(0f, "Police_Club", 0.1f), Scenes.Pattern(0f, "Police_Catch", 0.1f), Scenes.Pattern(0f, "KnifeMan", 0.1f));
             Manager.Instance.Set("_maxEnemies", 3);
             Assert.True(Host.StepUntil(() => !player.Play, 400));
             Host.Step(60);
             Assert.Equal(3, Enemies().Length);
             foreach (var enemy in Enemies()) Object.Destroy(enemy);
+            Manager.Instance.SceneLoad = true;
+            Host.Step(60);
+            Assert.Empty(Enemies());
+            Manager.Instance.SceneLoad = false;
             GameObject.Find("EnemyGenerator").GetComponent<EnemyGenerator>().StopGenerateCoroutine();
             StageProperties.Instance.CanScroll = false;
             Host.Step(60);
