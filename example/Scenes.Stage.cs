@@ -16,6 +16,14 @@ namespace Example {
 
         static void StageTwo() {
             StageScene("left", 100f);
+            // The police chiefs, one a visit, come in with the last of the scroll.
+            var stand = new GameObject("BossObject");
+            stand.AddComponent<SpriteRenderer>();
+            stand.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
+            scroll.bossPrefab = new[] { Prefabs.PoliceBoss(), Prefabs.PoliceRBoss() };
+            scroll.bossObject = stand;
+            scroll.bossObjectX = 8.5f;
         }
 
         static void StageThree() {
@@ -24,6 +32,10 @@ namespace Example {
 
         static void StageFour() {
             StageScene("left", 100f);
+            // The police chief who throws, once the scroll ends.
+            new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceRBoss() })
+                .Set("rightPoint", new GameObject("RightPoint") { transform = { position = new Vector3(7.5f, 0f, 0f) } })
+                .Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-7.5f, 0f, 0f) } });
         }
 
         static void StageFive() {

@@ -52,6 +52,7 @@ namespace UnityEngine {
 
     public static class Resources {
         static readonly Dictionary<(Type, string), Object> _placeholders = new Dictionary<(Type, string), Object>();
+        internal static readonly Dictionary<string, float> clipLengths = new Dictionary<string, float>();
 
         internal static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
@@ -68,7 +69,7 @@ namespace UnityEngine {
                 var name = Path.GetFileName(path);
                 if (type == typeof(Sprite)) asset = new Sprite(name);
                 else if (type == typeof(AudioClip)) asset = new AudioClip(name, 0f);
-                else if (type == typeof(AnimationClip)) asset = new AnimationClip(name, 0f);
+                else if (type == typeof(AnimationClip)) asset = new AnimationClip(name, clipLengths.TryGetValue(path, out var length) ? length : 0f);
                 _placeholders[(type, path)] = asset;
             }
             return asset;
@@ -82,6 +83,7 @@ namespace UnityEngine {
 
         internal static void Reset() {
             _placeholders.Clear();
+            clipLengths.Clear();
         }
     }
 }
