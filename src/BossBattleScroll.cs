@@ -246,7 +246,7 @@ public class BossBattleScroll : MonoBehaviour {
 		// Player direction.
 		if (clone.CompareTag("Enemy")) {
 			// Only prefabs tagged Enemy get a facing and an HP bar; other prefabs are only placed.
-			clone.GetComponent<Enemy>().SetDirection(_startDirection == Direction.Right ? "right" : "left");
+			clone.GetComponent<Enemy>().SetDirection(_startDirection == Direction.Right ? "left" : "right");
 			BossHPBar.Instance.SetBoss<Enemy>(clone.GetComponent<Enemy>());
 		}
 		// Deactivate boss.

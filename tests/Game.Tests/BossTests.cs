@@ -60,5 +60,51 @@ namespace Game.Tests {
             Assert.Equal(0.75f, GameObject.Find("BossHPBar").transform.localScale.x);
             Assert.Equal(2, Enemies().Length);
         }
+
+        [Fact]
+        public void NearTheEndTheLeadInScrollsTheHeroAndTheStandInThenBringsTheVisitsBossShuffledOnceARound() {
+            var player = Stage("Stage_2");
+            string left = PlayerPrefs.GetString("BPattern0");
+            Assert.Contains(left, new[] { "0", "1" });
+            var stand = GameObject.Find("BossObject");
+            Assert.Equal(new Vector3(8.5f, -1.4f, 0f), stand.transform.position);
+            Assert.Equal(-1f, stand.transform.localScale.x);
+            var thrown = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/Club"));
+            thrown.transform.position = new Vector3(-8f, -1.35f, 0f);
+            var grunt = Grab();
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Manager.Instance.BossBattle, 100));
+            Assert.InRange(player.ScrollX, 100f - 100f / 14f, 100f - 100f / 14f + 1.5f);
+            Assert.True(Manager.Instance.Stop);
+            Assert.Equal(-5.25f, player.Rigid.velocity.x);
+            Assert.Equal(new Vector2(-5.25f, 0f), stand.GetComponent<Rigidbody2D>().velocity);
+            Assert.False(grunt.catchAttack);
+            Host.Step();
+            Assert.True(thrown == null);
+            float scroll = player.ScrollX;
+            Host.Step(1, 0.02f);
+            Assert.Equal(Math.Min(100f, scroll + 1.3f), player.ScrollX, 3);
+            Assert.True(Host.StepUntil(() => stand.GetComponent<Rigidbody2D>().velocity.x == 0f, 10));
+            Assert.Equal(100f, player.ScrollX);
+            Assert.True(stand.transform.position.x < 8f);
+            Host.Step(1, 0.48f);
+            Assert.Single(Enemies());
+            Host.Step(1, 0.02f);
+            var boss = Enemies().Single(e => e != grunt);
+            Assert.Equal(left == "0" ? "PoliceR_Boss(Clone)" : "Police_Boss(Clone)", boss.name);
+            Assert.Equal(stand.transform.position, boss.Position);
+            Assert.False(stand.activeInHierarchy);
+            Assert.False(Manager.Instance.Stop);
+            Assert.True(boss.Scale.x < 0f);
+
+            // The next visit takes the boss left; the one after shuffles anew.
+            SceneManager.LoadScene("Stage_2");
+            Host.Step(2);
+            Assert.Equal(left == "0" ? "Police_Boss" : "PoliceR_Boss", GameObject.Find("BossObject").GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal("", PlayerPrefs.GetString("BPattern0"));
+            SceneManager.LoadScene("Stage_2");
+            Host.Step(2);
+            Assert.Equal(1, PlayerPrefs.GetString("BPattern0").Length);
+        }
     }
 }
