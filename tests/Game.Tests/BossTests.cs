@@ -29,10 +29,15 @@ namespace Game.Tests {
 
         static Enemy[] Enemies() { return GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.GetComponent<Enemy>()).ToArray(); }
 
-        // A grunt that grabs the hero.
-        static Enemy Grab() {
+        static Enemy Grunt() {
             var grunt = UnityEngine.Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
             grunt.Position = new Vector3(-3f, -2.23f, 0f);
+            return grunt;
+        }
+
+        // A grunt that grabs the hero.
+        static Enemy Grab() {
+            var grunt = Grunt();
             grunt.catchAttack = true;
             CatchManager.Instance.catchEnemies.Add(grunt);
             return grunt;
@@ -105,6 +110,35 @@ namespace Game.Tests {
             SceneManager.LoadScene("Stage_2");
             Host.Step(2);
             Assert.Equal(1, PlayerPrefs.GetString("BPattern0").Length);
+        }
+
+        [Fact]
+        public void TheBossBarIsFullAtSetBossFollowsTheBossUntilDeleteBossAndTakesOnlyWidthsInRange() {
+            Host.Scene("Plain", () => Scenes.StageScene("left", 30f));
+            Stage("Plain");
+            var bar = BossHPBar.Instance;
+            Enemy boss = Grunt(), next = Grunt();
+            boss.SetHP(8);
+            boss.AddDamage(2);
+            bar.SetBoss(boss);
+            Host.Step();
+            Assert.Equal(1f, bar.transform.localScale.x);
+            boss.AddDamage(3);
+            Host.Step();
+            Assert.Equal(0.5f, bar.transform.localScale.x);
+            bar.DeleteBoss();
+            boss.AddDamage(1);
+            Host.Step();
+            Assert.Equal(0.5f, bar.Width);
+            bar.Width = -0.2f;
+            bar.Width = 7f;
+            Assert.Equal(0.5f, bar.Width);
+            bar.Width = 0f;
+            Host.Step();
+            Assert.Equal(0f, bar.transform.localScale.x);
+            bar.SetBoss(next);
+            Host.Step();
+            Assert.Equal(1f, bar.transform.localScale.x);
         }
     }
 }
