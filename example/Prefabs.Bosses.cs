@@ -7,9 +7,9 @@ namespace Example {
     public static partial class Prefabs {
         public const float BossAttackLength = 0.5f, BossThrowLength = 0.6f;
 
-        // The police chief with his club: he approaches, strikes or grabs.
+        // The police chief with his club: he approaches, strikes or grabs. His swing is the grunt's
+        // clip, whose length stays as the grunt has it.
         public static GameObject PoliceBoss() {
-            Host.ClipLength("Animations/BUBUKI_Police/Police@Attack", BossAttackLength);
             return Host.Prefab("Prefab/Police_Boss", () => {
                 var boss = Boss("Police_Boss", BossAnimator(null));
                 boss.AddComponent<global::PoliceBoss>()
