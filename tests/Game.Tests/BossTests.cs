@@ -9,12 +9,13 @@ using Xunit;
 namespace Game.Tests {
 
     public class BossTests : EngineTest {
-        // The stage as the game loads it, the hero ready.
-        static Player Stage(string scene) {
+        // The stage as the game loads it (with the lead-in's saved order of bosses), the hero ready.
+        static Player Stage(string scene, string pattern = "") {
             Host.Build(() => {
                 Scenes.Persistent();
                 Scenes.Manager();
             });
+            PlayerPrefs.SetString("BPattern0", pattern);
             Manager.Instance.StageNumber = 2;
             Host.Step();
             FadeController.Instance.FadeOut();
@@ -139,6 +140,46 @@ namespace Game.Tests {
             bar.SetBoss(next);
             Host.Step();
             Assert.Equal(1f, bar.transform.localScale.x);
+        }
+
+        // Frame by frame until done: the hero struggles free of a grab and, if he punches, walks up
+        // to the boss and punches it. Gives the boss's states seen, by their flags.
+        static HashSet<string> Fight(Player player, Enemy boss, Func<bool> done, bool punch, params string[] flags) {
+            var seen = new HashSet<string>();
+            for (int i = 0; i < 3000 && !done(); i++) {
+                seen.UnionWith(flags.Where(f => (bool)Inspector.Get(boss, f)));
+                bool far = punch && boss.Position.x - player.Position.x > 1.7f;
+                if (far) Host.Hold(KeyCode.RightArrow); else Host.Release(KeyCode.RightArrow);
+                if (player.bind || punch && !far && !player.punch) Host.Press(KeyCode.X);
+                Host.Step();
+            }
+            Assert.True(done());
+            return seen;
+        }
+
+        [Fact]
+        public void TheChiefApproachesGrabsAndDrainsTillStruggledFreeStrikesBacksOffAndFallsToPunchesAsAGrunt() {
+            var player = Stage("Stage_2", "01");
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 200));
+            Host.Release(KeyCode.RightArrow);
+            var boss = (PoliceBoss)Enemies()[0];
+            var flags = new[] { "attackWait", "attack", "catchWait", "catchAttack", "back", "backAfterWait" };
+            Assert.True(Host.StepUntil(() => player.bind, 300));
+            int hp = player.HP;
+            Host.Step(61);
+            Assert.Equal(hp - Mathf.CeilToInt(2 * (1f + Manager.Instance.AddDamageMagnification)), player.HP);
+            var seen = Fight(player, boss, () => boss.attack, false, flags);
+            seen.UnionWith(Fight(player, boss, () => boss.HP == 0, true, flags));
+            Assert.Equal(flags.Length, seen.Count);
+            Host.Step();
+            Assert.False(boss.enabled);
+            Assert.NotNull(boss.GetComponent<Dead>());
+            Assert.Equal(5000, Manager.Instance.Score);
+            Assert.NotNull(GameObject.Find("ScorePopUp(Clone)"));
+            Assert.DoesNotContain("04_Dead", Host.Played);
+            Assert.Equal(0f, BossHPBar.Instance.transform.localScale.x);
+            Assert.True(Host.StepUntil(() => boss == null, 200));
         }
     }
 }
