@@ -181,5 +181,46 @@ namespace Game.Tests {
             Assert.Equal(0f, BossHPBar.Instance.transform.localScale.x);
             Assert.True(Host.StepUntil(() => boss == null, 200));
         }
+
+        [Fact]
+        public void TheThrowingChiefThrowsGrabsSwingsIsKnockedBackAndHisDeathClearsTheStage() {
+            var player = Stage("Stage_4");
+            Manager.Instance.Round = 1;
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 200));
+            Host.Release(KeyCode.RightArrow);
+            var boss = (PoliceRBoss)Enemies()[0];
+            Host.Step();
+            Assert.Equal(26, boss.HP);
+            // Knocked back 0.8 a hit, but not at the wall.
+            float x = boss.Position.x;
+            boss.AddDamage(1);
+            Assert.Equal(x + 0.8f, boss.Position.x, 3);
+            Host.Step();
+            x = boss.Position.x;
+            boss.AddDamage(1);
+            Assert.Equal(x, boss.Position.x);
+            var flags = new[] { "attackWait", "throwAttack", "attack", "catchWait", "catchAttack", "back", "backAfterWait" };
+            var seen = Fight(player, boss, () => boss.catchAttack, false, flags);
+            Assert.Contains("03_Boomerang", Host.Played);
+            int hp = player.HP;
+            Host.Step(61);
+            Assert.Equal(hp - Mathf.CeilToInt(2 * (1f + Manager.Instance.AddDamageMagnification)), player.HP);
+            seen.UnionWith(Fight(player, boss, () => boss.attack, false, flags));
+            var thrown = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/Club"));
+            seen.UnionWith(Fight(player, boss, () => boss.HP == 0, true, flags));
+            Assert.Equal(flags.Length, seen.Count);
+            Host.Step();
+            Assert.False(boss.enabled);
+            Assert.Equal(10000, Manager.Instance.Score);
+            Assert.NotNull(GameObject.Find("ScorePopUp(Clone)"));
+            Assert.Contains("04_Dead", Host.Played);
+            Assert.False(Manager.Instance.BossBattle);
+            Assert.False((bool)Inspector.Get(Manager.Instance, "_timerStart"));
+            Assert.True(thrown == null);
+            Assert.Equal(0f, BossHPBar.Instance.transform.localScale.x);
+            Assert.True(Host.StepUntil(() => boss == null, 200));
+            Assert.NotNull(GameObject.Find("StageClear(Clone)"));
+        }
     }
 }
