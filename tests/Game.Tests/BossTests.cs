@@ -44,6 +44,21 @@ namespace Game.Tests {
             return grunt;
         }
 
+        // Frame by frame until done: the hero struggles free of a grab and, if he punches, walks up
+        // to the boss and punches it. Gives the boss's states seen, by their flags.
+        static HashSet<string> Fight(Player player, Enemy boss, Func<bool> done, bool punch, params string[] flags) {
+            var seen = new HashSet<string>();
+            for (int i = 0; i < 3000 && !done(); i++) {
+                seen.UnionWith(flags.Where(f => (bool)Inspector.Get(boss, f)));
+                bool far = punch && boss.Position.x - player.Position.x > 1.7f;
+                if (far) Host.Hold(KeyCode.RightArrow); else Host.Release(KeyCode.RightArrow);
+                if (player.bind || punch && !far && !player.punch) Host.Press(KeyCode.X);
+                Host.Step();
+            }
+            Assert.True(done());
+            return seen;
+        }
+
         [Fact]
         public void OnceTheScrollStopsTheGeneratorBringsItsOnlyBossOnceFacingTheHeroAndReleasesTheGrab() {
             var player = Stage("Stage_4");
@@ -142,21 +157,6 @@ namespace Game.Tests {
             Assert.Equal(1f, bar.transform.localScale.x);
         }
 
-        // Frame by frame until done: the hero struggles free of a grab and, if he punches, walks up
-        // to the boss and punches it. Gives the boss's states seen, by their flags.
-        static HashSet<string> Fight(Player player, Enemy boss, Func<bool> done, bool punch, params string[] flags) {
-            var seen = new HashSet<string>();
-            for (int i = 0; i < 3000 && !done(); i++) {
-                seen.UnionWith(flags.Where(f => (bool)Inspector.Get(boss, f)));
-                bool far = punch && boss.Position.x - player.Position.x > 1.7f;
-                if (far) Host.Hold(KeyCode.RightArrow); else Host.Release(KeyCode.RightArrow);
-                if (player.bind || punch && !far && !player.punch) Host.Press(KeyCode.X);
-                Host.Step();
-            }
-            Assert.True(done());
-            return seen;
-        }
-
         [Fact]
         public void TheChiefApproachesGrabsAndDrainsTillStruggledFreeStrikesBacksOffAndFallsToPunchesAsAGrunt() {
             var player = Stage("Stage_2", "01");
@@ -221,6 +221,35 @@ namespace Game.Tests {
             Assert.Equal(0f, BossHPBar.Instance.transform.localScale.x);
             Assert.True(Host.StepUntil(() => boss == null, 200));
             Assert.NotNull(GameObject.Find("StageClear(Clone)"));
+        }
+
+        [Fact]
+        public void FromARightStartTheGeneratorAndTheLeadInBringTheirBossesOnTheLeftFacingRight() {
+            Host.Scene("Right", () => {
+                Scenes.StageScene("right", 30f);
+                var stand = new GameObject("BossObject");
+                stand.AddComponent<Rigidbody2D>();
+                var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
+                scroll.bossPrefab = new[] { Prefabs.PoliceRBoss() };
+                scroll.bossObject = stand;
+                new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceBoss() })
+                    .Set("rightPoint", stand).Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-6f, 0f, 0f) } });
+            });
+            var player = Stage("Right");
+            var stand = GameObject.Find("BossObject");
+            Assert.Equal(new Vector3(-12f, 0f, 0f), stand.transform.position);
+            Assert.Equal(1f, stand.transform.localScale.x);
+            Host.Hold(KeyCode.LeftArrow);
+            Assert.True(Host.StepUntil(() => Manager.Instance.BossBattle, 100));
+            Assert.InRange(player.ScrollX, 30f / 14f - 1.5f, 30f / 14f);
+            float scroll = player.ScrollX;
+            Host.Step(1, 0.02f);
+            Assert.Equal(Math.Max(0f, scroll - 1.3f), player.ScrollX, 3);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 10));
+            Assert.True(Enemies()[0].Position == new Vector3(-6f, -1.4f, 0f));
+            Assert.True(Host.StepUntil(() => Enemies().Length == 2, 60));
+            Assert.True(Enemies().All(e => e.Scale.x > 0f));
+            Assert.Equal(stand.transform.position, Enemies().Single(e => e is PoliceRBoss).Position);
         }
     }
 }
