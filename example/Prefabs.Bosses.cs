@@ -47,7 +47,7 @@ namespace Example {
         }
 
         // What the bosses' clips do: the club's collider is on while a swing plays; a throw throws
-        // the club (throw is null for the boss without one).
+        // the club (throwClub is null for the boss without one).
         static RuntimeAnimatorController BossAnimator(Action<Animator> throwClub) {
             Action<Animator, bool> swing = (a, on) => a.GetComponentInChildren<Club>().GetComponent<BoxCollider2D>().enabled = on;
             var animator = new RuntimeAnimatorController()
