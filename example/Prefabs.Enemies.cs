@@ -10,9 +10,9 @@ namespace Example {
 
         // The enemies that CommonObjects keeps at hand or the generators load, with their clips' lengths.
         static void Enemies() {
-            Host.Clip("Animations/BUBUKI_Police/Police@Attack", SwingTime);
-            Host.Clip("Animations/KnifeMan/KnifeMan@UpAttack", ThrowTime);
-            Host.Clip("Animations/KnifeMan/KnifeMan@DownAttack", ThrowTime);
+            Host.ClipLength("Animations/BUBUKI_Police/Police@Attack", SwingTime);
+            Host.ClipLength("Animations/KnifeMan/KnifeMan@UpAttack", ThrowTime);
+            Host.ClipLength("Animations/KnifeMan/KnifeMan@DownAttack", ThrowTime);
             Host.Prefab("Prefab/PoliceR_Club", () => ClubMan("PoliceR_Club", 3, 200, 3));
             Host.Prefab("Prefab/Police_Catch", () => CatchMan("Police_Catch", 2, 200, 1));
             Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 300, 2));

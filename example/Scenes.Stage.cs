@@ -18,6 +18,14 @@ namespace Example {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f), Pattern(6f, "Police_Catch", 2f));
             Generator(EnemyGenerator.LEFT, Pattern(5f, "Police_Catch", 1f));
+            // The police chiefs, one a visit, come in with the last of the scroll.
+            var stand = new GameObject("BossObject");
+            stand.AddComponent<SpriteRenderer>();
+            stand.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
+            scroll.bossPrefab = new[] { Prefabs.PoliceBoss(), Prefabs.PoliceRBoss() };
+            scroll.bossObject = stand;
+            scroll.bossObjectX = 8.5f;
         }
 
         static void StageThree() {
@@ -31,6 +39,10 @@ namespace Example {
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "PoliceR_Club", 1f, 2f), Pattern(5f, "KnifeMan", 1f));
             Generator(EnemyGenerator.LEFT, Pattern(4f, "PoliceR_Catch", 1f));
             Trap(3f, 6f);
+            // The police chief who throws, once the scroll ends.
+            new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceRBoss() })
+                .Set("rightPoint", new GameObject("RightPoint") { transform = { position = new Vector3(7.5f, 0f, 0f) } })
+                .Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-7.5f, 0f, 0f) } });
         }
 
         static void StageFive() {
