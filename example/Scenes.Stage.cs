@@ -20,6 +20,7 @@ namespace Example {
 
         static void StageThree() {
             StageScene("left", 100f);
+            BossStage(Prefabs.Tsuwabuki());
         }
 
         static void StageFour() {

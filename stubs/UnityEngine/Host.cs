@@ -66,6 +66,9 @@ namespace UnityEngine {
             return Engine.prefabs[path] = root;
         }
 
+        // The length of the animation clip that Resources.Load gives at this path.
+        public static void ClipLength(string path, float length) { Resources.ClipLength(path, length); }
+
         // An animation event of a clip: calls the function on each script of the animator's object.
         public static void Event(Animator animator, string function, params object[] args) {
             foreach (var script in animator.gameObject._components.OfType<MonoBehaviour>().ToArray())

@@ -80,6 +80,10 @@ namespace UnityEngine {
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
+        internal static void ClipLength(string path, float length) {
+            _placeholders[(typeof(AnimationClip), path)] = new AnimationClip(Path.GetFileName(path), length);
+        }
+
         internal static void Reset() {
             _placeholders.Clear();
         }

@@ -1,0 +1,88 @@
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests {
+
+    public class LateBossTests : EngineTest {
+        // The stage faded in as the game loads it, the hero ready; held right, he scrolls to the
+        // end, where the boss comes.
+        static T Boss<T>(string scene, int stage, out Player player) where T : Enemy {
+            Host.Build(() => {
+                Scenes.Persistent();
+                Scenes.Manager();
+            });
+            Manager.Instance.StageNumber = stage;
+            Host.Step();
+            SceneManager.LoadScene(scene);
+            Host.Step();
+            var hero = player = GameObject.Find("Player").GetComponent<Player>();
+            Assert.True(Host.StepUntil(() => hero.ready, 400));
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => GameObject.FindWithTag("Enemy") != null, 600));
+            Host.Release(KeyCode.RightArrow);
+            return GameObject.FindWithTag("Enemy").GetComponent<T>();
+        }
+
+        // Steps until the boss has entered each state in turn.
+        static void Through(Enemy boss, params object[] states) {
+            foreach (var state in states)
+                Assert.True(Host.StepUntil(() => Inspector.Get(boss, "_nowState").Equals(state), 900), "never " + state);
+        }
+
+        // Low on HP, the boss is punched down by the hero, who walks up to it and punches from
+        // just out of its reach; BossDead scores, sounds, ends the battle, stops the timer, clears
+        // what was thrown and the bar; once its body has fallen away, the stage is clear.
+        static void PunchDown(Enemy boss, Player player, int score) {
+            boss.SetHP(2);
+            for (int i = 0; i < 1200 && boss.HP > 0; i++) {
+                var toward = boss.Position.x < player.Position.x ? KeyCode.LeftArrow : KeyCode.RightArrow;
+                if (Mathf.Abs(boss.Position.x - player.Position.x) > 2.3f) Host.Hold(toward);
+                else {
+                    Host.Release(KeyCode.LeftArrow);
+                    Host.Release(KeyCode.RightArrow);
+                    if (i % 20 == 0) Host.Press(KeyCode.X);
+                }
+                Host.Step();
+            }
+            Host.Release(KeyCode.LeftArrow);
+            Host.Release(KeyCode.RightArrow);
+            Host.Step();
+            Assert.Equal(0, boss.HP);
+            Assert.Equal(score, Manager.Instance.Score);
+            Assert.NotNull(GameObject.Find("ScorePopUp(Clone)"));
+            Assert.Contains("04_Dead", Host.Played);
+            Assert.False(Manager.Instance.BossBattle);
+            Assert.Empty(GameObject.FindGameObjectsWithTag("ThrowObject"));
+            Assert.Null(Inspector.Get(BossHPBar.Instance, "_boss"));
+            int time = Manager.Instance.StageTime;
+            Assert.True(Host.StepUntil(() => GameObject.Find("StageClear(Clone)") != null, 300));
+            Assert.True(boss == null);
+            Assert.Equal(time, Manager.Instance.StageTime);
+        }
+
+        [Fact]
+        public void TsuwabukiSwingsThrowsItsClubTeleportsFromTheWallAndFallsToTheStageClear() {
+            var boss = Boss<Tsuwabuki>("Stage_3", 4, out var player);
+            Assert.True(boss.Position.x == 7f && boss.Scale.x < 0f);
+            Assert.Equal(1f, GameObject.Find("BossHPBar").transform.localScale.x);
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => player.Position.x > 3f, 120));
+            Host.Release(KeyCode.RightArrow);
+            Through(boss, Tsuwabuki.State.FrontMove, Tsuwabuki.State.Attack, Tsuwabuki.State.BackMove, Tsuwabuki.State.UpAttack);
+            Assert.Contains("15_SwingTheBat", Host.Played);
+            Through(boss, Tsuwabuki.State.DownAttack);
+            Assert.True(Host.StepUntil(() => GameObject.Find("Club(Clone)") != null, 60));
+            Through(boss, Tsuwabuki.State.Teleportation);
+            Host.Step();
+            Assert.Equal(-9f, boss.Position.x);
+            Assert.NotNull(GameObject.Find("Tsuwabuki_Shadow(Clone)"));
+            int hp = boss.HP;
+            boss.AddDamage(1);
+            Assert.Equal(hp, boss.HP);
+            Through(boss, Tsuwabuki.State.Wait);
+            PunchDown(boss, player, 10000);
+        }
+    }
+}
