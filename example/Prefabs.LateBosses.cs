@@ -20,25 +20,35 @@ namespace Example {
             return boss.AddComponent<T>().Set("_hitPoint", hp).Set("_minScore", score).Set("_onGroundY", BossGroundY).Set("_boss", true);
         }
 
-        // The club in a boss's hand: it hurts the hero while a swing holds it out.
+        // The club in a boss's hand (or its kicking foot): it hurts the hero while a swing holds
+        // it out.
         static Club HandClub(GameObject boss) {
             var club = Child(boss, "Club", "Untagged", 9);
             Trigger(club, new Vector2(1f, 0f), new Vector2(1f, 1f)).enabled = false;
             return club.AddComponent<Club>();
         }
 
-        static void Swing(Animator a, bool held) { a.GetComponentInChildren<Club>().GetComponent<Collider2D>().enabled = held; }
+        static void Held(Animator a, bool held) { a.GetComponentInChildren<Club>().GetComponent<Collider2D>().enabled = held; }
 
-        // A clip of swings: each swing holds the club out, sounds and counts itself off; the clip
-        // plays again while swings are left, then the boss stands.
-        static RuntimeAnimatorController Swings(this RuntimeAnimatorController animator, string state, float length, Action<Animator> swing) {
+        static Action<Animator> Swing(Action<Animator> then) {
+            return a => {
+                Held(a, true);
+                Host.Event(a, "SwingSE");
+                then?.Invoke(a);
+            };
+        }
+
+        static int Count(Animator a) { return (int)Inspector.Get(a.GetComponent<Enemy>(), "_attackCount"); }
+
+        // A clip of attacks: each calls its events and counts itself off; the clip plays again
+        // while attacks are left, then the boss stands.
+        static RuntimeAnimatorController Repeats(this RuntimeAnimatorController animator, string state, float length,
+                                                 Action<Animator> each, Action<Animator> exit = null) {
             return animator.State(state, length, a => {
-                    Swing(a, true);
-                    Host.Event(a, "SwingSE");
-                    swing?.Invoke(a);
+                    each(a);
                     Host.Event(a, "SubAttackCount");
-                    a.SetBool(state, (int)Inspector.Get(a.GetComponent<Enemy>(), "_attackCount") > 0);
-                }, a => Swing(a, false))
+                    a.SetBool(state, Count(a) > 0);
+                }, exit)
                 .Transition(state, state, boolName: state, atEnd: true)
                 .Transition(state, "Idle", atEnd: true);
         }
@@ -81,12 +91,141 @@ namespace Example {
                     .Transition(null, "Teleportation", trigger: "teleportation")
                     .Transition(null, "Dead", trigger: "dead")
                     .Transition("Teleportation", "Idle", atEnd: true)
-                    .Swings("UpAttack", TsuwabukiSwing, null)
-                    .Swings("DownAttack", TsuwabukiSwing, a => Host.Event(a, "CreateThrowObject"));
+                    .Repeats("UpAttack", TsuwabukiSwing, Swing(null), a => Held(a, false))
+                    .Repeats("DownAttack", TsuwabukiSwing, Swing(a => Host.Event(a, "CreateThrowObject")), a => Held(a, false));
                 var boss = Boss<global::Tsuwabuki>("Tsuwabuki", animator, 30, 10000);
                 boss.Set("_club", HandClub(boss.gameObject)).Set("_maxInvincibleTime", 1f).Set("_statePattern", new[] {
                     global::Tsuwabuki.State.Wait, global::Tsuwabuki.State.FrontMove, global::Tsuwabuki.State.Attack, global::Tsuwabuki.State.BackMove,
                     global::Tsuwabuki.State.UpAttack, global::Tsuwabuki.State.DownAttack, global::Tsuwabuki.State.Teleportation,
+                });
+                return boss.gameObject;
+            });
+        }
+
+        public const float MatobaiShot = 0.3f, MatobaiPushBack = 0.5f;
+
+        // Matobai: steps, shots straight or down at a slant, a kick when the hero is near
+        // (attackCount set without a trigger) and a push-back kick from the wall. A fake one
+        // falls with smoke.
+        public static GameObject Matobai(bool fake = false) {
+            Host.ClipLength("Animations/Matobai/Matobai@PushBackAttack", MatobaiPushBack);
+            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)));
+            Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)));
+            Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect", null));
+            Host.Prefab("Prefab/Smoke", () => Effect("Smoke", null));
+            return Host.Prefab(fake ? "Prefab/Matobai_Fake" : "Prefab/Matobai", () => {
+                var animator = new RuntimeAnimatorController()
+                    .State("Idle", 1f, playing: a => a.SetBool("attackCount", Count(a) > 0))
+                    .State("Step", 1f)
+                    .State("PushBackAttack", MatobaiPushBack, a => PushBack(a, true), a => PushBack(a, false))
+                    .State("Dead", 1f, fake ? a => {
+                        Host.Event(a, "CreateSmoke");
+                        Host.Event(a, "FakeDead");
+                    } : (Action<Animator>)null)
+                    .Transition(null, "Throw", trigger: "throw")
+                    .Transition(null, "DownThrow", trigger: "downThrow")
+                    .Transition(null, "Step", trigger: "step")
+                    .Transition("Step", "Idle", trigger: "stepEnd")
+                    .Transition(null, "PushBackAttack", trigger: "pushBackAttack")
+                    .Transition(null, "Dead", trigger: "dead")
+                    .Transition("Idle", "Kick", boolName: "attackCount")
+                    .Transition("PushBackAttack", "Idle", atEnd: true)
+                    .Repeats("Throw", MatobaiShot, a => Host.Event(a, "CreateThrowObject"))
+                    .Repeats("DownThrow", MatobaiShot, a => Host.Event(a, "CreateDownThrowObject"))
+                    .Repeats("Kick", MatobaiShot, Swing(a => Host.Event(a, "KickStep")), a => {
+                        Held(a, false);
+                        Host.Event(a, "KickEnd");
+                    });
+                var boss = Boss<global::Matobai>(fake ? "Matobai_Fake" : "Matobai", animator, 30, 10000);
+                boss.GetComponent<Rigidbody2D>().gravityScale = 3f;
+                HandClub(boss.gameObject).damage = 6;
+                var pushBack = Child(boss.gameObject, "PushBack", "Untagged", 9);
+                Trigger(pushBack, new Vector2(1f, 0f), new Vector2(1.5f, 1f)).enabled = false;
+                pushBack.AddComponent<PushBackTrigger>().Set("_damage", 4);
+                boss.Set("_isFake", fake).Set("_stepVelocityY", 4f).Set("_attackLangeMax", 2.5f).Set("_maxInvincibleTime", 1f).Set("_statePattern", new[] {
+                    global::Matobai.State.BackStep, global::Matobai.State.ThrowAttack, global::Matobai.State.PushBackAttack,
+                    global::Matobai.State.FrontStep, global::Matobai.State.Attack, global::Matobai.State.ThrowAttack,
+                });
+                return boss.gameObject;
+            });
+        }
+
+        static void PushBack(Animator a, bool held) { a.GetComponentInChildren<PushBackTrigger>().GetComponent<Collider2D>().enabled = held; }
+
+        public const float ArabashiriThrow = 0.4f;
+
+        // Arabashiri: steps, lasers straight or down at a slant, and a dash from the wall that
+        // leaves afterimages.
+        public static GameObject Arabashiri() {
+            Host.ClipLength("Animations/Arabashiri/Arabashiri@Throw", ArabashiriThrow);
+            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.2f)));
+            Host.Prefab("Prefab/DiagonallyLaser", () => {
+                var laser = new GameObject("DiagonallyLaser") { tag = "ThrowObject" };
+                laser.AddComponent<LineRenderer>();
+                laser.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+                Trigger(laser, Vector2.zero, new Vector2(1.6f, 0.2f));
+                laser.AddComponent<DiagonallyThrow>();
+                return laser;
+            });
+            Host.Prefab("Prefab/Arabashiri_Fade", () => Effect("Arabashiri_Fade", null));
+            return Host.Prefab("Prefab/Arabashiri", () => {
+                var animator = new RuntimeAnimatorController()
+                    .State("Idle", 1f)
+                    .State("Step", 1f)
+                    .State("UpThrow", ArabashiriThrow, a => Host.Event(a, "CreateUpThrowObject"))
+                    .State("DownThrow", ArabashiriThrow, a => Host.Event(a, "CreateDownThrowObject"))
+                    .State("FastMovement", 1f)
+                    .State("Dead", 1f)
+                    .Transition(null, "Step", trigger: "step")
+                    .Transition("Step", "Idle", trigger: "stepEnd")
+                    .Transition(null, "UpThrow", trigger: "upThrow")
+                    .Transition(null, "DownThrow", trigger: "downThrow")
+                    .Transition(null, "FastMovement", trigger: "fastMovement")
+                    .Transition("FastMovement", "Idle", trigger: "movementEnd")
+                    .Transition(null, "Dead", trigger: "dead")
+                    .Transition("UpThrow", "Idle", atEnd: true)
+                    .Transition("DownThrow", "Idle", atEnd: true);
+                var boss = Boss<global::Arabashiri>("Arabashiri", animator, 30, 10000);
+                boss.GetComponent<Rigidbody2D>().gravityScale = 3f;
+                boss.Set("_stepVelocityY", 4f).Set("_maxInvincibleTime", 1f).Set("_statePattern", new[] {
+                    global::Arabashiri.ActionState.FrontStep, global::Arabashiri.ActionState.ThrowAttack, global::Arabashiri.ActionState.BackStep,
+                    global::Arabashiri.ActionState.ThrowAttack, global::Arabashiri.ActionState.FastMovement, global::Arabashiri.ActionState.Wait,
+                });
+                return boss.gameObject;
+            });
+        }
+
+        public const float ZetsubiAttack = 0.5f, ZetsubiTeleport = 0.4f;
+
+        // Zetsubi: swings up or down, and teleports in front of or behind the hero.
+        public static GameObject Zetsubi() {
+            Host.ClipLength("Animations/Zetsubi/Zetsubi@Attack", ZetsubiAttack);
+            Host.ClipLength("Animations/Zetsubi/Zetsubi@BackTeleporte", ZetsubiTeleport);
+            return Host.Prefab("Prefab/Zetsubi", () => {
+                var animator = new RuntimeAnimatorController()
+                    .State("Idle", 1f)
+                    .State("UpAttack", ZetsubiAttack, Swing(null), a => Held(a, false))
+                    .State("DownAttack", ZetsubiAttack, Swing(null), a => Held(a, false))
+                    .State("FrontTeleporte", ZetsubiTeleport, a => {
+                        Host.Event(a, "TeleportationSE");
+                        Host.Event(a, "SetFrontTeleportePosition");
+                    })
+                    .State("BackTeleporte", ZetsubiTeleport, a => {
+                        Host.Event(a, "TeleportationSE");
+                        Host.Event(a, "SetBackTeleportePosition");
+                    })
+                    .State("Dead", 1f)
+                    .Transition(null, "UpAttack", trigger: "upAttack")
+                    .Transition(null, "DownAttack", trigger: "downAttack")
+                    .Transition(null, "FrontTeleporte", trigger: "fTeleporte")
+                    .Transition(null, "BackTeleporte", trigger: "bTeleporte")
+                    .Transition(null, "Dead", trigger: "dead");
+                foreach (var state in new[] { "UpAttack", "DownAttack", "FrontTeleporte", "BackTeleporte" }) animator.Transition(state, "Idle", atEnd: true);
+                var boss = Boss<global::Zetsubi>("Zetsubi", animator, 30, 10000);
+                HandClub(boss.gameObject).damage = 8;
+                boss.Set("_maxInvincibleTime", 1f).Set("_statePattern", new[] {
+                    global::Zetsubi.State.Wait, global::Zetsubi.State.Attack, global::Zetsubi.State.BackTeleportation,
+                    global::Zetsubi.State.Wait, global::Zetsubi.State.FrontTeleportation, global::Zetsubi.State.Attack,
                 });
                 return boss.gameObject;
             });

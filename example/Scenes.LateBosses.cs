@@ -6,7 +6,7 @@ namespace Example {
     public static partial class Scenes {
         // The boss generator: one of the bosses, at the point opposite the start, once scrolling
         // stops. The bosses land on solid ground (the stage's ground is a trigger, for the hero).
-        static void BossStage(params GameObject[] bosses) {
+        public static void BossStage(params GameObject[] bosses) {
             var generator = new GameObject("BossGenerator").AddComponent<BossGenerator>();
             generator.Set("_boss", bosses).Set("rightPoint", Point("BossRightPoint", 7f)).Set("leftPoint", Point("BossLeftPoint", -7f));
             Box(new GameObject("BossGround") { tag = Constants.GROUND_TAG }, new Vector2(0f, Player.ON_GROUND_Y - 1f), new Vector2(1000f, 1f), false);

@@ -29,6 +29,7 @@ namespace Example {
 
         static void StageFive() {
             StageScene("left", 100f);
+            BossStage(Prefabs.Matobai(), Prefabs.Arabashiri(), Prefabs.Zetsubi());
         }
 
         // What every stage holds: the manager, the camera, the HUD on the UI canvas, the stage's

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,12 +10,11 @@ namespace Game.Tests {
     public class LateBossTests : EngineTest {
         // The stage faded in as the game loads it, the hero ready; held right, he scrolls to the
         // end, where the boss comes.
-        static T Boss<T>(string scene, int stage, out Player player) where T : Enemy {
+        static T Boss<T>(string scene, out Player player) where T : Enemy {
             Host.Build(() => {
                 Scenes.Persistent();
                 Scenes.Manager();
             });
-            Manager.Instance.StageNumber = stage;
             Host.Step();
             SceneManager.LoadScene(scene);
             Host.Step();
@@ -23,6 +24,15 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => GameObject.FindWithTag("Enemy") != null, 600));
             Host.Release(KeyCode.RightArrow);
             return GameObject.FindWithTag("Enemy").GetComponent<T>();
+        }
+
+        // A short stage that ends in this boss.
+        static T Boss<T>(Func<GameObject> prefab, out Player player) where T : Enemy {
+            Host.Scene("Boss", () => {
+                Scenes.StageScene("left", 30f);
+                Scenes.BossStage(prefab());
+            });
+            return Boss<T>("Boss", out player);
         }
 
         // Steps until the boss has entered each state in turn.
@@ -64,7 +74,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TsuwabukiSwingsThrowsItsClubTeleportsFromTheWallAndFallsToTheStageClear() {
-            var boss = Boss<Tsuwabuki>("Stage_3", 4, out var player);
+            var boss = Boss<Tsuwabuki>("Stage_3", out var player);
             Assert.True(boss.Position.x == 7f && boss.Scale.x < 0f);
             Assert.Equal(1f, GameObject.Find("BossHPBar").transform.localScale.x);
             Host.Hold(KeyCode.RightArrow);
@@ -83,6 +93,59 @@ namespace Game.Tests {
             Assert.Equal(hp, boss.HP);
             Through(boss, Tsuwabuki.State.Wait);
             PunchDown(boss, player, 10000);
+        }
+
+        [Fact]
+        public void MatobaiStepsShootsPushesBackFromTheWallKicksAndShootsAtASlant() {
+            var boss = Boss<Matobai>(() => Prefabs.Matobai(), out var player);
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => player.Position.x > 5f, 120));
+            Host.Release(KeyCode.RightArrow);
+            Through(boss, Matobai.State.BackStep);
+            Assert.True(Host.StepUntil(() => boss.Animator.GetCurrentAnimatorStateInfo(0).IsName("Step"), 10));
+            int hp = player.HP;
+            Through(boss, Matobai.State.ThrowAttack);
+            Assert.True(boss.Position.x > Scenes.WallX - 1f);
+            Assert.NotNull(GameObject.Find("BulletShootEffect(Clone)"));
+            Assert.Equal("06_Knife", Host.Played.Last());
+            Assert.Equal(-10f, GameObject.Find("Bullet(Clone)").GetComponent<Rigidbody2D>().velocity.x);
+            Assert.True(Host.StepUntil(() => player.HP == hp - 1, 30));
+            // The hero comes up to the boss at the wall, then to its kick's reach.
+            Host.Step(20);
+            player.PosX = boss.Position.x - 1.8f;
+            Through(boss, Matobai.State.PushBackAttack);
+            Assert.True(Host.StepUntil(() => player.pushBack, 30));
+            Through(boss, Matobai.State.FrontStep);
+            Assert.True(Host.StepUntil(() => boss.Rigid.velocity.y == 0f, 60));
+            player.PosX = boss.Position.x - 2.3f;
+            hp = player.HP;
+            Through(boss, Matobai.State.Attack);
+            Assert.True(Host.StepUntil(() => player.HP == hp - 6, 30));
+            // Its shots down at a slant fly at 12 degrees below level, and vanish on the ground.
+            Assert.True(Host.StepUntil(() => GameObject.Find("DiagonallyBullet(Clone)") != null, 900));
+            var slant = GameObject.Find("DiagonallyBullet(Clone)");
+            var velocity = slant.GetComponent<Rigidbody2D>().velocity;
+            Assert.Equal(-12f * Mathf.Deg2Rad, System.Math.Atan2(velocity.y, System.Math.Abs(velocity.x)), 3);
+            Assert.True(Host.StepUntil(() => slant == null, 60));
+            PunchDown(boss, player, 10000);
+        }
+
+        [Fact]
+        public void AFakeMatobaiFallsWithSmokeAndGoesWithoutStoppingTheTimer() {
+            var boss = Boss<Matobai>(() => Prefabs.Matobai(true), out _);
+            Host.Step(30);
+            boss.AddDamage(boss.HP);
+            Host.Step(2);
+            Assert.False(boss.enabled);
+            Assert.NotNull(GameObject.Find("Smoke(Clone)"));
+            Assert.NotNull(boss.GetComponent<Dead>());
+            Assert.Equal(10000, Manager.Instance.Score);
+            Assert.False(Manager.Instance.BossBattle);
+            Assert.Contains("04_Dead", Host.Played);
+            int time = Manager.Instance.StageTime;
+            Assert.True(Host.StepUntil(() => boss == null, 300));
+            Assert.True(Manager.Instance.StageTime < time);
+            Assert.NotNull(GameObject.Find("StageClear(Clone)"));
         }
     }
 }
