@@ -158,7 +158,7 @@ namespace Example {
         // leaves afterimages.
         public static GameObject Arabashiri() {
             Host.ClipLength("Animations/Arabashiri/Arabashiri@Throw", ArabashiriThrow);
-            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.2f)));
+            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.6f)));
             Host.Prefab("Prefab/DiagonallyLaser", () => {
                 var laser = new GameObject("DiagonallyLaser") { tag = "ThrowObject" };
                 laser.AddComponent<LineRenderer>();
@@ -188,8 +188,8 @@ namespace Example {
                 var boss = Boss<global::Arabashiri>("Arabashiri", animator, 30, 10000);
                 boss.GetComponent<Rigidbody2D>().gravityScale = 3f;
                 boss.Set("_stepVelocityY", 4f).Set("_maxInvincibleTime", 1f).Set("_statePattern", new[] {
-                    global::Arabashiri.ActionState.FrontStep, global::Arabashiri.ActionState.ThrowAttack, global::Arabashiri.ActionState.BackStep,
-                    global::Arabashiri.ActionState.ThrowAttack, global::Arabashiri.ActionState.FastMovement, global::Arabashiri.ActionState.Wait,
+                    global::Arabashiri.ActionState.BackStep, global::Arabashiri.ActionState.ThrowAttack, global::Arabashiri.ActionState.FastMovement,
+                    global::Arabashiri.ActionState.Wait, global::Arabashiri.ActionState.FrontStep, global::Arabashiri.ActionState.ThrowAttack,
                 });
                 return boss.gameObject;
             });

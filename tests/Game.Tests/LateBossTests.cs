@@ -147,5 +147,34 @@ namespace Game.Tests {
             Assert.True(Manager.Instance.StageTime < time);
             Assert.NotNull(GameObject.Find("StageClear(Clone)"));
         }
+
+        [Fact]
+        public void ArabashiriThrowsLasersStraightAndAtASlantDashesFromTheWallLeavingAfterimagesAndSteps() {
+            var boss = Boss<Arabashiri>(() => Prefabs.Arabashiri(), out var player);
+            Through(boss, Arabashiri.ActionState.BackStep, Arabashiri.ActionState.ThrowAttack);
+            Assert.Equal("03_Boomerang", Host.Played.Last());
+            Assert.True(boss.Position.x > Scenes.WallX - 1f);
+            Through(boss, Arabashiri.ActionState.FastMovement);
+            Host.Step(2);
+            Assert.Equal(-50f, boss.Rigid.velocity.x);
+            Assert.NotNull(GameObject.Find("Arabashiri_Fade(Clone)"));
+            int hp = boss.HP;
+            boss.AddDamage(1);
+            Assert.Equal(hp, boss.HP);
+            Through(boss, Arabashiri.ActionState.Wait);
+            Assert.True(boss.Position.x < 0f);
+            Assert.True(boss.Animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+            Through(boss, Arabashiri.ActionState.FrontStep, Arabashiri.ActionState.ThrowAttack, Arabashiri.ActionState.BackStep);
+            Assert.True(Host.StepUntil(() => boss.Animator.GetCurrentAnimatorStateInfo(0).IsName("Step"), 10));
+            // Each kind of throw: the straight laser hurts the hero; the one at a slant shrinks
+            // on the ground and goes.
+            hp = player.HP;
+            Assert.True(Host.StepUntil(() => GameObject.Find("Laser(Clone)") != null && player.HP < hp, 900));
+            Assert.True(Host.StepUntil(() => GameObject.Find("DiagonallyLaser(Clone)") != null, 900));
+            var slant = GameObject.Find("DiagonallyLaser(Clone)").GetComponent<BoxCollider2D>();
+            Assert.True(Host.StepUntil(() => slant.size.x < 1.6f, 30));
+            Assert.True(Host.StepUntil(() => slant == null, 10));
+            PunchDown(boss, player, 10000);
+        }
     }
 }
