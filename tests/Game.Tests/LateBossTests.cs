@@ -176,5 +176,34 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => slant == null, 10));
             PunchDown(boss, player, 10000);
         }
+
+        [Fact]
+        public void ZetsubiSwingsTeleportsBehindItselfAndBehindTheHeroIsPushedAndKnockedBack() {
+            var boss = Boss<Zetsubi>(() => Prefabs.Zetsubi(), out var player);
+            Through(boss, Zetsubi.State.Attack);
+            Host.Step();
+            Assert.Equal("15_SwingTheBat", Host.Played.Last());
+            float x = boss.Position.x;
+            Through(boss, Zetsubi.State.BackTeleportation);
+            Host.Step();
+            Assert.InRange(boss.Position.x, x, Scenes.WallX);
+            Assert.Equal(new[] { "14_Score", "20_AngerMax_C" }, Host.Played.Skip(Host.Played.Count - 2));
+            Through(boss, Zetsubi.State.Wait, Zetsubi.State.FrontTeleportation);
+            Host.Step();
+            Assert.InRange(boss.Position.x, player.Position.x - 2.5f, player.Position.x - 2f);
+            // It stands still but for the hero walking into it, and a hit knocks it back.
+            Through(boss, Zetsubi.State.Attack, Zetsubi.State.Wait);
+            x = boss.Position.x;
+            Host.Step(10);
+            Assert.Equal(x, boss.Position.x);
+            Host.Hold(KeyCode.LeftArrow);
+            Assert.True(Host.StepUntil(() => boss.Position.x < x, 60));
+            Host.Release(KeyCode.LeftArrow);
+            Host.Step(2);
+            x = boss.Position.x;
+            boss.AddDamage(1);
+            Assert.Equal(x - 0.5f, boss.Position.x, 3);
+            PunchDown(boss, player, 10000);
+        }
     }
 }
