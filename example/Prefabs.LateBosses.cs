@@ -230,5 +230,60 @@ namespace Example {
                 return boss.gameObject;
             });
         }
+
+        public const float GenerateTime = 0.5f;
+
+        // Stage 1's escaping chief: the three of his men who wait in front of him (markers the hero
+        // can punch into followers), the clip that calls each follower, and the crouch, hop and
+        // run that take him out.
+        public static void Escapee() {
+            Host.Prefab("Prefab/FollowerTag", () => new GameObject("FollowerTag") { tag = "Follower" }.AddComponent<Follower>().gameObject);
+            Host.Prefab("Prefab/PoliceR_Catch", CatchFollower);
+            Host.Prefab("Prefab/Police_Boss_Escapee 1", () => {
+                var chief = new GameObject("Police_Boss_Escapee 1");
+                chief.AddComponent<SpriteRenderer>();
+                chief.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+                Trigger(chief, Vector2.zero, new Vector2(1f, 2f));
+                chief.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
+                    .State("Idle", 1f)
+                    .State("Generate", GenerateTime, a => Host.Event(a, "FollowerGenerate"))
+                    .State("Crouch", 1f)
+                    .State("Jump", 1f)
+                    .State("Run", 1f)
+                    .Transition("Idle", "Generate", trigger: "Generate")
+                    .Transition("Generate", "Idle", atEnd: true)
+                    .Transition("Idle", "Crouch", trigger: "Next")
+                    .Transition("Crouch", "Jump", trigger: "Next")
+                    .Transition("Jump", "Run", trigger: "Next");
+                var escapee = chief.AddComponent<PoliceBossEscapee>();
+                var markers = new GameObject[3];
+                for (int i = 0; i < markers.Length; i++) {
+                    markers[i] = Child(chief, "WaitFollower", "Untagged", 9);
+                    markers[i].transform.position = new Vector3(1.5f + i, -0.76f, 0f);
+                    markers[i].AddComponent<SpriteRenderer>();
+                    Trigger(markers[i], Vector2.zero, new Vector2(1f, 2f));
+                    markers[i].AddComponent<Animator>();
+                    markers[i].AddComponent<WaitFollower>().Set("_boss", escapee);
+                }
+                escapee._followerObjects = markers;
+                return chief;
+            });
+        }
+
+        // A follower: the police grunt who grabs, walking in on the ground.
+        static GameObject CatchFollower() {
+            var enemy = new GameObject("PoliceR_Catch") { tag = Constants.ENEMY_TAG, layer = 9 };
+            enemy.AddComponent<SpriteRenderer>();
+            enemy.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
+            enemy.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            enemy.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
+                .State("Walk", 1f)
+                .State("Dead", 1f)
+                .Transition(null, "Dead", trigger: "dead");
+            enemy.AddComponent<CatchMan>()
+                .Set("_hitPoint", 1).Set("_angerPoint", 4).Set("_minScore", 100).Set("_middleScore", 300).Set("_maxScore", 500)
+                .Set("_onGroundY", BossGroundY);
+            return enemy;
+        }
     }
 }

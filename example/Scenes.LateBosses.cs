@@ -12,6 +12,12 @@ namespace Example {
             Box(new GameObject("BossGround") { tag = Constants.GROUND_TAG }, new Vector2(0f, Player.ON_GROUND_Y - 1f), new Vector2(1000f, 1f), false);
         }
 
+        // Stage 1's end: once scrolling stops, its escaping chief comes out after a wait.
+        static void StageOneBoss() {
+            Prefabs.Escapee();
+            Point("StageOneBossGenerator", 6f).AddComponent<StageOneBossGenerator>();
+        }
+
         static GameObject Point(string name, float x) {
             var point = new GameObject(name);
             point.transform.position = new Vector3(x, 0f, 0f);

@@ -12,6 +12,7 @@ namespace Example {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f));
             Generator(EnemyGenerator.LEFT, Pattern(4f, "Police_Club", 1f));
+            StageOneBoss();
         }
 
         static void StageTwo() {

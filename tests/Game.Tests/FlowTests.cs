@@ -417,6 +417,8 @@ namespace Game.Tests {
 
         [Fact]
         public void TheGameGoesFromAClearThroughTheResultAndTheStoriesToTheNextStage() {
+            // Stage 1 without its chief, so that walking to its end clears it.
+            Host.Scene("Stage_1", () => Scenes.StageScene("left", 100f));
             var manager = Stage();
             var player = Hud();
             Assert.True(Host.StepUntil(() => player.ready, 600));

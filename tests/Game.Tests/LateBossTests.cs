@@ -8,9 +8,9 @@ using Xunit;
 namespace Game.Tests {
 
     public class LateBossTests : EngineTest {
-        // The stage faded in as the game loads it, the hero ready; held right, he scrolls to the
-        // end, where the boss comes.
-        static T Boss<T>(string scene, out Player player) where T : Enemy {
+        // The stage as the game loads it, the hero ready; held right, he scrolls to its end,
+        // where the boss comes.
+        static Player End(string scene) {
             Host.Build(() => {
                 Scenes.Persistent();
                 Scenes.Manager();
@@ -18,11 +18,17 @@ namespace Game.Tests {
             Host.Step();
             SceneManager.LoadScene(scene);
             Host.Step();
-            var hero = player = GameObject.Find("Player").GetComponent<Player>();
-            Assert.True(Host.StepUntil(() => hero.ready, 400));
+            var player = GameObject.Find("Player").GetComponent<Player>();
+            Assert.True(Host.StepUntil(() => player.ready, 400));
             Host.Hold(KeyCode.RightArrow);
-            Assert.True(Host.StepUntil(() => GameObject.FindWithTag("Enemy") != null, 600));
+            Assert.True(Host.StepUntil(() => !StageProperties.Instance.CanScroll, 900));
             Host.Release(KeyCode.RightArrow);
+            return player;
+        }
+
+        static T Boss<T>(string scene, out Player player) where T : Enemy {
+            player = End(scene);
+            Assert.True(Host.StepUntil(() => GameObject.FindWithTag("Enemy") != null, 2));
             return GameObject.FindWithTag("Enemy").GetComponent<T>();
         }
 
@@ -204,6 +210,44 @@ namespace Game.Tests {
             boss.AddDamage(1);
             Assert.Equal(x - 0.5f, boss.Position.x, 3);
             PunchDown(boss, player, 10000);
+        }
+
+        [Fact]
+        public void StageOnesChiefCallsHisMenEachTakingAThirdOfHisBarThenHopsAndRunsOutToTheStageClear() {
+            var player = End("Stage_1");
+            Assert.True(Manager.Instance.BossBattle);
+            Host.Step(118);
+            Assert.Null(GameObject.Find("Police_Boss_Escapee 1(Clone)"));
+            Host.Step(2);
+            var chief = GameObject.Find("Police_Boss_Escapee 1(Clone)").GetComponent<PoliceBossEscapee>();
+            Assert.True(chief.transform.position == new Vector3(6f, -1.47f, 0f) && chief.transform.localScale.x < 0f);
+            Assert.Null(GameObject.Find("StageOneBossGenerator"));
+            // The first of his men comes from the marker nearest him; the hero's reach turns the
+            // marker nearest the hero into another.
+            Assert.True(Host.StepUntil(() => GameObject.Find("PoliceR_Catch(Clone)") != null, 3));
+            Assert.Equal(4.5f, GameObject.Find("PoliceR_Catch(Clone)").transform.position.x, 3);
+            Assert.Equal(2, chief.followerGenerateCount);
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => chief.followerGenerateCount == 1, 30));
+            Host.Release(KeyCode.RightArrow);
+            var marker = chief._followerObjects[2];
+            Assert.False(marker.GetComponent<SpriteRenderer>().enabled);
+            Assert.Equal(2, GameObject.FindGameObjectsWithTag("Follower").Length);
+            // Each follower punched down takes a third off the bar; with none left, he hops and runs
+            // to the right wall, where the battle ends, he goes and the stage is clear.
+            var widths = new System.Collections.Generic.List<float> { BossHPBar.Instance.Width };
+            float top = chief.transform.position.y;
+            for (int i = 0; i < 1200 && chief != null; i++) {
+                if (GameObject.FindGameObjectsWithTag("Enemy").Any(e => e.transform.position.x - player.Position.x is > 0f and < 2.3f)) Host.Press(KeyCode.X);
+                Host.Step();
+                if (widths.Last() != BossHPBar.Instance.Width) widths.Add(BossHPBar.Instance.Width);
+                if (chief != null) top = System.Math.Max(top, chief.transform.position.y);
+                Assert.Equal(chief != null, Manager.Instance.BossBattle);
+            }
+            Assert.Equal(new[] { 1.0, 0.6667, 0.3333, 0.0 }, widths.Select(w => System.Math.Round(w, 4)));
+            Assert.Equal(-0.8f, top);
+            Assert.True(chief == null);
+            Assert.NotNull(GameObject.Find("StageClear(Clone)"));
         }
     }
 }
