@@ -5,7 +5,7 @@ namespace Example {
 
     // The bosses of the later stages and what they throw, and stage 1's escaping chief.
     public static partial class Prefabs {
-        public const float BossGroundY = -2.23f;
+        const float BossGroundY = -2.23f;
 
         // A boss on the enemies' layer: its body, its animator and its script with the state
         // pattern, HP and score its prefab holds.
@@ -63,7 +63,7 @@ namespace Example {
             return thrown;
         }
 
-        public const float TsuwabukiSwing = 0.5f, TsuwabukiTeleport = 0.6f;
+        const float TsuwabukiSwing = 0.5f, TsuwabukiTeleport = 0.6f;
 
         // Tsuwabuki: up swings, a down swing that throws the club, and a teleport to the other
         // side leaving its shadow, unhittable while it vanishes.
@@ -102,7 +102,7 @@ namespace Example {
             });
         }
 
-        public const float MatobaiShot = 0.3f, MatobaiPushBack = 0.5f;
+        const float MatobaiShot = 0.3f, MatobaiPushBack = 0.5f;
 
         // Matobai: steps, shots straight or down at a slant, a kick when the hero is near
         // (attackCount set without a trigger) and a push-back kick from the wall. A fake one
@@ -152,7 +152,7 @@ namespace Example {
 
         static void PushBack(Animator a, bool held) { a.GetComponentInChildren<PushBackTrigger>().GetComponent<Collider2D>().enabled = held; }
 
-        public const float ArabashiriThrow = 0.4f;
+        const float ArabashiriThrow = 0.4f;
 
         // Arabashiri: steps, lasers straight or down at a slant, and a dash from the wall that
         // leaves afterimages.
@@ -195,7 +195,7 @@ namespace Example {
             });
         }
 
-        public const float ZetsubiAttack = 0.5f, ZetsubiTeleport = 0.4f;
+        const float ZetsubiAttack = 0.5f, ZetsubiTeleport = 0.4f;
 
         // Zetsubi: swings up or down, and teleports in front of or behind the hero.
         public static GameObject Zetsubi() {
@@ -231,7 +231,7 @@ namespace Example {
             });
         }
 
-        public const float GenerateTime = 0.5f;
+        const float GenerateTime = 0.5f;
 
         // Stage 1's escaping chief: the three of his men who wait in front of him (markers the hero
         // can punch into followers), the clip that calls each follower, and the crouch, hop and

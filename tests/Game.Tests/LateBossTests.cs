@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -8,8 +9,7 @@ using Xunit;
 namespace Game.Tests {
 
     public class LateBossTests : EngineTest {
-        // The stage as the game loads it, the hero ready; held right, he scrolls to its end,
-        // where the boss comes.
+        // The stage as the game loads it, the hero ready; held right, he scrolls to its end.
         static Player End(string scene) {
             Host.Build(() => {
                 Scenes.Persistent();
@@ -26,6 +26,7 @@ namespace Game.Tests {
             return player;
         }
 
+        // The boss that comes at the stage's end.
         static T Boss<T>(string scene, out Player player) where T : Enemy {
             player = End(scene);
             Assert.True(Host.StepUntil(() => GameObject.FindWithTag("Enemy") != null, 2));
@@ -131,7 +132,7 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => GameObject.Find("DiagonallyBullet(Clone)") != null, 900));
             var slant = GameObject.Find("DiagonallyBullet(Clone)");
             var velocity = slant.GetComponent<Rigidbody2D>().velocity;
-            Assert.Equal(-12f * Mathf.Deg2Rad, System.Math.Atan2(velocity.y, System.Math.Abs(velocity.x)), 3);
+            Assert.Equal(-12f * Mathf.Deg2Rad, Math.Atan2(velocity.y, Math.Abs(velocity.x)), 3);
             Assert.True(Host.StepUntil(() => slant == null, 60));
             PunchDown(boss, player, 10000);
         }
@@ -213,6 +214,14 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void StageFiveEndsInOneOfItsThreeBosses() {
+            var boss = Boss<Enemy>("Stage_5", out _);
+            Assert.Contains(boss.GetType(), new[] { typeof(Matobai), typeof(Arabashiri), typeof(Zetsubi) });
+            Assert.Single(GameObject.FindGameObjectsWithTag("Enemy"));
+            Assert.True(Manager.Instance.BossBattle);
+        }
+
+        [Fact]
         public void StageOnesChiefCallsHisMenEachTakingAThirdOfHisBarThenHopsAndRunsOutToTheStageClear() {
             var player = End("Stage_1");
             Assert.True(Manager.Instance.BossBattle);
@@ -235,16 +244,16 @@ namespace Game.Tests {
             Assert.Equal(2, GameObject.FindGameObjectsWithTag("Follower").Length);
             // Each follower punched down takes a third off the bar; with none left, he hops and runs
             // to the right wall, where the battle ends, he goes and the stage is clear.
-            var widths = new System.Collections.Generic.List<float> { BossHPBar.Instance.Width };
+            var widths = new List<float> { BossHPBar.Instance.Width };
             float top = chief.transform.position.y;
             for (int i = 0; i < 1200 && chief != null; i++) {
                 if (GameObject.FindGameObjectsWithTag("Enemy").Any(e => e.transform.position.x - player.Position.x is > 0f and < 2.3f)) Host.Press(KeyCode.X);
                 Host.Step();
                 if (widths.Last() != BossHPBar.Instance.Width) widths.Add(BossHPBar.Instance.Width);
-                if (chief != null) top = System.Math.Max(top, chief.transform.position.y);
+                if (chief != null) top = Math.Max(top, chief.transform.position.y);
                 Assert.Equal(chief != null, Manager.Instance.BossBattle);
             }
-            Assert.Equal(new[] { 1.0, 0.6667, 0.3333, 0.0 }, widths.Select(w => System.Math.Round(w, 4)));
+            Assert.Equal(new[] { 1.0, 0.6667, 0.3333, 0.0 }, widths.Select(w => Math.Round(w, 4)));
             Assert.Equal(-0.8f, top);
             Assert.True(chief == null);
             Assert.NotNull(GameObject.Find("StageClear(Clone)"));
