@@ -12,6 +12,7 @@ namespace Example {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f));
             Generator(EnemyGenerator.LEFT, Pattern(4f, "Police_Club", 1f));
+            StageOneBoss();
         }
 
         static void StageTwo() {
@@ -32,6 +33,7 @@ namespace Example {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "KnifeMan", 1f), Pattern(4f, "Police_Club", 1f, 2f));
             Generator(EnemyGenerator.LEFT, Pattern(5f, "Police_Catch", 1f, 3f));
+            BossStage(Prefabs.Tsuwabuki());
         }
 
         static void StageFour() {
@@ -50,6 +52,7 @@ namespace Example {
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "PoliceR_Club", 1f, 2f), Pattern(4f, "PoliceR_Catch", 1f));
             Generator(EnemyGenerator.LEFT, Pattern(3f, "KnifeMan", 1f), Pattern(5f, "PoliceR_Catch", 2f));
             Trap(2f, 5f, true);
+            BossStage(Prefabs.Matobai(), Prefabs.Arabashiri(), Prefabs.Zetsubi());
         }
 
         // What every stage holds: the manager, the camera, the HUD on the UI canvas, the stage's
