@@ -398,17 +398,22 @@ namespace Game.Tests {
             Assert.Equal(0, manager.Remaining);
         }
 
-        [Fact]
-        public void TheStartGoesFromADeathThroughTheLivesLeftBackIntoTheStage() {
+        // The running game on typed commands: what it printed, a line each.
+        static string[] Play(string input) {
             var output = new StringWriter();
-            Console.SetIn(new StringReader("press Escape\nstep 100\npress X\nstep 500\nclick Debug\nclick Player : Instance dead\nstep 300\nstep 120\nstep 60\nquit\n"));
+            Console.SetIn(new StringReader(input + "quit\n"));
             Console.SetOut(output);
             try {
                 Program.Main();
             } finally {
                 Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
             }
-            var lines = output.ToString().Split('\n').Select(l => l.Trim()).ToList();
+            return output.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+        }
+
+        [Fact]
+        public void TheStartGoesFromADeathThroughTheLivesLeftBackIntoTheStage() {
+            var lines = Play("press Escape\nstep 100\npress X\nstep 500\nclick Debug\nclick Player : Instance dead\nstep 300\nstep 120\nstep 60\n").ToList();
             int shown = lines.IndexOf("scene: ShowRemaining");
             Assert.Equal("text: 1", lines[shown + 1]);
             Assert.Equal("scene: Stage_1", lines[lines.FindLastIndex(l => l.StartsWith("scene: "))]);
@@ -416,25 +421,14 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void TheGameGoesFromAClearThroughTheResultAndTheStoriesToTheNextStage() {
-            // Stage 1 without its chief, so that walking to its end clears it.
-            Host.Scene("Stage_1", () => Scenes.StageScene("left", 100f));
-            var manager = Stage();
-            var player = Hud();
-            Assert.True(Host.StepUntil(() => player.ready, 600));
-            Host.Hold(KeyCode.RightArrow);
-            Assert.True(Host.StepUntil(() => manager.SceneLoad, 300));
-            Host.Release(KeyCode.RightArrow);
-            Assert.True(Host.StepUntil(() => Find("StageResult(Clone)") != null, 90));
-            Host.Step();
-            Press(KeyCode.X);
-            StepTo("Story_1_After", 120);
-            for (int i = 0; i < 60 && Host.ActiveScene == "Story_1_After"; i++) Press(2);
-            StepTo("NextStage", 40);
-            StepTo("Story_2", 300);
-            for (int i = 0; i < 60 && Host.ActiveScene == "Story_2"; i++) Press(2);
-            StepTo("Stage_2", 40);
-            Assert.Equal(2, manager.StageNumber);
+        public void TheStartGoesFromAClearThroughTheResultAndTheStoriesToTheNextStage() {
+            // Right through stage 1 punching, with the rocket punch when it is full, then on through
+            // the result and the stories, whose lines the punches skip.
+            string punches = string.Concat(Enumerable.Repeat("press X\nstep 2\npress Z\nstep 2\n", 400));
+            var lines = Play("press Escape\nstep 200\npress X\nstep 500\nhold RightArrow\n" + punches);
+            var scenes = lines.Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7)).Distinct().ToArray();
+            Assert.Equal(new[] { "Logo", "Title", "Stage_1", "Story_1_After", "NextStage", "Story_2", "Stage_2" }, scenes);
+            Assert.Contains("stage=2", lines.Last(l => l.StartsWith("manager: ")));
         }
     }
 }
