@@ -91,16 +91,8 @@ namespace Game.Tests {
 
         [Fact]
         public void TheStartGoesFromTheBootThroughTheMenuOnTypedCommands() {
-            var output = new StringWriter();
-            Console.SetIn(new StringReader(
-                "press nothing\nstep 500\npress DownArrow\npress DownArrow\npress DownArrow\npress X\nstep 70\npress X\nstep 70\npress X\nstep 70\nquit\n"));
-            Console.SetOut(output);
-            try {
-                Program.Main();
-            } finally {
-                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-            }
-            var lines = output.ToString().Split('\n');
+            var output = Play("press nothing\nstep 500\npress DownArrow\npress DownArrow\npress DownArrow\npress X\nstep 70\npress X\nstep 70\npress X\nstep 70\n");
+            var lines = output.Split('\n');
             Assert.Equal("scene: Logo", lines[1].Trim());
             Assert.Equal(Program.Usage, lines[2].Trim());
             var scenes = Array.FindAll(lines, l => l.StartsWith("scene: ")).Select(l => l.Trim().Substring(7)).ToList();

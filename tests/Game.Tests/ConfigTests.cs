@@ -230,17 +230,9 @@ namespace Game.Tests {
 
         [Fact]
         public void TheRunningGameMarksTheSelectionAndRebindsAPadButtonOnTypedCommands() {
-            var output = new StringWriter();
-            Console.SetIn(new StringReader(
-                "step 500\npress DownArrow\npress DownArrow\npress X\nstep 70\npress DownArrow\npress DownArrow\npress X\n"
-                + "press joystick button 3\nmouse 0 -720\npress Mouse0\nmouse 250 -720\npress Mouse0\nstep 70\nquit\n"));
-            Console.SetOut(output);
-            try {
-                Program.Main();
-            } finally {
-                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-            }
-            var screens = output.ToString().Split("scene: ").Select(screen => screen.Trim()).ToArray();
+            var output = Play("step 500\npress DownArrow\npress DownArrow\npress X\nstep 70\npress DownArrow\npress DownArrow\npress X\n"
+                + "press joystick button 3\nmouse 0 -720\npress Mouse0\nmouse 250 -720\npress Mouse0\nstep 70\n");
+            var screens = output.Split("scene: ").Select(screen => screen.Trim()).ToArray();
             Assert.Contains(screens, screen => screen.StartsWith("Title") && screen.Contains("text: > Config\n"));
             Assert.Contains(screens, screen => screen.StartsWith("GamepadConfig") && screen.Contains("text: > Wait for input ...\n"));
             Assert.Contains(screens, screen => screen.StartsWith("GamepadConfig") && screen.Contains("text: > joystick button 3\n"));

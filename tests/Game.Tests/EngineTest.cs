@@ -40,6 +40,19 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => FadeController.Instance.IsFullIn()));
         }
 
+        // The running game on typed commands: what it printed.
+        protected static string Play(string commands) {
+            var output = new StringWriter();
+            Console.SetIn(new StringReader(commands + "quit\n"));
+            Console.SetOut(output);
+            try {
+                Program.Main();
+            } finally {
+                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            }
+            return output.ToString();
+        }
+
         public void Dispose() {
             File.Delete(_prefs);
             if (!expectErrors) Assert.Empty(Host.Errors);

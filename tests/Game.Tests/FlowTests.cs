@@ -399,21 +399,11 @@ namespace Game.Tests {
         }
 
         // The running game on typed commands: what it printed, a line each.
-        static string[] Play(string input) {
-            var output = new StringWriter();
-            Console.SetIn(new StringReader(input + "quit\n"));
-            Console.SetOut(output);
-            try {
-                Program.Main();
-            } finally {
-                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-            }
-            return output.ToString().Split('\n').Select(l => l.Trim()).ToArray();
-        }
+        static string[] Lines(string commands) { return Play(commands).Split('\n').Select(l => l.Trim()).ToArray(); }
 
         [Fact]
         public void TheStartGoesFromADeathThroughTheLivesLeftBackIntoTheStage() {
-            var lines = Play("press Escape\nstep 100\npress X\nstep 500\nclick Debug\nclick Player : Instance dead\nstep 300\nstep 120\nstep 60\n").ToList();
+            var lines = Lines("press Escape\nstep 100\npress X\nstep 500\nclick Debug\nclick Player : Instance dead\nstep 300\nstep 120\nstep 60\n").ToList();
             int shown = lines.IndexOf("scene: ShowRemaining");
             Assert.Equal("text: 1", lines[shown + 1]);
             Assert.Equal("scene: Stage_1", lines[lines.FindLastIndex(l => l.StartsWith("scene: "))]);
@@ -425,7 +415,7 @@ namespace Game.Tests {
             // Right through stage 1 punching, with the rocket punch when it is full, then on through
             // the result and the stories, whose lines the punches skip.
             string punches = string.Concat(Enumerable.Repeat("press X\nstep 2\npress Z\nstep 2\n", 400));
-            var lines = Play("press Escape\nstep 200\npress X\nstep 500\nhold RightArrow\n" + punches);
+            var lines = Lines("press Escape\nstep 200\npress X\nstep 500\nhold RightArrow\n" + punches);
             var scenes = lines.Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7)).Distinct().ToArray();
             Assert.Equal(new[] { "Logo", "Title", "Stage_1", "Story_1_After", "NextStage", "Story_2", "Stage_2" }, scenes);
             Assert.Contains("stage=2", lines.Last(l => l.StartsWith("manager: ")));

@@ -345,16 +345,9 @@ namespace Game.Tests {
 
         [Fact]
         public void FromTheTitleTypedCommandsWalkInScrollAndPunchAGruntDown() {
-            var output = new StringWriter();
-            Console.SetIn(new StringReader("press Escape\nstep 100\npress X\nstep 500\nhold RightArrow\nstep 60\nrelease RightArrow\n"
-                + "step 84\npress X\nstep 20\npress X\nstep 2\nquit\n"));
-            Console.SetOut(output);
-            try {
-                Program.Main();
-            } finally {
-                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-            }
-            var printouts = output.ToString().Split("scene: ");
+            var output = Play("press Escape\nstep 100\npress X\nstep 500\nhold RightArrow\nstep 60\nrelease RightArrow\n"
+                + "step 84\npress X\nstep 20\npress X\nstep 2\n");
+            var printouts = output.Split("scene: ");
             Assert.StartsWith("Title", printouts[4]);
             Assert.StartsWith("Stage_1", printouts[5]);
             Assert.Contains("player: x=0.00 ScrollX=0.00 HP=50 anger=0 ready=True", printouts[5]);
