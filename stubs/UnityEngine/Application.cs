@@ -12,7 +12,6 @@ namespace UnityEngine {
         WindowsPlayer = 2,
         WindowsEditor = 7,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
     }
 
     public static class Application {

@@ -181,9 +181,7 @@ namespace UnityEngine {
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction {
+    public sealed class Coroutine {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal int resumeFrame;
@@ -198,8 +196,7 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -84,13 +84,9 @@ namespace UnityEngine {
         }
     }
 
-    public class Joint2D : Behaviour {
+    public sealed class SpringJoint2D : Behaviour {
         public Rigidbody2D connectedBody;
     }
-
-    public class AnchoredJoint2D : Joint2D { }
-
-    public sealed class SpringJoint2D : AnchoredJoint2D { }
 
     internal static class Physics2D {
         static HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();

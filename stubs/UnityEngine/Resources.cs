@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine {
 
-    public class AsyncOperation : YieldInstruction {
+    public class AsyncOperation {
         public bool isDone { get; internal set; }
     }
 
@@ -30,9 +30,7 @@ namespace UnityEngine {
         public Sprite(string name) { this.name = name; }
     }
 
-    public class Motion : Object { }
-
-    public sealed class AnimationClip : Motion {
+    public sealed class AnimationClip : Object {
         public float length { get; }
 
         public AnimationClip(string name, float length) {
