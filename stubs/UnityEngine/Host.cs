@@ -9,8 +9,6 @@ using System.Linq;
 namespace UnityEngine {
 
     public static class Host {
-        public const float FrameTime = 1f / 60f;
-
         // Exceptions that scripts threw, one line each.
         public static IReadOnlyList<string> Errors { get { return Engine.errors; } }
         // The names of the sound clips played, in order.
@@ -75,7 +73,7 @@ namespace UnityEngine {
                 if (script._awoken) Engine.Send(script, function, args);
         }
 
-        public static void Step(int frames = 1, float frameTime = FrameTime) {
+        public static void Step(int frames = 1, float frameTime = 1f / 60f) {
             for (int i = 0; i < frames; i++) Engine.Step(frameTime);
         }
 
