@@ -398,9 +398,10 @@ namespace UnityEngine {
             Input.EndFrame();
         }
 
-        static IEnumerable<T> Components<T>() where T : Behaviour {
+        // The components of active objects, but for disabled Behaviours.
+        internal static T[] Components<T>() where T : Component {
             return objects.Where(go => go.activeInHierarchy).SelectMany(go => go._components.OfType<T>())
-                .Where(c => c.enabled).ToArray();
+                .Where(c => !(c is Behaviour b) || b.enabled).ToArray();
         }
 
         internal static void EndOfFrame() {

@@ -62,7 +62,7 @@ namespace UnityEngine {
         }
 
         public bool IsTouchingLayers(int layerMask = -1) {
-            return Live && Physics2D.Colliders().Any(c => c.gameObject != gameObject && (layerMask & (1 << c.gameObject.layer)) != 0 && Overlaps(c));
+            return Live && Engine.Components<Collider2D>().Any(c => c.gameObject != gameObject && (layerMask & (1 << c.gameObject.layer)) != 0 && Overlaps(c));
         }
     }
 
@@ -91,15 +91,9 @@ namespace UnityEngine {
     internal static class Physics2D {
         static HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();
 
-        internal static Collider2D[] Colliders() {
-            return Engine.objects.Where(go => go.activeInHierarchy).SelectMany(go => go._components.OfType<Collider2D>())
-                .Where(c => c.enabled).ToArray();
-        }
-
         internal static void Step(float dt) {
-            foreach (var body in Engine.objects.Where(go => go.activeInHierarchy).SelectMany(go => go._components.OfType<Rigidbody2D>()).ToArray())
-                body.Move(dt);
-            var colliders = Colliders();
+            foreach (var body in Engine.Components<Rigidbody2D>()) body.Move(dt);
+            var colliders = Engine.Components<Collider2D>();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Length; i++)
                 for (int j = i + 1; j < colliders.Length; j++) {

@@ -49,10 +49,7 @@ namespace UnityEngine {
 
         // The first enabled camera tagged MainCamera.
         public static Camera main {
-            get {
-                return Engine.objects.Where(go => go.activeInHierarchy && go.CompareTag("MainCamera"))
-                    .Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
-            }
+            get { return Engine.Components<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position) {
