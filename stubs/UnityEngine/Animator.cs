@@ -74,10 +74,12 @@ namespace UnityEngine {
             if (_state == null) return new AnimatorStateInfo();
             return new AnimatorStateInfo {
                 name = _state.name,
-                normalizedTime = _state.length > 0f ? _time / _state.length : 1f,
+                normalizedTime = Normalized,
                 speed = _state.speed,
             };
         }
+
+        float Normalized { get { return _state.length > 0f ? _time / _state.length : 1f; } }
 
         // The first time it plays, the animator enters its default state.
         void Enter() {
@@ -101,7 +103,7 @@ namespace UnityEngine {
                 if (t.from != null ? t.from != _state.name : t.to == _state.name) continue;
                 if (t.trigger != null && !_triggers.Contains(t.trigger)) continue;
                 if (t.boolName != null && !(_parameters.TryGetValue(t.boolName, out var b) && b is bool value && value == t.boolValue)) continue;
-                if (t.atEnd && (_state.length > 0f ? _time / _state.length : 1f) < 1f) continue;
+                if (t.atEnd && Normalized < 1f) continue;
                 if (t.trigger != null) _triggers.Remove(t.trigger);
                 var next = _controller.states.Find(s => s.name == t.to);
                 _state.exit?.Invoke(this);
