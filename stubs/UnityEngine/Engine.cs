@@ -112,10 +112,14 @@ namespace UnityEngine {
             script._awoken = true;
             _scripts.Add(script);
             Send(script, "Awake");
-            if (script.enabled && script._go.activeInHierarchy && !script._destroyed) {
-                script._enableSent = true;
-                Send(script, "OnEnable");
-            }
+            if (script.enabled && script._go.activeInHierarchy && !script._destroyed) SendEnabled(script, true);
+        }
+
+        // OnEnable or OnDisable, when it changes what the script was last told.
+        static void SendEnabled(MonoBehaviour script, bool enabled) {
+            if (script._enableSent == enabled) return;
+            script._enableSent = enabled;
+            Send(script, enabled ? "OnEnable" : "OnDisable");
         }
 
         // Objects made inside Build wake together at its end, once their fields are set, as the
@@ -161,10 +165,7 @@ namespace UnityEngine {
             foreach (var c in go._components.ToArray()) {
                 if (!(c is MonoBehaviour script) || script._destroyed) continue;
                 if (!script._awoken) Wake(script);
-                else if (script.enabled && !script._enableSent) {
-                    script._enableSent = true;
-                    Send(script, "OnEnable");
-                }
+                else if (script.enabled) SendEnabled(script, true);
             }
             foreach (var child in go._transform._children.ToArray()) Activate(child._go);
         }
@@ -173,10 +174,7 @@ namespace UnityEngine {
             foreach (var c in go._components.ToArray()) {
                 if (!(c is MonoBehaviour script)) continue;
                 StopCoroutines(script, null);
-                if (script._enableSent) {
-                    script._enableSent = false;
-                    Send(script, "OnDisable");
-                }
+                SendEnabled(script, false);
             }
             foreach (var child in go._transform._children.ToArray())
                 if (child._go._activeSelf) Deactivate(child._go);
@@ -184,10 +182,7 @@ namespace UnityEngine {
 
         internal static void EnabledChanged(MonoBehaviour script) {
             if (!script._awoken || !script._go.activeInHierarchy) return;
-            if (script.enabled != script._enableSent) {
-                script._enableSent = script.enabled;
-                Send(script, script.enabled ? "OnEnable" : "OnDisable");
-            }
+            SendEnabled(script, script.enabled);
         }
 
         // ---- destruction, at the end of the frame
@@ -204,11 +199,7 @@ namespace UnityEngine {
             if (obj is GameObject go) {
                 var tree = Tree(go).ToArray();
                 var scripts = tree.SelectMany(g => g._components.OfType<MonoBehaviour>()).ToArray();
-                foreach (var script in scripts)
-                    if (script._enableSent) {
-                        script._enableSent = false;
-                        Send(script, "OnDisable");
-                    }
+                foreach (var script in scripts) SendEnabled(script, false);
                 foreach (var script in scripts)
                     if (script._awoken) Send(script, "OnDestroy");
                 go._transform._parent?._children.Remove(go._transform);
@@ -217,7 +208,7 @@ namespace UnityEngine {
                     objects.Remove(g);
                 }
             } else if (obj is MonoBehaviour script) {
-                if (script._enableSent) Send(script, "OnDisable");
+                SendEnabled(script, false);
                 if (script._awoken) Send(script, "OnDestroy");
                 script._go._components.Remove(script);
                 Kill(script);
