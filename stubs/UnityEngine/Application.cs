@@ -45,10 +45,9 @@ namespace UnityEngine {
         public static int width { get; internal set; }
         public static int height { get; internal set; }
         public static bool fullScreen { get; set; }
-        // The desktop's size and the sizes that the display lists, smallest first.
+        // The desktop's size, the one size that the display lists.
         public static Resolution currentResolution { get; internal set; }
-        internal static Resolution[] _resolutions = new Resolution[0];
-        public static Resolution[] resolutions { get { return (Resolution[])_resolutions.Clone(); } }
+        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
 
         public static void SetResolution(int width, int height, bool fullscreen) {
             Screen.width = width;

@@ -116,7 +116,6 @@ namespace UnityEngine {
         // The desktop's size, which the display lists, and the window's.
         public static void Display(int desktopWidth, int desktopHeight, int width, int height, bool fullScreen) {
             Screen.currentResolution = new Resolution { width = desktopWidth, height = desktopHeight };
-            Screen._resolutions = new[] { Screen.currentResolution };
             Screen.SetResolution(width, height, fullScreen);
         }
 
