@@ -90,7 +90,7 @@ namespace UnityEngine {
         // A UI object's Transform is a RectTransform.
         static RectTransform ReplaceTransform(GameObject go) {
             var old = go._transform;
-            var rect = new RectTransform { _go = go, _parent = old._parent, localPosition = old.localPosition, localScale = old.localScale };
+            var rect = new RectTransform { _go = go, _parent = old._parent, _localPosition = old._localPosition, localScale = old.localScale };
             if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = rect;
             foreach (var child in old._children) {
                 child._parent = rect;

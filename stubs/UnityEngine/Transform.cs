@@ -8,11 +8,9 @@ namespace UnityEngine {
     public class Transform : Component, IEnumerable {
         [NonSerialized] internal Transform _parent;
         [NonSerialized] internal readonly List<Transform> _children = new List<Transform>();
-        Vector3 _localPosition;
+        internal Vector3 _localPosition;
         Quaternion _localRotation = Quaternion.identity;
         Vector3 _localScale = new Vector3(1f, 1f, 1f);
-
-        internal Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 

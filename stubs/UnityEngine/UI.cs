@@ -66,13 +66,11 @@ namespace UnityEngine.UI {
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
         int _value;
-        RectTransform m_Template;
-        Text m_CaptionText;
         [NonSerialized] GameObject _list;
 
-        public RectTransform template { get { return m_Template; } set { m_Template = value; } }
+        public RectTransform template { get; set; }
         // Shows the text of the chosen option.
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; } }
+        public Text captionText { get; set; }
 
         public int value {
             get { return _value; }
@@ -85,15 +83,15 @@ namespace UnityEngine.UI {
         }
 
         public void RefreshShownValue() {
-            if (m_CaptionText != null) m_CaptionText.text = _value >= 0 && _value < options.Count ? options[_value].text : "";
+            if (captionText != null) captionText.text = _value >= 0 && _value < options.Count ? options[_value].text : "";
         }
 
         public void OnSubmit(BaseEventData eventData) { Show(); }
         public void OnCancel(BaseEventData eventData) { Hide(); }
 
         public void Show() {
-            if (_list != null || m_Template == null) return;
-            _list = Instantiate(m_Template.gameObject);
+            if (_list != null || template == null) return;
+            _list = Instantiate(template.gameObject);
             _list.name = "Dropdown List";
             _list.transform.SetParent(transform, false);
             _list.SetActive(true);
