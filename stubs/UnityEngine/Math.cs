@@ -103,8 +103,6 @@ namespace UnityEngine {
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
-
-        // t is clamped to 0..1.
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Math.Clamp(t, 0f, 1f); }
     }
 

@@ -47,7 +47,6 @@ namespace UnityEngine {
         public float orthographicSize = 5f;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
-        // The first enabled camera tagged MainCamera.
         public static Camera main {
             get { return Engine.Components<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }

@@ -29,7 +29,6 @@ namespace UnityEngine.UI {
     public class Text : Graphic {
         string m_Text = "";
 
-        // A null text is an empty one.
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
