@@ -56,7 +56,7 @@ namespace UnityEngine {
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor {
         public static bool visible { get; set; } = true;

@@ -13,9 +13,7 @@ namespace UnityEngine {
         None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
-        FreezePosition = 3,
         FreezeRotation = 4,
-        FreezeAll = 7,
     }
 
     public sealed class Rigidbody2D : Component {
