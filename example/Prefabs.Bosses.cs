@@ -64,13 +64,6 @@ namespace Example {
         }
 
         // The club a boss throws: it spins as it flies and hurts the player.
-        static GameObject ThrownClub() {
-            var club = new GameObject("Club") { tag = "ThrowObject" };
-            club.AddComponent<SpriteRenderer>();
-            club.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
-            Trigger(club, Vector2.zero, new Vector2(0.8f, 0.8f));
-            club.AddComponent<ThrowObject>().Set("_isClub", true);
-            return club;
-        }
+        static GameObject ThrownClub() { return Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f)).Set("_isClub", true).gameObject; }
     }
 }

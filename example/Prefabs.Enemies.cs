@@ -17,8 +17,8 @@ namespace Example {
             Host.Prefab("Prefab/Police_Catch", () => CatchMan("Police_Catch", 2, 200, 1));
             Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 300, 2));
             Host.Prefab("Prefab/KnifeMan", KnifeMan);
-            Host.Prefab("Prefab/Knife", () => Thrown("Knife", 1));
-            Host.Prefab("Prefab/Bullet", () => Thrown("Bullet", 2));
+            Host.Prefab("Prefab/Knife", () => Thrown<ThrowObject>("Knife", new Vector2(0.8f, 0.2f)).gameObject);
+            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.8f, 0.2f)).Set("_damage", 2).gameObject);
         }
 
         // An enemy on layer 9 that falls to its ground height, with the values its prefab holds;
@@ -77,14 +77,13 @@ namespace Example {
                 .Transition("DownAttack", "Walk", atEnd: true)).gameObject;
         }
 
-        // A thrown knife or a fired bullet: a trigger that flies.
-        static GameObject Thrown(string name, int damage) {
+        // Something thrown or fired: a trigger that flies and hurts the hero.
+        static T Thrown<T>(string name, Vector2 size) where T : MonoBehaviour {
             var thrown = new GameObject(name) { tag = "ThrowObject" };
             thrown.AddComponent<SpriteRenderer>();
             thrown.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
-            Trigger(thrown, Vector2.zero, new Vector2(0.8f, 0.2f));
-            thrown.AddComponent<ThrowObject>().Set("_damage", damage);
-            return thrown;
+            Trigger(thrown, Vector2.zero, size);
+            return thrown.AddComponent<T>();
         }
     }
 }

@@ -53,16 +53,6 @@ namespace Example {
                 .Transition(state, "Idle", atEnd: true);
         }
 
-        // Something a boss throws: a trigger that flies and hurts the hero.
-        static GameObject Thrown<T>(string name, Vector2 size) where T : MonoBehaviour {
-            var thrown = new GameObject(name) { tag = "ThrowObject" };
-            thrown.AddComponent<SpriteRenderer>();
-            thrown.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
-            Trigger(thrown, Vector2.zero, size);
-            thrown.AddComponent<T>();
-            return thrown;
-        }
-
         const float TsuwabukiSwing = 0.5f, TsuwabukiTeleport = 0.6f;
 
         // Tsuwabuki: up swings, a down swing that throws the club, and a teleport to the other
@@ -71,11 +61,7 @@ namespace Example {
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@UpAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@DownAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@Teleportation", TsuwabukiTeleport);
-            Host.Prefab("Prefab/Club", () => {
-                var club = Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f));
-                club.GetComponent<ThrowObject>().Set("_isClub", true).Set("_damage", 5);
-                return club;
-            });
+            Host.Prefab("Prefab/Club", () => Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f)).Set("_isClub", true).Set("_damage", 5).gameObject);
             Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow", null));
             return Host.Prefab("Prefab/Tsuwabuki", () => {
                 var animator = new RuntimeAnimatorController()
@@ -109,8 +95,8 @@ namespace Example {
         // falls with smoke.
         public static GameObject Matobai(bool fake = false) {
             Host.ClipLength("Animations/Matobai/Matobai@PushBackAttack", MatobaiPushBack);
-            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)));
-            Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)));
+            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)).gameObject);
+            Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)).gameObject);
             Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect", null));
             Host.Prefab("Prefab/Smoke", () => Effect("Smoke", null));
             return Host.Prefab(fake ? "Prefab/Matobai_Fake" : "Prefab/Matobai", () => {
@@ -158,7 +144,7 @@ namespace Example {
         // leaves afterimages.
         public static GameObject Arabashiri() {
             Host.ClipLength("Animations/Arabashiri/Arabashiri@Throw", ArabashiriThrow);
-            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.6f)));
+            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.6f)).gameObject);
             Host.Prefab("Prefab/DiagonallyLaser", () => {
                 var laser = new GameObject("DiagonallyLaser") { tag = "ThrowObject" };
                 laser.AddComponent<LineRenderer>();
