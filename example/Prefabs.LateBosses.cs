@@ -61,7 +61,7 @@ namespace Example {
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@UpAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@DownAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@Teleportation", TsuwabukiTeleport);
-            Host.Prefab("Prefab/Club", () => Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f)).Set("_isClub", true).Set("_damage", 5).gameObject);
+            Host.Prefab("Prefab/Club", () => ThrownClub(5));
             Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow", null));
             return Host.Prefab("Prefab/Tsuwabuki", () => {
                 var animator = new RuntimeAnimatorController()
