@@ -49,10 +49,9 @@ namespace Example {
         // What the bosses' clips do: the club's collider is on while a swing plays; a throw throws
         // the club (throwClub is null for the boss without one).
         static RuntimeAnimatorController BossAnimator(Action<Animator> throwClub) {
-            Action<Animator, bool> swing = (a, on) => a.GetComponentInChildren<Club>().GetComponent<BoxCollider2D>().enabled = on;
             var animator = new RuntimeAnimatorController()
                 .State("Walk", 1f)
-                .State("Attack", BossAttackLength, a => swing(a, true), a => swing(a, false))
+                .State("Attack", BossAttackLength, a => Held(a, true), a => Held(a, false))
                 .State("Dead", 1f)
                 .Transition(null, "Dead", trigger: "dead")
                 .Transition("Walk", "Attack", boolName: "attack")

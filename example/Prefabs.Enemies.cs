@@ -39,13 +39,9 @@ namespace Example {
 
         // The bat police: its swing sounds and switches on the Club in front of it.
         static GameObject ClubMan(string name, int hp, int score, int damage) {
-            Func<Animator, BoxCollider2D> club = a => a.transform.FindChild("Club").GetComponent<BoxCollider2D>();
             var enemy = Enemy<global::ClubMan>(name, hp, score, new RuntimeAnimatorController()
                 .State("Walk", 1f)
-                .State("Attack", SwingTime, a => {
-                    Host.Event(a, "SwingSE");
-                    club(a).enabled = true;
-                }, a => club(a).enabled = false)
+                .State("Attack", SwingTime, Swing(null), a => Held(a, false))
                 .Transition("Walk", "Attack", boolName: "attack")
                 .Transition("Attack", "Walk", boolName: "attack", boolValue: false)).gameObject;
             var bat = Child(enemy, "Club", "Untagged", 9);
@@ -53,6 +49,18 @@ namespace Example {
             Trigger(bat, Vector2.zero, new Vector2(1.2f, 0.6f)).enabled = false;
             bat.AddComponent<Club>().damage = damage;
             return enemy;
+        }
+
+        // A club (or a kicking foot) held out: its collider is on while a swing plays.
+        static void Held(Animator a, bool held) { a.GetComponentInChildren<Club>().GetComponent<Collider2D>().enabled = held; }
+
+        // A swing: the club held out, its sound, then what else the clip does.
+        static Action<Animator> Swing(Action<Animator> then) {
+            return a => {
+                Held(a, true);
+                Host.Event(a, "SwingSE");
+                then?.Invoke(a);
+            };
         }
 
         // The grabbing police.

@@ -28,16 +28,6 @@ namespace Example {
             return club.AddComponent<Club>();
         }
 
-        static void Held(Animator a, bool held) { a.GetComponentInChildren<Club>().GetComponent<Collider2D>().enabled = held; }
-
-        static Action<Animator> Swing(Action<Animator> then) {
-            return a => {
-                Held(a, true);
-                Host.Event(a, "SwingSE");
-                then?.Invoke(a);
-            };
-        }
-
         static int Count(Animator a) { return (int)Inspector.Get(a.GetComponent<Enemy>(), "_attackCount"); }
 
         // A clip of attacks: each calls its events and counts itself off; the clip plays again
