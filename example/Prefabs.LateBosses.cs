@@ -5,8 +5,6 @@ namespace Example {
 
     // The bosses of the later stages and what they throw, and stage 1's escaping chief.
     public static partial class Prefabs {
-        const float BossGroundY = -2.23f;
-
         // A boss on the enemies' layer: its body, its animator and its script with the state
         // pattern, HP and score its prefab holds.
         static T Boss<T>(string name, RuntimeAnimatorController animator, int hp, int score) where T : Enemy {
@@ -17,7 +15,7 @@ namespace Example {
             body.gravityScale = 5f;
             boss.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
             boss.AddComponent<Animator>().runtimeAnimatorController = animator;
-            return boss.AddComponent<T>().Set("_hitPoint", hp).Set("_minScore", score).Set("_onGroundY", BossGroundY).Set("_boss", true);
+            return boss.AddComponent<T>().Set("_hitPoint", hp).Set("_minScore", score).Set("_onGroundY", GroundY).Set("_boss", true);
         }
 
         // The club in a boss's hand (or its kicking foot): it hurts the hero while a swing holds
