@@ -21,18 +21,22 @@ namespace Example {
             Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.8f, 0.2f)).Set("_damage", 2).gameObject);
         }
 
-        // An enemy on layer 9 that falls to its ground height, with the values its prefab holds;
-        // its clips' states end in its death.
+        // A grunt with the values its prefab holds; its clips' states end in its death.
         static T Enemy<T>(string name, int hp, int score, RuntimeAnimatorController clips) where T : global::Enemy {
+            return Body<T>(name, clips.State("Dead", 1f).Transition(null, "Dead", trigger: "dead")).Set("_hitPoint", hp).Set("_angerPoint", 4)
+                .Set("_minScore", score).Set("_middleScore", 3 * score).Set("_maxScore", 5 * score);
+        }
+
+        // An enemy on layer 9 that falls to its ground height, with its animator and its script.
+        static T Body<T>(string name, RuntimeAnimatorController animator) where T : global::Enemy {
             var enemy = new GameObject(name) { tag = Constants.ENEMY_TAG, layer = 9 };
             enemy.AddComponent<SpriteRenderer>();
             var body = enemy.AddComponent<Rigidbody2D>();
             body.constraints = RigidbodyConstraints2D.FreezeRotation;
             body.gravityScale = 5f;
             enemy.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
-            enemy.AddComponent<Animator>().runtimeAnimatorController = clips.State("Dead", 1f).Transition(null, "Dead", trigger: "dead");
-            return enemy.AddComponent<T>().Set("_hitPoint", hp).Set("_angerPoint", 4).Set("_onGroundY", GroundY)
-                .Set("_minScore", score).Set("_middleScore", 3 * score).Set("_maxScore", 5 * score);
+            enemy.AddComponent<Animator>().runtimeAnimatorController = animator;
+            return enemy.AddComponent<T>().Set("_onGroundY", GroundY);
         }
 
         static GameObject ClubMan() { return ClubMan("Police_Club", 2, 100, 2); }

@@ -5,17 +5,9 @@ namespace Example {
 
     // The bosses of the later stages and what they throw, and stage 1's escaping chief.
     public static partial class Prefabs {
-        // A boss on the enemies' layer: its body, its animator and its script with the state
-        // pattern, HP and score its prefab holds.
+        // A boss with the HP and score its prefab holds, in a grunt's body.
         static T Boss<T>(string name, RuntimeAnimatorController animator, int hp, int score) where T : Enemy {
-            var boss = new GameObject(name) { tag = Constants.ENEMY_TAG, layer = 9 };
-            boss.AddComponent<SpriteRenderer>();
-            var body = boss.AddComponent<Rigidbody2D>();
-            body.constraints = RigidbodyConstraints2D.FreezeRotation;
-            body.gravityScale = 5f;
-            boss.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
-            boss.AddComponent<Animator>().runtimeAnimatorController = animator;
-            return boss.AddComponent<T>().Set("_hitPoint", hp).Set("_minScore", score).Set("_onGroundY", GroundY).Set("_boss", true);
+            return Body<T>(name, animator).Set("_hitPoint", hp).Set("_minScore", score).Set("_boss", true);
         }
 
         // The club in a boss's hand (or its kicking foot): it hurts the hero while a swing holds
