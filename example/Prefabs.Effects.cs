@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Example {
@@ -7,13 +8,15 @@ namespace Example {
         public const float HitTime = 0.25f;
 
         // The hit's spark: its clip plays once with the hit's sound, then it is gone.
-        static GameObject HitEffect() {
-            var go = new GameObject("HitEffect");
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
-                .State("Hit", HitTime, enter: a => Host.Event(a, "HitSE"));
-            go.AddComponent<OneShotEffect>();
-            return go;
+        static GameObject HitEffect() { return Effect("HitEffect", HitTime, a => Host.Event(a, "HitSE")); }
+
+        // An effect that plays its clip once and goes.
+        static GameObject Effect(string name, float length = 0.3f, Action<Animator> enter = null) {
+            var effect = new GameObject(name);
+            effect.AddComponent<SpriteRenderer>();
+            effect.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().State("Play", length, enter);
+            effect.AddComponent<OneShotEffect>();
+            return effect;
         }
     }
 }

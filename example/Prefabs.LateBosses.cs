@@ -42,7 +42,7 @@ namespace Example {
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@DownAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@Teleportation", TsuwabukiTeleport);
             Host.Prefab("Prefab/Club", () => ThrownClub(5));
-            Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow", null));
+            Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow"));
             return Host.Prefab("Prefab/Tsuwabuki", () => {
                 var animator = new RuntimeAnimatorController()
                     .State("Idle", 1f)
@@ -77,8 +77,8 @@ namespace Example {
             Host.ClipLength("Animations/Matobai/Matobai@PushBackAttack", MatobaiPushBack);
             Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)).gameObject);
             Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)).gameObject);
-            Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect", null));
-            Host.Prefab("Prefab/Smoke", () => Effect("Smoke", null));
+            Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect"));
+            Host.Prefab("Prefab/Smoke", () => Effect("Smoke"));
             return Host.Prefab(fake ? "Prefab/Matobai_Fake" : "Prefab/Matobai", () => {
                 var animator = new RuntimeAnimatorController()
                     .State("Idle", 1f, playing: a => a.SetBool("attackCount", Count(a) > 0))
@@ -133,7 +133,7 @@ namespace Example {
                 laser.AddComponent<DiagonallyThrow>();
                 return laser;
             });
-            Host.Prefab("Prefab/Arabashiri_Fade", () => Effect("Arabashiri_Fade", null));
+            Host.Prefab("Prefab/Arabashiri_Fade", () => Effect("Arabashiri_Fade"));
             return Host.Prefab("Prefab/Arabashiri", () => {
                 var animator = new RuntimeAnimatorController()
                     .State("Idle", 1f)

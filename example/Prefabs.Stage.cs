@@ -9,18 +9,9 @@ namespace Example {
 
         // The effects and the grunt that CommonObjects keeps at hand.
         static void Effects() {
-            Host.Prefab("Prefab/RocketShootEffect", () => Effect("RocketShootEffect", null));
-            Host.Prefab("Prefab/RocketCatchEffect", () => Effect("RocketCatchEffect", null));
+            Host.Prefab("Prefab/RocketShootEffect", () => Effect("RocketShootEffect"));
+            Host.Prefab("Prefab/RocketCatchEffect", () => Effect("RocketCatchEffect"));
             Host.Prefab("Prefab/Police_Club", ClubMan);
-        }
-
-        // An effect that plays its clip once and goes.
-        static GameObject Effect(string name, Action<Animator> enter) {
-            var effect = new GameObject(name);
-            effect.AddComponent<SpriteRenderer>();
-            effect.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().State("Play", 0.3f, enter);
-            effect.AddComponent<OneShotEffect>();
-            return effect;
         }
 
         // The popup of a grunt's score, which it loads.
