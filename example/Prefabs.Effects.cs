@@ -7,6 +7,13 @@ namespace Example {
     public static partial class Prefabs {
         public const float HitTime = 0.25f;
 
+        // The effects that CommonObjects keeps at hand.
+        static void Effects() {
+            Host.Prefab("Prefab/RocketShootEffect", () => Effect("RocketShootEffect"));
+            Host.Prefab("Prefab/RocketCatchEffect", () => Effect("RocketCatchEffect"));
+            Host.Prefab("Prefab/HitEffect", HitEffect);
+        }
+
         // The hit's spark: its clip plays once with the hit's sound, then it is gone.
         static GameObject HitEffect() { return Effect("HitEffect", HitTime, a => Host.Event(a, "HitSE")); }
 

@@ -13,6 +13,7 @@ namespace Example {
             Host.ClipLength("Animations/BUBUKI_Police/Police@Attack", SwingTime);
             Host.ClipLength("Animations/KnifeMan/KnifeMan@UpAttack", ThrowTime);
             Host.ClipLength("Animations/KnifeMan/KnifeMan@DownAttack", ThrowTime);
+            Host.Prefab("Prefab/Police_Club", () => ClubMan("Police_Club", 2, 100, 2));
             Host.Prefab("Prefab/PoliceR_Club", () => ClubMan("PoliceR_Club", 3, 200, 3));
             Host.Prefab("Prefab/Police_Catch", () => CatchMan("Police_Catch", 2, 200, 1));
             Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 300, 2));
@@ -38,8 +39,6 @@ namespace Example {
             enemy.AddComponent<Animator>().runtimeAnimatorController = animator;
             return enemy.AddComponent<T>().Set("_onGroundY", GroundY);
         }
-
-        static GameObject ClubMan() { return ClubMan("Police_Club", 2, 100, 2); }
 
         // The bat police: its swing sounds and switches on the Club in front of it.
         static GameObject ClubMan(string name, int hp, int score, int damage) {

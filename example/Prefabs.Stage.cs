@@ -3,16 +3,9 @@ using UnityEngine;
 
 namespace Example {
 
-    // The stage's prefabs: the hero, the rocket punch, the effects, the score popup and the grunt.
+    // The stage's prefabs: the hero, the rocket punch and the score popup.
     public static partial class Prefabs {
         public const float PunchReach = 1.2f;
-
-        // The effects and the grunt that CommonObjects keeps at hand.
-        static void Effects() {
-            Host.Prefab("Prefab/RocketShootEffect", () => Effect("RocketShootEffect"));
-            Host.Prefab("Prefab/RocketCatchEffect", () => Effect("RocketCatchEffect"));
-            Host.Prefab("Prefab/Police_Club", ClubMan);
-        }
 
         // The popup of a grunt's score, which it loads.
         public static void ScorePopUp() {

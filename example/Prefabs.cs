@@ -8,7 +8,6 @@ namespace Example {
             Effects();
             Enemies();
             Clear();
-            Host.Prefab("Prefab/HitEffect", HitEffect);
             Host.Prefab("Prefab/ReadyMessage", () => {
                 var ready = UI("ReadyMessage");
                 ready.AddComponent<Ready>();
