@@ -3,18 +3,9 @@ using UnityEngine;
 
 namespace Example {
 
-    // The stage's prefabs: the hero, the rocket punch and the score popup.
+    // The hero and his rocket punch.
     public static partial class Prefabs {
         public const float PunchReach = 1.2f;
-
-        // The popup of a grunt's score, which it loads.
-        public static void ScorePopUp() {
-            Host.Prefab("Prefab/ScorePopUp", () => {
-                var popUp = UI("ScorePopUp");
-                popUp.AddComponent<global::ScorePopUp>();
-                return popUp;
-            });
-        }
 
         // The hero: its body on layer 10 with the wall checks at its feet and head, the animator,
         // the body that enemies hit and the rocket catches ("Collision", with Damage) and the

@@ -2,26 +2,20 @@ using UnityEngine;
 
 namespace Example {
 
-    // The game's prefabs as the host builds them. Those that no job uses yet are named placeholders.
+    // The game's prefabs as the host builds them.
     public static partial class Prefabs {
+        // What the boot scene registers: what CommonObjects keeps at hand and what it loads.
         public static void Common() {
             Effects();
             Enemies();
             Clear();
-            Host.Prefab("Prefab/ReadyMessage", () => {
-                var ready = UI("ReadyMessage");
-                ready.AddComponent<Ready>();
-                return ready;
-            });
+            Host.Prefab("Prefab/ReadyMessage", () => UI("ReadyMessage").AddComponent<Ready>().gameObject);
         }
 
-        // What a stage loads.
+        // What a stage loads: the hero's death text and the popup of an enemy's score.
         public static void Stage() {
-            Host.Prefab("Prefab/DiedText", () => {
-                var text = UI("DiedText");
-                text.AddComponent<DiedText>();
-                return text;
-            });
+            Host.Prefab("Prefab/DiedText", () => UI("DiedText").AddComponent<DiedText>().gameObject);
+            Host.Prefab("Prefab/ScorePopUp", () => UI("ScorePopUp").AddComponent<ScorePopUp>().gameObject);
         }
 
         // A UI object with a text.

@@ -79,7 +79,6 @@ namespace Example {
             Prefabs.Player();
             new GameObject("DebugOption").AddComponent<DebugOption>();
             Prefabs.Stage();
-            Prefabs.ScorePopUp();
             StageFlow(startPosition);
         }
 
