@@ -70,10 +70,7 @@ namespace Example {
             Pause();
             // The stage ends before the wall on the side away from its start.
             var clear = new GameObject("StageClear");
-            clear.transform.position = new Vector3(startPosition == "left" ? WallX - 1f : 1f - WallX, 0f, 0f);
-            var area = clear.AddComponent<BoxCollider2D>();
-            area.isTrigger = true;
-            area.size = new Vector2(1f, 20f);
+            Box(clear, new Vector2(startPosition == "left" ? WallX - 1f : 1f - WallX, 0f), new Vector2(1f, 20f), true);
             clear.AddComponent<StageClear>();
         }
 

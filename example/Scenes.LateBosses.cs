@@ -7,8 +7,8 @@ namespace Example {
         // The boss generator: one of the bosses, at the point opposite the start, once scrolling
         // stops.
         public static void BossStage(params GameObject[] bosses) {
-            var generator = new GameObject("BossGenerator").AddComponent<BossGenerator>();
-            generator.Set("_boss", bosses).Set("rightPoint", Point("BossRightPoint", 7f)).Set("leftPoint", Point("BossLeftPoint", -7f));
+            new GameObject("BossGenerator").AddComponent<BossGenerator>()
+                .Set("_boss", bosses).Set("rightPoint", Point("BossRightPoint", 7f)).Set("leftPoint", Point("BossLeftPoint", -7f));
         }
 
         // Stage 1's end: once scrolling stops, its escaping chief comes out after a wait.

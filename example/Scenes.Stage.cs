@@ -43,8 +43,7 @@ namespace Example {
             Trap(3f, 6f);
             // The police chief who throws, once the scroll ends.
             new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceRBoss() })
-                .Set("rightPoint", new GameObject("RightPoint") { transform = { position = new Vector3(7.5f, 0f, 0f) } })
-                .Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-7.5f, 0f, 0f) } });
+                .Set("rightPoint", Point("RightPoint", 7.5f)).Set("leftPoint", Point("LeftPoint", -7.5f));
         }
 
         static void StageFive() {
