@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -52,7 +53,7 @@ namespace Example {
             Prefabs.UI("NextText").transform.SetParent(marker.transform);
             var draw = new GameObject("MessageDraw").AddComponent<MessageDraw>()
                 .Set("_text", Prefabs.UI("Message").GetComponent<Text>())
-                .Set("_part", Enum.Parse(typeof(MessageDraw).GetNestedType("StagePart", System.Reflection.BindingFlags.NonPublic), part));
+                .Set("_part", Enum.Parse(typeof(MessageDraw).GetNestedType("StagePart", BindingFlags.NonPublic), part));
             draw.resourceName = "Story";
             draw.interval = 0.05f;
         }

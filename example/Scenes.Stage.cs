@@ -8,7 +8,7 @@ namespace Example {
         public const float WallX = 9.4f;
 
         // Stage 1 starts on the left, with grunts from both sides.
-        static void Stage() {
+        static void StageOne() {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f));
             Generator(EnemyGenerator.LEFT, Pattern(4f, "Police_Club", 1f));

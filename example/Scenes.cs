@@ -42,7 +42,7 @@ namespace Example {
             Host.Scene("GamepadConfig", GamepadConfig);
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
-            Host.Scene("Stage_1", Stage);
+            Host.Scene("Stage_1", StageOne);
             Host.Scene("Stage_2", StageTwo);
             Host.Scene("Stage_3", StageThree);
             Host.Scene("Stage_4", StageFour);
