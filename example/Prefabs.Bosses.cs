@@ -39,8 +39,7 @@ namespace Example {
             boss.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
             boss.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 3f);
             boss.AddComponent<Animator>().runtimeAnimatorController = animator;
-            var club = new GameObject("Club");
-            club.transform.SetParent(boss.transform, false);
+            var club = Child(boss, "Club", "Untagged", 0);
             Trigger(club, new Vector2(1.2f, -0.8f), new Vector2(1f, 0.5f)).enabled = false;
             club.AddComponent<Club>();
             return boss;
