@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example {
@@ -13,9 +12,7 @@ namespace Example {
         // their label, the window size and full screen, then Save and Exit, a row each, in the
         // menu that ConfigInputModule walks.
         static void GamepadConfig() {
-            var events = new GameObject("EventSystem");
-            events.AddComponent<EventSystem>();
-            var menu = events.AddComponent<ConfigInputModule>();
+            var menu = Events<ConfigInputModule>();
             var screen = new GameObject("KeyConfig");
             var config = screen.AddComponent<KeyConfig>();
             var rows = new List<GameObject[]>();

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example {
@@ -77,9 +76,7 @@ namespace Example {
 
         // The pause menu: its overlay, label and buttons, top to bottom, on the menu's input module.
         static void Pause() {
-            var events = new GameObject("EventSystem");
-            events.AddComponent<EventSystem>();
-            events.AddComponent<CustomInputModule>();
+            Events<CustomInputModule>();
             var pause = new GameObject("PauseController").AddComponent<PauseController>();
             var label = Prefabs.UI("PauseLabel").GetComponent<Text>();
             label.text = "Pause";

@@ -120,14 +120,19 @@ namespace Example {
         // The title menu: its buttons, top to bottom, call GameStart as the scene's Buttons do.
         static void Title() {
             var start = new GameObject("GameStart").AddComponent<GameStart>();
-            var events = new GameObject("EventSystem");
-            events.AddComponent<EventSystem>();
-            events.AddComponent<CustomInputModule>();
+            Events<CustomInputModule>();
             var buttons = new (string label, Action submit)[] {
                 ("Mode A", start.ModeA), ("Mode B", start.ModeB), ("Config", start.Config), ("Manual", start.Manual), ("Exit", start.Exit),
             };
             for (int i = 0; i < buttons.Length; i++)
                 MenuButton.Create(buttons[i].label, new Vector2(0f, -60f * i), buttons[i].submit);
+        }
+
+        // A menu's event system with the input module that walks it.
+        static T Events<T>() where T : Component {
+            var events = new GameObject("EventSystem");
+            events.AddComponent<EventSystem>();
+            return events.AddComponent<T>();
         }
 
         // Mode A and mode B start the same way: the manager, then the first stage after a wait.
