@@ -5,7 +5,7 @@ namespace Example {
 
     // The bosses that a stage's BossGenerator or BossBattleScroll holds, and what they throw.
     public static partial class Prefabs {
-        public const float BossAttackLength = 0.5f, BossThrowLength = 0.6f, BossY = -1.4f;
+        const float BossAttackLength = 0.5f, BossThrowLength = 0.6f, BossY = -1.4f;
 
         // The police chief with his club: he approaches, strikes or grabs. His swing is the grunt's
         // clip, whose length stays as the grunt has it.

@@ -2,7 +2,8 @@ using UnityEngine;
 
 namespace Example {
 
-    // What the later stages hold for their bosses.
+    // What the stages hold for their bosses: the later stages' boss generator, and stage 1's
+    // escaping chief.
     public static partial class Scenes {
         // The boss generator: one of the bosses, at the point opposite the start, once scrolling
         // stops.
