@@ -8,7 +8,8 @@ namespace Example {
         public const float GroundY = -2.23f;
         const float SwingTime = 0.5f, ThrowTime = 0.4f;
 
-        // The enemies that CommonObjects keeps at hand or the generators load, with their clips' lengths.
+        // The enemies that CommonObjects keeps at hand or the generators load, with their clips'
+        // lengths, and what they and the traps throw.
         static void Enemies() {
             Host.ClipLength("Animations/BUBUKI_Police/Police@Attack", SwingTime);
             Host.ClipLength("Animations/KnifeMan/KnifeMan@UpAttack", ThrowTime);

@@ -66,7 +66,6 @@ namespace Example {
         // What a stage holds for its flow, beside the stage play: the pause menu and the trigger at its
         // end that clears it.
         static void StageFlow(string startPosition) {
-            Prefabs.Flow();
             Pause();
             // The stage ends before the wall on the side away from its start.
             var clear = new GameObject("StageClear");
