@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
@@ -20,18 +21,12 @@ namespace Example {
         static readonly string[] BGM = { "21_Koganetan_BGM" };
 
         // The input settings: pad buttons and axes, and the game's input codes.
-        public static readonly string[] PadButtons = Names("joystick button {0}", 0, 19);
+        public static readonly string[] PadButtons = Enumerable.Range(0, 20).Select(i => "joystick button " + i).ToArray();
         public static readonly string[] PadAxes = { "X Axis", "Y Axis", "3rd Axis", "4th Axis", "5th Axis", "6th Axis", "7th Axis", "8th Axis" };
         public static readonly string[] InputCodes = {
             Constants.PUNCH_BUTTON, Constants.KICK_BUTTON, Constants.ANALOG_INPUT_X, Constants.ANALOG_INPUT_Y,
             Constants.PAUSE_BUTTON, Constants.UP_BUTTON, Constants.DOWN_BUTTON, Constants.RIGHT_BUTTON, Constants.LEFT_BUTTON,
         };
-
-        static string[] Names(string format, int from, int to) {
-            var names = new string[to - from + 1];
-            for (int i = from; i <= to; i++) names[i - from] = string.Format(format, i);
-            return names;
-        }
 
         public static void Register() {
             Host.DeclareInput(PadButtons);
