@@ -5,7 +5,7 @@ namespace Example {
 
     // The bosses that a stage's BossGenerator or BossBattleScroll holds, and what they throw.
     public static partial class Prefabs {
-        public const float BossAttackLength = 0.5f, BossThrowLength = 0.6f, BossY = -1.4f;
+        const float BossAttackLength = 0.5f, BossThrowLength = 0.6f, BossY = -1.4f;
 
         // The police chief with his club: he approaches, strikes or grabs. His swing is the grunt's
         // clip, whose length stays as the grunt has it.
@@ -22,7 +22,7 @@ namespace Example {
         public static GameObject PoliceRBoss() {
             Host.ClipLength("Animations/BUBUKI_PoliceRBoss/PoliceBossR@Attack", BossAttackLength);
             Host.ClipLength("Animations/BUBUKI_PoliceRBoss/PoliceBossR@Throw", BossThrowLength);
-            Host.Prefab("Prefab/Club", ThrownClub);
+            Host.Prefab("Prefab/Club", () => ThrownClub(1));
             return Host.Prefab("Prefab/PoliceR_Boss", () => {
                 var boss = Boss("PoliceR_Boss", BossAnimator(a => Host.Event(a, "CreateThrowObject")));
                 boss.AddComponent<global::PoliceRBoss>().Set("_boss", true).Set("_onGroundY", BossY).Set("_hitPoint", 20).Set("_minScore", 10000);
@@ -39,8 +39,7 @@ namespace Example {
             boss.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
             boss.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 3f);
             boss.AddComponent<Animator>().runtimeAnimatorController = animator;
-            var club = new GameObject("Club");
-            club.transform.SetParent(boss.transform, false);
+            var club = Child(boss, "Club", "Untagged", 0);
             Trigger(club, new Vector2(1.2f, -0.8f), new Vector2(1f, 0.5f)).enabled = false;
             club.AddComponent<Club>();
             return boss;
@@ -49,10 +48,9 @@ namespace Example {
         // What the bosses' clips do: the club's collider is on while a swing plays; a throw throws
         // the club (throwClub is null for the boss without one).
         static RuntimeAnimatorController BossAnimator(Action<Animator> throwClub) {
-            Action<Animator, bool> swing = (a, on) => a.GetComponentInChildren<Club>().GetComponent<BoxCollider2D>().enabled = on;
             var animator = new RuntimeAnimatorController()
                 .State("Walk", 1f)
-                .State("Attack", BossAttackLength, a => swing(a, true), a => swing(a, false))
+                .State("Attack", BossAttackLength, a => Held(a, true), a => Held(a, false))
                 .State("Dead", 1f)
                 .Transition(null, "Dead", trigger: "dead")
                 .Transition("Walk", "Attack", boolName: "attack")
@@ -64,13 +62,6 @@ namespace Example {
         }
 
         // The club a boss throws: it spins as it flies and hurts the player.
-        static GameObject ThrownClub() {
-            var club = new GameObject("Club") { tag = "ThrowObject" };
-            club.AddComponent<SpriteRenderer>();
-            club.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
-            Trigger(club, Vector2.zero, new Vector2(0.8f, 0.8f));
-            club.AddComponent<ThrowObject>().Set("_isClub", true);
-            return club;
-        }
+        static GameObject ThrownClub(int damage) { return Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f)).Set("_isClub", true).Set("_damage", damage).gameObject; }
     }
 }

@@ -5,19 +5,9 @@ namespace Example {
 
     // The bosses of the later stages and what they throw, and stage 1's escaping chief.
     public static partial class Prefabs {
-        const float BossGroundY = -2.23f;
-
-        // A boss on the enemies' layer: its body, its animator and its script with the state
-        // pattern, HP and score its prefab holds.
+        // A boss with the HP and score its prefab holds, in a grunt's body.
         static T Boss<T>(string name, RuntimeAnimatorController animator, int hp, int score) where T : Enemy {
-            var boss = new GameObject(name) { tag = Constants.ENEMY_TAG, layer = 9 };
-            boss.AddComponent<SpriteRenderer>();
-            var body = boss.AddComponent<Rigidbody2D>();
-            body.constraints = RigidbodyConstraints2D.FreezeRotation;
-            body.gravityScale = 5f;
-            boss.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
-            boss.AddComponent<Animator>().runtimeAnimatorController = animator;
-            return boss.AddComponent<T>().Set("_hitPoint", hp).Set("_minScore", score).Set("_onGroundY", BossGroundY).Set("_boss", true);
+            return Body<T>(name, animator).Set("_hitPoint", hp).Set("_minScore", score).Set("_boss", true);
         }
 
         // The club in a boss's hand (or its kicking foot): it hurts the hero while a swing holds
@@ -26,16 +16,6 @@ namespace Example {
             var club = Child(boss, "Club", "Untagged", 9);
             Trigger(club, new Vector2(1f, 0f), new Vector2(1f, 1f)).enabled = false;
             return club.AddComponent<Club>();
-        }
-
-        static void Held(Animator a, bool held) { a.GetComponentInChildren<Club>().GetComponent<Collider2D>().enabled = held; }
-
-        static Action<Animator> Swing(Action<Animator> then) {
-            return a => {
-                Held(a, true);
-                Host.Event(a, "SwingSE");
-                then?.Invoke(a);
-            };
         }
 
         static int Count(Animator a) { return (int)Inspector.Get(a.GetComponent<Enemy>(), "_attackCount"); }
@@ -53,16 +33,6 @@ namespace Example {
                 .Transition(state, "Idle", atEnd: true);
         }
 
-        // Something a boss throws: a trigger that flies and hurts the hero.
-        static GameObject Thrown<T>(string name, Vector2 size) where T : MonoBehaviour {
-            var thrown = new GameObject(name) { tag = "ThrowObject" };
-            thrown.AddComponent<SpriteRenderer>();
-            thrown.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
-            Trigger(thrown, Vector2.zero, size);
-            thrown.AddComponent<T>();
-            return thrown;
-        }
-
         const float TsuwabukiSwing = 0.5f, TsuwabukiTeleport = 0.6f;
 
         // Tsuwabuki: up swings, a down swing that throws the club, and a teleport to the other
@@ -71,12 +41,8 @@ namespace Example {
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@UpAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@DownAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@Teleportation", TsuwabukiTeleport);
-            Host.Prefab("Prefab/Club", () => {
-                var club = Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f));
-                club.GetComponent<ThrowObject>().Set("_isClub", true).Set("_damage", 5);
-                return club;
-            });
-            Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow", null));
+            Host.Prefab("Prefab/Club", () => ThrownClub(5));
+            Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow"));
             return Host.Prefab("Prefab/Tsuwabuki", () => {
                 var animator = new RuntimeAnimatorController()
                     .State("Idle", 1f)
@@ -109,10 +75,10 @@ namespace Example {
         // falls with smoke.
         public static GameObject Matobai(bool fake = false) {
             Host.ClipLength("Animations/Matobai/Matobai@PushBackAttack", MatobaiPushBack);
-            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)));
-            Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)));
-            Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect", null));
-            Host.Prefab("Prefab/Smoke", () => Effect("Smoke", null));
+            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)).gameObject);
+            Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)).gameObject);
+            Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect"));
+            Host.Prefab("Prefab/Smoke", () => Effect("Smoke"));
             return Host.Prefab(fake ? "Prefab/Matobai_Fake" : "Prefab/Matobai", () => {
                 var animator = new RuntimeAnimatorController()
                     .State("Idle", 1f, playing: a => a.SetBool("attackCount", Count(a) > 0))
@@ -158,7 +124,7 @@ namespace Example {
         // leaves afterimages.
         public static GameObject Arabashiri() {
             Host.ClipLength("Animations/Arabashiri/Arabashiri@Throw", ArabashiriThrow);
-            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.6f)));
+            Host.Prefab("Prefab/Laser", () => Thrown<ThrowObject>("Laser", new Vector2(1.6f, 0.6f)).gameObject);
             Host.Prefab("Prefab/DiagonallyLaser", () => {
                 var laser = new GameObject("DiagonallyLaser") { tag = "ThrowObject" };
                 laser.AddComponent<LineRenderer>();
@@ -167,7 +133,7 @@ namespace Example {
                 laser.AddComponent<DiagonallyThrow>();
                 return laser;
             });
-            Host.Prefab("Prefab/Arabashiri_Fade", () => Effect("Arabashiri_Fade", null));
+            Host.Prefab("Prefab/Arabashiri_Fade", () => Effect("Arabashiri_Fade"));
             return Host.Prefab("Prefab/Arabashiri", () => {
                 var animator = new RuntimeAnimatorController()
                     .State("Idle", 1f)

@@ -3,34 +3,9 @@ using UnityEngine;
 
 namespace Example {
 
-    // The stage's prefabs: the hero, the rocket punch, the effects, the score popup and the grunt.
+    // The hero and his rocket punch.
     public static partial class Prefabs {
         public const float PunchReach = 1.2f;
-
-        // The effects and the grunt that CommonObjects keeps at hand.
-        static void Effects() {
-            Host.Prefab("Prefab/RocketShootEffect", () => Effect("RocketShootEffect", null));
-            Host.Prefab("Prefab/RocketCatchEffect", () => Effect("RocketCatchEffect", null));
-            Host.Prefab("Prefab/Police_Club", ClubMan);
-        }
-
-        // An effect that plays its clip once and goes.
-        static GameObject Effect(string name, Action<Animator> enter) {
-            var effect = new GameObject(name);
-            effect.AddComponent<SpriteRenderer>();
-            effect.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().State("Play", 0.3f, enter);
-            effect.AddComponent<OneShotEffect>();
-            return effect;
-        }
-
-        // The popup of a grunt's score, which it loads.
-        public static void ScorePopUp() {
-            Host.Prefab("Prefab/ScorePopUp", () => {
-                var popUp = UI("ScorePopUp");
-                popUp.AddComponent<global::ScorePopUp>();
-                return popUp;
-            });
-        }
 
         // The hero: its body on layer 10 with the wall checks at its feet and head, the animator,
         // the body that enemies hit and the rocket catches ("Collision", with Damage) and the

@@ -1,6 +1,6 @@
 using System;
+using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example {
@@ -52,7 +52,7 @@ namespace Example {
             Prefabs.UI("NextText").transform.SetParent(marker.transform);
             var draw = new GameObject("MessageDraw").AddComponent<MessageDraw>()
                 .Set("_text", Prefabs.UI("Message").GetComponent<Text>())
-                .Set("_part", Enum.Parse(typeof(MessageDraw).GetNestedType("StagePart", System.Reflection.BindingFlags.NonPublic), part));
+                .Set("_part", Enum.Parse(typeof(MessageDraw).GetNestedType("StagePart", BindingFlags.NonPublic), part));
             draw.resourceName = "Story";
             draw.interval = 0.05f;
         }
@@ -66,22 +66,16 @@ namespace Example {
         // What a stage holds for its flow, beside the stage play: the pause menu and the trigger at its
         // end that clears it.
         static void StageFlow(string startPosition) {
-            Prefabs.Flow();
             Pause();
             // The stage ends before the wall on the side away from its start.
             var clear = new GameObject("StageClear");
-            clear.transform.position = new Vector3(startPosition == "left" ? WallX - 1f : 1f - WallX, 0f, 0f);
-            var area = clear.AddComponent<BoxCollider2D>();
-            area.isTrigger = true;
-            area.size = new Vector2(1f, 20f);
+            Box(clear, new Vector2(startPosition == "left" ? WallX - 1f : 1f - WallX, 0f), new Vector2(1f, 20f), true);
             clear.AddComponent<StageClear>();
         }
 
         // The pause menu: its overlay, label and buttons, top to bottom, on the menu's input module.
         static void Pause() {
-            var events = new GameObject("EventSystem");
-            events.AddComponent<EventSystem>();
-            events.AddComponent<CustomInputModule>();
+            Events<CustomInputModule>();
             var pause = new GameObject("PauseController").AddComponent<PauseController>();
             var label = Prefabs.UI("PauseLabel").GetComponent<Text>();
             label.text = "Pause";

@@ -8,7 +8,7 @@ namespace Example {
         public const float WallX = 9.4f;
 
         // Stage 1 starts on the left, with grunts from both sides.
-        static void Stage() {
+        static void StageOne() {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f));
             Generator(EnemyGenerator.LEFT, Pattern(4f, "Police_Club", 1f));
@@ -43,8 +43,7 @@ namespace Example {
             Trap(3f, 6f);
             // The police chief who throws, once the scroll ends.
             new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceRBoss() })
-                .Set("rightPoint", new GameObject("RightPoint") { transform = { position = new Vector3(7.5f, 0f, 0f) } })
-                .Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-7.5f, 0f, 0f) } });
+                .Set("rightPoint", Point("RightPoint", 7.5f)).Set("leftPoint", Point("LeftPoint", -7.5f));
         }
 
         static void StageFive() {
@@ -79,7 +78,6 @@ namespace Example {
             Prefabs.Player();
             new GameObject("DebugOption").AddComponent<DebugOption>();
             Prefabs.Stage();
-            Prefabs.ScorePopUp();
             StageFlow(startPosition);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
@@ -20,18 +21,12 @@ namespace Example {
         static readonly string[] BGM = { "21_Koganetan_BGM" };
 
         // The input settings: pad buttons and axes, and the game's input codes.
-        public static readonly string[] PadButtons = Names("joystick button {0}", 0, 19);
+        public static readonly string[] PadButtons = Enumerable.Range(0, 20).Select(i => "joystick button " + i).ToArray();
         public static readonly string[] PadAxes = { "X Axis", "Y Axis", "3rd Axis", "4th Axis", "5th Axis", "6th Axis", "7th Axis", "8th Axis" };
         public static readonly string[] InputCodes = {
             Constants.PUNCH_BUTTON, Constants.KICK_BUTTON, Constants.ANALOG_INPUT_X, Constants.ANALOG_INPUT_Y,
             Constants.PAUSE_BUTTON, Constants.UP_BUTTON, Constants.DOWN_BUTTON, Constants.RIGHT_BUTTON, Constants.LEFT_BUTTON,
         };
-
-        static string[] Names(string format, int from, int to) {
-            var names = new string[to - from + 1];
-            for (int i = from; i <= to; i++) names[i - from] = string.Format(format, i);
-            return names;
-        }
 
         public static void Register() {
             Host.DeclareInput(PadButtons);
@@ -42,7 +37,7 @@ namespace Example {
             Host.Scene("GamepadConfig", GamepadConfig);
             Host.Scene("Init_A", Init);
             Host.Scene("Init_B", Init);
-            Host.Scene("Stage_1", Stage);
+            Host.Scene("Stage_1", StageOne);
             Host.Scene("Stage_2", StageTwo);
             Host.Scene("Stage_3", StageThree);
             Host.Scene("Stage_4", StageFour);
@@ -120,14 +115,19 @@ namespace Example {
         // The title menu: its buttons, top to bottom, call GameStart as the scene's Buttons do.
         static void Title() {
             var start = new GameObject("GameStart").AddComponent<GameStart>();
-            var events = new GameObject("EventSystem");
-            events.AddComponent<EventSystem>();
-            events.AddComponent<CustomInputModule>();
+            Events<CustomInputModule>();
             var buttons = new (string label, Action submit)[] {
                 ("Mode A", start.ModeA), ("Mode B", start.ModeB), ("Config", start.Config), ("Manual", start.Manual), ("Exit", start.Exit),
             };
             for (int i = 0; i < buttons.Length; i++)
                 MenuButton.Create(buttons[i].label, new Vector2(0f, -60f * i), buttons[i].submit);
+        }
+
+        // A menu's event system with the input module that walks it.
+        static T Events<T>() where T : Component {
+            var events = new GameObject("EventSystem");
+            events.AddComponent<EventSystem>();
+            return events.AddComponent<T>();
         }
 
         // Mode A and mode B start the same way: the manager, then the first stage after a wait.
