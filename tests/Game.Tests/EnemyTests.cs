@@ -164,11 +164,16 @@ namespace Game.Tests {
             Assert.False(Host.StepUntil(() => player.HP < 50, 53));
             Assert.True(Host.StepUntil(() => player.HP == 49, 3));
             var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
-            for (int i = 0; i < 15; i++) {
+            for (int i = 0; i < 14; i++) {
                 Host.Press(keys[i % keys.Length]);
                 Host.Step();
             }
+            Assert.True(player.bind);
+            Assert.False(player.punch);
+            Host.Press(KeyCode.X);
+            Host.Step();
             Assert.False(player.bind);
+            Assert.False(grabber.catchAttack);
             Assert.Equal(0, grabber.HP);
             Host.Step();
             Assert.NotNull(grabber.GetComponent<Dead>());

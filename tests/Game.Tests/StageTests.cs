@@ -262,7 +262,7 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void DamageIsScaledAndStunsThePushBackSlowsTowardTheCentreAndPressesFreeAGrab() {
+        public void DamageIsScaledAndStunsAndThePushBackSlowsTowardTheCentre() {
             var player = Ready();
             Manager.Instance.AddDamageMagnification = 0.3f;
             player.AddDamage(2);
@@ -288,23 +288,6 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => !player.pushBack, 10));
             Assert.Equal(-5f, player.Rigid.velocity.x);
             Assert.InRange(player.Position.x, 0f, 1f);
-
-            var grunt = Grunt(2f);
-            grunt.catchAttack = true;
-            CatchManager.Instance.catchEnemies.Add(grunt);
-            player.bind = true;
-            var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
-            for (int i = 0; i < 14; i++) {
-                Host.Press(keys[i % keys.Length]);
-                Host.Step();
-            }
-            Assert.True(player.bind);
-            Assert.False(player.punch);
-            Host.Press(KeyCode.X);
-            Host.Step();
-            Assert.False(player.bind);
-            Assert.False(grunt.catchAttack);
-            Assert.Empty(CatchManager.Instance.catchEnemies);
 
             player.AddDamage(100);
             Assert.Equal(0, player.HP);
