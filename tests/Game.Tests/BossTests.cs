@@ -33,15 +33,9 @@ namespace Game.Tests {
 
         static Enemy[] Enemies() { return GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.GetComponent<Enemy>()).ToArray(); }
 
-        static Enemy Grunt() {
-            var grunt = UnityEngine.Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
-            grunt.Position = new Vector3(-3f, -2.23f, 0f);
-            return grunt;
-        }
-
         // A grunt that grabs the hero.
         static Enemy Grab() {
-            var grunt = Grunt();
+            var grunt = Spawn<Enemy>("Police_Club", -3f);
             grunt.catchAttack = true;
             CatchManager.Instance.catchEnemies.Add(grunt);
             return grunt;
@@ -136,7 +130,7 @@ namespace Game.Tests {
             Host.Scene("Plain", () => Scenes.StageScene("left", 30f));
             Stage("Plain");
             var bar = BossHPBar.Instance;
-            Enemy boss = Grunt(), next = Grunt();
+            Enemy boss = Spawn<Enemy>("Police_Club", -3f), next = Spawn<Enemy>("Police_Club", -3f);
             boss.SetHP(8);
             boss.AddDamage(2);
             bar.SetBoss(boss);

@@ -6,14 +6,6 @@ using Xunit;
 namespace Game.Tests {
 
     public class EnemyTests : EngineTest {
-        // An enemy from its prefab at x on the ground, facing the hero as the generators turn it.
-        static T Spawn<T>(string prefab, float x) where T : Enemy {
-            var enemy = Object.Instantiate(CommonObjects.GetResource(prefab)).GetComponent<T>();
-            enemy.Position = new Vector3(x, Prefabs.GroundY, 0f);
-            enemy.SetDirection(x > 0f ? "right" : "left");
-            return enemy;
-        }
-
         static GameObject[] Enemies() { return GameObject.FindGameObjectsWithTag(Constants.ENEMY_TAG); }
 
         // A stage with generators on the right, the left and in the centre, from its start.

@@ -40,6 +40,14 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => FadeController.Instance.IsFullIn()));
         }
 
+        // An enemy from its prefab at x on the ground, facing the hero as the generators turn it.
+        protected static T Spawn<T>(string prefab, float x) where T : Enemy {
+            var enemy = UnityEngine.Object.Instantiate(CommonObjects.GetResource(prefab)).GetComponent<T>();
+            enemy.Position = new Vector3(x, Prefabs.GroundY, 0f);
+            enemy.SetDirection(x > 0f ? "right" : "left");
+            return enemy;
+        }
+
         // The running game on typed commands: what it printed.
         protected static string Play(string commands) {
             var output = new StringWriter();

@@ -37,14 +37,6 @@ namespace Game.Tests {
             return player;
         }
 
-        // A grunt as the generators place it, facing the hero.
-        static Enemy Grunt(float x) {
-            var enemy = UnityEngine.Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
-            enemy.Position = new Vector3(x, -2.23f, 0f);
-            enemy.SetDirection(x > 0f ? "right" : "left");
-            return enemy;
-        }
-
         static void Steps(int steps) { Host.Step(steps, 0.02f); }
 
         [Fact]
@@ -165,7 +157,7 @@ namespace Game.Tests {
         [Fact]
         public void APunchHitsTheNearestGruntAndItsDeathScoresWithAPopUp() {
             var player = Ready();
-            Enemy near = Grunt(1.5f), far = Grunt(2.2f);
+            Enemy near = Spawn<Enemy>("Police_Club", 1.5f), far = Spawn<Enemy>("Police_Club", 2.2f);
             Host.Step();
             Host.Press(KeyCode.X);
             Host.Step();
@@ -203,7 +195,7 @@ namespace Game.Tests {
         [Fact]
         public void AnAirPunchHitsEachGruntInReachOnceForThreeAndScoresMiddle() {
             var player = Ready();
-            Enemy near = Grunt(1.5f), far = Grunt(2.2f), away = Grunt(-2f);
+            Enemy near = Spawn<Enemy>("Police_Club", 1.5f), far = Spawn<Enemy>("Police_Club", 2.2f), away = Spawn<Enemy>("Police_Club", -2f);
             near.SetHP(3);
             far.SetHP(7);
             Host.Press(KeyCode.UpArrow);
@@ -240,7 +232,7 @@ namespace Game.Tests {
             Host.Step(2, 1f);
             Assert.Equal(Player.MAX_ANGER, player.Anger);
 
-            Enemy right = Grunt(3f), left = Grunt(-4f);
+            Enemy right = Spawn<Enemy>("Police_Club", 3f), left = Spawn<Enemy>("Police_Club", -4f);
             Host.Press(KeyCode.Z);
             Host.Step();
             Assert.True(player.rocketPunch);
@@ -301,7 +293,7 @@ namespace Game.Tests {
             Manager.Instance.AddScore(1200);
             Manager.Instance.Round = 3;
             player.AddDamage(10);
-            var boss = Grunt(6f);
+            var boss = Spawn<Enemy>("Police_Club", 6f);
             boss.SetHP(8);
             Host.Step();
             BossHPBar.Instance.SetBoss(boss);
