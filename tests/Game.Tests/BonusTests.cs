@@ -37,8 +37,7 @@ namespace Game.Tests {
             Host.Step(10);
             Assert.False(Text("readyText").enabled);
             Host.Played.Clear();
-            Host.Press(KeyCode.LeftArrow);
-            Host.Step();
+            Press(KeyCode.LeftArrow);
             Assert.Equal(1, Bonus.Player.Index);
             Assert.Equal("Center", Bonus.Player.NowPositionTag);
             Assert.Contains("14_Score", Host.Played);
@@ -103,8 +102,7 @@ namespace Game.Tests {
             var lit = GameObject.FindGameObjectsWithTag(Constants.PLAYER_TAG).Where(go => go.GetComponent<SpriteRenderer>().color.a == 1f);
             Assert.Equal(new[] { "Right" }, lit.Select(go => go.GetComponent<SpriteController>().tag));
             Bonus.Pause = true;
-            Host.Press(KeyCode.LeftArrow);
-            Host.Step();
+            Press(KeyCode.LeftArrow);
             Assert.Equal(0, Bonus.Player.Index);
         }
 

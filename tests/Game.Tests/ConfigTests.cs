@@ -30,11 +30,6 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => FadeController.Instance.IsFullIn()));
         }
 
-        static void Press(KeyCode key) {
-            Host.Press(key);
-            Host.Step();
-        }
-
         // Points at the entry in that row and column and clicks it.
         static void Click(int row, int column) {
             Host.Mouse(Scenes.ConfigColumnWidth * column, -Scenes.ConfigRowHeight * row);

@@ -157,13 +157,11 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => player.HP == 49, 3));
             var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
             for (int i = 0; i < 14; i++) {
-                Host.Press(keys[i % keys.Length]);
-                Host.Step();
+                Press(keys[i % keys.Length]);
             }
             Assert.True(player.bind);
             Assert.False(player.punch);
-            Host.Press(KeyCode.X);
-            Host.Step();
+            Press(KeyCode.X);
             Assert.False(player.bind);
             Assert.False(grabber.catchAttack);
             Assert.Equal(0, grabber.HP);

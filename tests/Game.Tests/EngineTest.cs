@@ -31,6 +31,12 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => Host.ActiveScene == scene, frames), "still in " + Host.ActiveScene);
         }
 
+        // Holds the key for one frame.
+        protected static void Press(KeyCode key) {
+            Host.Press(key);
+            Host.Step();
+        }
+
         // Boots, skips the logos and waits until the title has faded in.
         protected static void ToTitle() {
             Host.Boot("Logo");

@@ -171,11 +171,6 @@ namespace Game.Tests {
             Assert.True(draw == null);
         }
 
-        static void Press(KeyCode key) {
-            Host.Press(key);
-            Host.Step();
-        }
-
         [Fact]
         public void EscapePausesTheStageAndTitleLeavesIt() {
             var manager = Stage();

@@ -159,8 +159,7 @@ namespace Game.Tests {
             var player = Ready();
             Enemy near = Spawn<Enemy>("Police_Club", 1.5f), far = Spawn<Enemy>("Police_Club", 2.2f);
             Host.Step();
-            Host.Press(KeyCode.X);
-            Host.Step();
+            Press(KeyCode.X);
             Assert.True(player.punch);
             Assert.Equal(1, near.HP);
             Assert.Equal(2, far.HP);
@@ -219,8 +218,7 @@ namespace Game.Tests {
             Host.Step();
             Assert.InRange(player.Anger, 19, 21);
             Assert.Equal(player.Anger / 40f, bar.localScale.x);
-            Host.Press(KeyCode.Z);
-            Host.Step();
+            Press(KeyCode.Z);
             Assert.False(player.rocketPunch);
             Host.Step(18, 1f);
             Host.Played.Clear();
@@ -233,8 +231,7 @@ namespace Game.Tests {
             Assert.Equal(Player.MAX_ANGER, player.Anger);
 
             Enemy right = Spawn<Enemy>("Police_Club", 3f), left = Spawn<Enemy>("Police_Club", -4f);
-            Host.Press(KeyCode.Z);
-            Host.Step();
+            Press(KeyCode.Z);
             Assert.True(player.rocketPunch);
             Assert.Equal(0, player.Anger);
             var rocket = GameObject.Find("RocketPunch(Clone)");

@@ -13,21 +13,16 @@ namespace Game.Tests {
         public void KeysMoveTheSelectionAndModeAStartsOnceTheScreenIsDark() {
             ToTitle();
             Host.Played.Clear();
-            Host.Press(KeyCode.DownArrow);
-            Host.Step();
+            Press(KeyCode.DownArrow);
             Assert.Equal(1, Menu.SelectIndex);
-            Host.Press(KeyCode.UpArrow);
-            Host.Step();
-            Host.Press(KeyCode.UpArrow);
-            Host.Step();
+            Press(KeyCode.UpArrow);
+            Press(KeyCode.UpArrow);
             Assert.Equal(0, Menu.SelectIndex);
             Assert.Equal(new[] { "14_Score", "14_Score" }, Host.Played);
 
-            Host.Press(KeyCode.X);
-            Host.Step();
+            Press(KeyCode.X);
             Assert.Equal("06_Knife", Host.Played.Last());
-            Host.Press(KeyCode.DownArrow);
-            Host.Step();
+            Press(KeyCode.DownArrow);
             Assert.Equal(0, Menu.SelectIndex);
             GameObject.Find("GameStart").GetComponent<GameStart>().Manual();
             Host.Step(25);
@@ -64,11 +59,9 @@ namespace Game.Tests {
         public void ExitAsksTheApplicationToQuit() {
             ToTitle();
             for (int i = 0; i < 4; i++) {
-                Host.Press(KeyCode.DownArrow);
-                Host.Step();
+                Press(KeyCode.DownArrow);
             }
-            Host.Press(KeyCode.X);
-            Host.Step();
+            Press(KeyCode.X);
             Assert.True(Host.QuitRequested);
         }
 
