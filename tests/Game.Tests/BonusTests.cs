@@ -10,7 +10,7 @@ namespace Game.Tests {
     public class BonusTests : EngineTest {
         static BonusStageManager Bonus { get { return BonusStageManager.Instance; } }
 
-        static Text Text(string name) { return GameObject.Find(name).GetComponent<Text>(); }
+        static bool Enabled(string name) { return GameObject.Find(name).GetComponent<Text>().enabled; }
 
         static int Count(string se) { return Host.Played.Count(name => name == se); }
 
@@ -33,9 +33,9 @@ namespace Game.Tests {
         public void KnivesComeDownTheLanesAndTheBonusCountsIntoTheScore() {
             Load("Bonus_1", 3);
             Host.Step(85);
-            Assert.True(Text("readyText").enabled);
+            Assert.True(Enabled("readyText"));
             Host.Step(10);
-            Assert.False(Text("readyText").enabled);
+            Assert.False(Enabled("readyText"));
             Host.Played.Clear();
             Press(KeyCode.LeftArrow);
             Assert.Equal(1, Bonus.Player.Index);
@@ -45,21 +45,21 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => Count("15_SwingTheBat") > 0));
             Assert.True(Bonus.Target.GetCurrentAnimatorStateInfo(0).IsName("Damage"));
             Assert.True(Lit(3));
-            Assert.Equal("29000", Text("addScoreText").text);
+            Assert.Equal("29000", Text("addScoreText"));
             Assert.True(Host.StepUntil(() => Count("07_KnockDown") > 0));
             Assert.True(Lit(4));
-            Assert.True(Host.StepUntil(() => Text("finishText").enabled));
-            Assert.Equal("0", Text("timeText").text);
+            Assert.True(Host.StepUntil(() => Enabled("finishText")));
+            Assert.Equal("0", Text("timeText"));
             int misses = Count("15_SwingTheBat");
             int guards = Count("07_KnockDown");
             Assert.True(guards > 0 && Count("06_Knife") >= 3 * (misses + guards));
-            Assert.Equal((30000 - 1000 * misses).ToString(), Text("addScoreText").text);
+            Assert.Equal((30000 - 1000 * misses).ToString(), Text("addScoreText"));
             Host.Step(150);
-            Assert.False(Text("perfectText").enabled);
+            Assert.False(Enabled("perfectText"));
             Assert.Equal(0, Manager.Instance.Score);
             Host.Step(125);
             Assert.Equal(30000 - 1000 * misses, Manager.Instance.Score);
-            Assert.Equal("0", Text("addScoreText").text);
+            Assert.Equal("0", Text("addScoreText"));
             StepTo("NextStage", 120);
         }
 
@@ -81,7 +81,7 @@ namespace Game.Tests {
             PlayerPrefs.SetString(Constants.LEFT_BUTTON, "joystick button 4");
             PlayerPrefs.SetString(Constants.RIGHT_BUTTON, "joystick button 5");
             Load("Bonus_2", 6);
-            Assert.True(Host.StepUntil(() => !Text("readyText").enabled));
+            Assert.True(Host.StepUntil(() => !Enabled("readyText")));
             Host.Played.Clear();
             var moves = new (System.Action input, int index)[] {
                 (() => Host.Press(KeyCode.RightArrow), 0),
@@ -134,8 +134,8 @@ namespace Game.Tests {
             Assert.Equal(0.3f, Bonus.Enemies[0].MaxTime);
             Assert.True(Host.StepUntil(() => TimeLeft < 8.3f));
             Assert.Equal(0.2f, Bonus.Enemies[0].MaxTime);
-            Assert.True(Host.StepUntil(() => Text("perfectText").enabled));
-            Assert.Equal("50000", Text("addScoreText").text);
+            Assert.True(Host.StepUntil(() => Enabled("perfectText")));
+            Assert.Equal("50000", Text("addScoreText"));
             Assert.Contains("20_AngerMax", Host.Played);
             Assert.Equal(0, Count("15_SwingTheBat"));
             Assert.True(Count("07_KnockDown") > 5);
@@ -147,9 +147,9 @@ namespace Game.Tests {
         public void EachMissCostsAThousandUntilTheBonusIsGone() {
             OneLane("Left", "Right");
             for (int i = 0; i < 29; i++) Bonus.AddMissCount();
-            Assert.Equal("1000", Text("addScoreText").text);
+            Assert.Equal("1000", Text("addScoreText"));
             Assert.True(Host.StepUntil(() => Count("15_SwingTheBat") == 2));
-            Assert.Equal("0", Text("addScoreText").text);
+            Assert.Equal("0", Text("addScoreText"));
             StepTo("NextStage");
             Assert.Equal(0, Count("07_KnockDown"));
             Assert.Equal(0, Manager.Instance.Score);

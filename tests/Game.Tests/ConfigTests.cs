@@ -16,8 +16,6 @@ namespace Game.Tests {
         static GamepadManager Pad { get { return GamepadManager.Instance; } }
         static Dropdown WindowSize { get { return GameObject.Find("WindowSize").GetComponent<Dropdown>(); } }
 
-        static string Label(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
-
         // From the title's Config, on Windows with a pad connected, until the screen has faded in.
         static void ToConfig(bool pad = true) {
             Host.Platform(RuntimePlatform.WindowsPlayer);
@@ -39,36 +37,36 @@ namespace Game.Tests {
         [Fact]
         public void PunchTakesThePadButtonPressedOnceChosenAndExitKeepsWhatWasSaved() {
             ToConfig();
-            Assert.Equal("X Axis", Label("X"));
-            Assert.Equal("joystick button 0", Label("Punch"));
-            Assert.Equal("", Label("UpArrow"));
-            Assert.Equal("joystick button 7", Label("Pause"));
+            Assert.Equal("X Axis", Text("X"));
+            Assert.Equal("joystick button 0", Text("Punch"));
+            Assert.Equal("", Text("UpArrow"));
+            Assert.Equal("joystick button 7", Text("Pause"));
             Press(KeyCode.DownArrow);
             Press(KeyCode.DownArrow);
             Press(KeyCode.X);
-            Assert.Equal("Wait for input ...", Label("Punch"));
+            Assert.Equal("Wait for input ...", Text("Punch"));
             Assert.False(Menu.InputEnable);
             Host.Press("joystick button 3");
             Host.Step();
-            Assert.Equal("joystick button 3", Label("Punch"));
+            Assert.Equal("joystick button 3", Text("Punch"));
             Assert.True(Menu.InputEnable);
 
             Press(KeyCode.DownArrow);
             Press(KeyCode.X);
-            Assert.Equal("Wait for input ...", Label("Kick"));
+            Assert.Equal("Wait for input ...", Text("Kick"));
             Press(KeyCode.Escape);
-            Assert.Equal("joystick button 1", Label("Kick"));
+            Assert.Equal("joystick button 1", Text("Kick"));
             Assert.False(Config.setting);
             Assert.True(Menu.InputEnable);
 
             Click(12, 0);
             Assert.Equal("joystick button 3", PlayerPrefs.GetString(Constants.PUNCH_BUTTON));
             Click(9, 0);
-            Assert.Equal(("Not used", "Not used"), (Label("X"), Label("Y")));
+            Assert.Equal(("Not used", "Not used"), (Text("X"), Text("Y")));
             Click(8, 0);
             Host.Press("joystick button 5");
             Host.Step();
-            Assert.Equal("joystick button 5", Label("Pause"));
+            Assert.Equal("joystick button 5", Text("Pause"));
             Click(12, 1);
             Assert.True(Pad.useAxis);
             Assert.Equal("joystick button 7", Pad.Pair[Constants.PAUSE_BUTTON].name);
@@ -80,7 +78,7 @@ namespace Game.Tests {
         public void WithoutAPadNothingWaitsAndWithoutAManagerTheScreenGoes() {
             ToConfig(pad: false);
             Press(KeyCode.X);
-            Assert.Equal("X Axis", Label("X"));
+            Assert.Equal("X Axis", Text("X"));
             Assert.False(Config.setting);
             Assert.True(Menu.InputEnable);
 
@@ -99,12 +97,12 @@ namespace Game.Tests {
         [Fact]
         public void EachSensitivitySetsItsThresholdAndTheLabelShowsItsLevel() {
             ToConfig();
-            Assert.Equal("Sensitivity [3]", Label("ThresholdLabel"));
+            Assert.Equal("Sensitivity [3]", Text("ThresholdLabel"));
             var thresholds = new[] { 0.2f, 0.4f, 0.6f, 0.8f, 1f };
             for (int i = 0; i < thresholds.Length; i++) {
                 Click(10, i);
                 Assert.Equal(thresholds[i], Pad.AxisThreshold);
-                Assert.Equal("Sensitivity [" + (5 - i) + "]", Label("ThresholdLabel"));
+                Assert.Equal("Sensitivity [" + (5 - i) + "]", Text("ThresholdLabel"));
             }
         }
 
@@ -167,7 +165,7 @@ namespace Game.Tests {
             Assert.Equal(Constants.WINDOW_SIZE.Count, WindowSize.options.Count);
             Assert.Equal("640 × 360", WindowSize.options[0].text);
             Assert.Equal("2048 × 1152", WindowSize.options[9].text);
-            Assert.Equal("1600 × 900", Label("WindowSize"));
+            Assert.Equal("1600 × 900", Text("WindowSize"));
             var fullScreen = GameObject.Find("FullScreen").GetComponent<Toggle>();
             Click(11, 1);
             Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));

@@ -109,8 +109,6 @@ namespace Game.Tests {
             Assert.Equal(3, manager.StageNumber);
         }
 
-        static string Message { get { return GameObject.Find("Message").GetComponent<UnityEngine.UI.Text>().text; } }
-
         static void Press(int frames = 1) {
             Host.Press(KeyCode.X);
             Host.Step(frames);
@@ -125,9 +123,9 @@ namespace Game.Tests {
             var photo = GameObject.Find("ScenePhoto").GetComponent<SpriteRenderer>();
             var marker = GameObject.Find("NextMarker").GetComponent<UnityEngine.UI.Image>();
             Host.Step(12);
-            Assert.Equal("Firs", Message);
+            Assert.Equal("Firs", Text("Message"));
             Press();
-            Assert.Equal("First line.", Message);
+            Assert.Equal("First line.", Text("Message"));
             Assert.False(marker.enabled);
             Host.Step(12);
             Assert.True(marker.enabled);
@@ -136,13 +134,13 @@ namespace Game.Tests {
             Assert.Equal(new[] { "14_Score" }, Host.Played);
             Assert.Equal("Photo_1", photo.sprite.name);
             Host.Step(8);
-            Assert.Equal("Sec", Message);
+            Assert.Equal("Sec", Text("Message"));
             Host.Step(6);
-            Assert.Equal("Seco", Message);
+            Assert.Equal("Seco", Text("Message"));
             Press(2);
             Press(2);
             Assert.Equal("Photo_2", photo.sprite.name);
-            Assert.Equal("T", Message);
+            Assert.Equal("T", Text("Message"));
             Press(2);
             Press();
             Assert.Equal("Story_2", Host.ActiveScene);

@@ -281,8 +281,6 @@ namespace Game.Tests {
             player.AddDamage(100);
             Assert.Equal(0, player.HP);
         }
-    
-        static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
         [Fact]
         public void TheHudShowsTheManagersTheHerosAndTheBosssValues() {
