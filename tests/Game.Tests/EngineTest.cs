@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -58,9 +60,12 @@ namespace Game.Tests {
         }
 
         // The running game on typed commands: what it printed.
-        protected static string Play(string commands) {
+        protected static string Play(string commands) { return Play(commands.Split('\n', StringSplitOptions.RemoveEmptyEntries)); }
+
+        // The same, each command taken as the game reads it, so that a command can wait on the game.
+        protected static string Play(IEnumerable<string> commands) {
             var output = new StringWriter();
-            Console.SetIn(new StringReader(commands + "quit\n"));
+            Console.SetIn(new Commands(commands.Append("quit").GetEnumerator()));
             Console.SetOut(output);
             try {
                 Program.Main();
@@ -68,6 +73,12 @@ namespace Game.Tests {
                 Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
             }
             return output.ToString();
+        }
+
+        sealed class Commands : TextReader {
+            readonly IEnumerator<string> _commands;
+            public Commands(IEnumerator<string> commands) { _commands = commands; }
+            public override string ReadLine() { return _commands.MoveNext() ? _commands.Current : null; }
         }
 
         public void Dispose() {

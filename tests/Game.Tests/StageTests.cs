@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Example;
@@ -315,21 +316,28 @@ namespace Game.Tests {
 
         [Fact]
         public void FromTheTitleTypedCommandsWalkInScrollAndPunchAGruntDown() {
-            var output = Play("press Escape\nstep 100\npress X\nstep 500\nhold RightArrow\nstep 60\nrelease RightArrow\n"
-                + "step 84\npress X\nstep 20\npress X\nstep 2\n");
-            var printouts = output.Split("scene: ");
+            var printouts = Play(Commands()).Split("scene: ");
             Assert.StartsWith("Title", printouts[4]);
             Assert.StartsWith("Stage_1", printouts[5]);
             Assert.Contains("player: x=0.00 ScrollX=0.00 HP=50 anger=0 ready=True", printouts[5]);
             Assert.Contains("ScrollX=75.00", printouts[7]);
-            Assert.Contains("enemy: Police_Club x=1.90 HP=2", printouts[9]);
-            Assert.Contains("manager: score=0 ", printouts[9]);
-            Assert.Contains("enemy: Police_Club x=1.90 HP=1", printouts[10]);
+            Assert.Contains("enemy: Police_Club x=1.90 HP=2", printouts[^5]);
+            Assert.Contains("manager: score=0 ", printouts[^5]);
+            Assert.Contains("enemy: Police_Club x=1.90 HP=1", printouts[^4]);
             var last = printouts.Last();
             Assert.StartsWith("Stage_1", last);
             Assert.Contains("enemy: Police_Club x=2.00 HP=0", last);
             Assert.Contains("text: 100", last);
             Assert.Contains("manager: score=100 high=100 lives=2 stage=1", last);
+
+            // Steps until the grunt the stage sends stands at the hero, then punches it twice.
+            static IEnumerable<string> Commands() {
+                foreach (var command in "press Escape,step 100,press X,step 500,hold RightArrow,step 60,release RightArrow".Split(','))
+                    yield return command;
+                for (int i = 0; i < 300 && GameObject.FindWithTag("Enemy")?.GetComponent<ClubMan>().attackWait != true; i++)
+                    yield return "step";
+                foreach (var command in new[] { "press X", "step 20", "press X", "step 2" }) yield return command;
+            }
         }
     }
 }
