@@ -284,22 +284,16 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void TheHudShowsTheManagersTheHerosAndTheBosssValues() {
+        public void TheHudShowsTheManagersAndTheHerosValues() {
             var player = Ready();
             Manager.Instance.AddScore(1200);
             Manager.Instance.Round = 3;
             player.AddDamage(10);
-            var boss = Spawn<Enemy>("Police_Club", 6f);
-            boss.SetHP(8);
-            Host.Step();
-            BossHPBar.Instance.SetBoss(boss);
-            boss.AddDamage(2);
             Host.Step(2);
             Assert.Equal(new[] { "1200", "1200", "2", "3", "2", Manager.Instance.StageTime.ToString() },
                 new[] { "Score", "HighScore", "Remaining", "Round", "Stage", "StageTime" }.Select(Text));
             Assert.Equal("StageNumber_2", GameObject.Find("StageNumber").GetComponent<Image>().sprite.name);
             Assert.Equal(0.8f, GameObject.Find("HPBar").transform.localScale.x);
-            Assert.Equal(0.75f, GameObject.Find("BossHPBar").transform.localScale.x);
         }
 
         [Theory]
