@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests {
@@ -11,14 +10,7 @@ namespace Game.Tests {
     public class LateBossTests : EngineTest {
         // The stage as the game loads it, the hero ready; held right, he scrolls to its end.
         static Player End(string scene) {
-            Host.Build(() => {
-                Scenes.Persistent();
-                Scenes.Manager();
-            });
-            Host.Step();
-            SceneManager.LoadScene(scene);
-            Host.Step();
-            var player = GameObject.Find("Player").GetComponent<Player>();
+            var player = StageTests.Stage(scene);
             Assert.True(Host.StepUntil(() => player.ready, 400));
             Host.Hold(KeyCode.RightArrow);
             Assert.True(Host.StepUntil(() => !StageProperties.Instance.CanScroll, 900));
