@@ -1,18 +1,9 @@
-using Example;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests {
 
     public class DebugTests : EngineTest {
-        static Player Stage() {
-            Host.Build(Scenes.Persistent);
-            SceneManager.LoadScene("Stage_1");
-            Host.Step();
-            return GameObject.Find("Player").GetComponent<Player>();
-        }
-
         static void Click(string button) {
             Host.Click(button);
             Host.Step();
@@ -20,7 +11,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TheDebugMenuActsOnAReadyPlayer() {
-            var player = Stage();
+            var player = StageTests.Stage();
             Assert.True(Host.StepUntil(() => player.ready, 600));
             Click("Player : Add score");
             Assert.Equal(0, Manager.Instance.Score);
@@ -45,7 +36,7 @@ namespace Game.Tests {
 
         [Fact]
         public void PlayerButtonsWaitForALivingReadyPlayerOutsideSceneLoads() {
-            var player = Stage();
+            var player = StageTests.Stage();
             Click("Debug");
             Click("Player : Add score");
             Click("Player : Instance dead");
