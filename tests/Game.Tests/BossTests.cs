@@ -33,7 +33,6 @@ namespace Game.Tests {
 
         static Enemy[] Enemies() { return GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.GetComponent<Enemy>()).ToArray(); }
 
-        // A grunt that grabs the hero.
         static Enemy Grab() {
             var grunt = Spawn<Enemy>("Police_Club", -3f);
             grunt.catchAttack = true;

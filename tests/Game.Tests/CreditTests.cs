@@ -12,7 +12,6 @@ namespace Game.Tests {
         static Animator CharacterAnimator { get { return GameObject.Find("CreditCharacter").GetComponent<Animator>(); } }
         static Text PersonText { get { return GameObject.Find("CreditPerson").GetComponent<Text>(); } }
 
-        // Boots, then loads the credits scene with the manager at that round.
         static void Load(string scene, int round) {
             Host.Boot("Logo");
             Host.Step();

@@ -212,7 +212,6 @@ namespace Game.Tests {
             Assert.False(Host.StepUntil(() => Bullet() != null, 150));
         }
 
-        // A hazard's trigger at x on the hero's ground.
         static GameObject Hazard(float x) {
             var hazard = new GameObject("Hazard");
             hazard.transform.position = new Vector3(x, Player.ON_GROUND_Y, 0f);

@@ -33,10 +33,8 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => Host.ActiveScene == scene, frames), "still in " + Host.ActiveScene);
         }
 
-        // The text of the UI Text of that name.
         protected static string Text(string name) { return GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text; }
 
-        // Holds the key for one frame.
         protected static void Press(KeyCode key) {
             Host.Press(key);
             Host.Step();

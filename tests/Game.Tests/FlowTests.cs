@@ -391,7 +391,6 @@ namespace Game.Tests {
             Assert.Equal(0, manager.Remaining);
         }
 
-        // The running game on typed commands: what it printed, a line each.
         static string[] Lines(string commands) { return Play(commands).Split('\n').Select(l => l.Trim()).ToArray(); }
 
         [Fact]

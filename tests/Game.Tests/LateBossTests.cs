@@ -34,7 +34,6 @@ namespace Game.Tests {
             return Boss<T>("Boss", out player);
         }
 
-        // Steps until the boss has entered each state in turn.
         static void Through(Enemy boss, params object[] states) {
             foreach (var state in states)
                 Assert.True(Host.StepUntil(() => Inspector.Get(boss, "_nowState").Equals(state), 900), "never " + state);
