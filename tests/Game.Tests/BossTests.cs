@@ -126,8 +126,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TheBossBarIsFullAtSetBossFollowsTheBossUntilDeleteBossAndTakesOnlyWidthsInRange() {
-            Host.Scene("Plain", () => Scenes.StageScene("left", 30f));
-            Stage("Plain");
+            StageTests.Ready();
             var bar = BossHPBar.Instance;
             Enemy boss = Spawn<Enemy>("Police_Club", -3f), next = Spawn<Enemy>("Police_Club", -3f);
             boss.SetHP(8);
