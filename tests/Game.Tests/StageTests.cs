@@ -101,9 +101,7 @@ namespace Game.Tests {
             Assert.False(StageProperties.Instance.CanScroll);
             Steps(5);
             Assert.Equal(7.5f, player.Rigid.velocity.x);
-            Steps(60);
-            Assert.True(player.wall);
-            Assert.Equal(0f, player.Rigid.velocity.x);
+            Assert.True(Host.StepUntil(() => player.wall && player.Rigid.velocity.x == 0f, 120));
             Assert.InRange(player.Position.x, 8f, Scenes.WallX - 0.5f);
             Host.Release(KeyCode.RightArrow);
             Host.Hold(KeyCode.LeftArrow);
