@@ -11,8 +11,8 @@ using Xunit;
 namespace Game.Tests {
 
     public class StageTests : EngineTest {
-        // The stage after the boot scene's objects (and the manager, when the test sets its
-        // stage), faded in as the game loads it; one frame in.
+        // The stage after the boot scene's objects and the manager at that stage number, faded in
+        // as the game loads it; one frame in.
         internal static Player Stage(string scene = "Stage_1", int stage = 1) {
             Host.Build(() => {
                 Scenes.Persistent();
