@@ -6,14 +6,6 @@ using Xunit;
 namespace Game.Tests {
 
     public class EnemyTests : EngineTest {
-        // An enemy from its prefab at x on the ground, facing the hero as the generators turn it.
-        static T Spawn<T>(string prefab, float x) where T : Enemy {
-            var enemy = Object.Instantiate(CommonObjects.GetResource(prefab)).GetComponent<T>();
-            enemy.Position = new Vector3(x, Prefabs.GroundY, 0f);
-            enemy.SetDirection(x > 0f ? "right" : "left");
-            return enemy;
-        }
-
         static GameObject[] Enemies() { return GameObject.FindGameObjectsWithTag(Constants.ENEMY_TAG); }
 
         // A stage with generators on the right, the left and in the centre, from its start.
@@ -164,11 +156,14 @@ namespace Game.Tests {
             Assert.False(Host.StepUntil(() => player.HP < 50, 53));
             Assert.True(Host.StepUntil(() => player.HP == 49, 3));
             var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
-            for (int i = 0; i < 15; i++) {
-                Host.Press(keys[i % keys.Length]);
-                Host.Step();
+            for (int i = 0; i < 14; i++) {
+                Press(keys[i % keys.Length]);
             }
+            Assert.True(player.bind);
+            Assert.False(player.punch);
+            Press(KeyCode.X);
             Assert.False(player.bind);
+            Assert.False(grabber.catchAttack);
             Assert.Equal(0, grabber.HP);
             Host.Step();
             Assert.NotNull(grabber.GetComponent<Dead>());
@@ -217,7 +212,6 @@ namespace Game.Tests {
             Assert.False(Host.StepUntil(() => Bullet() != null, 150));
         }
 
-        // A hazard's trigger at x on the hero's ground.
         static GameObject Hazard(float x) {
             var hazard = new GameObject("Hazard");
             hazard.transform.position = new Vector3(x, Player.ON_GROUND_Y, 0f);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests {
@@ -11,14 +10,7 @@ namespace Game.Tests {
     public class LateBossTests : EngineTest {
         // The stage as the game loads it, the hero ready; held right, he scrolls to its end.
         static Player End(string scene) {
-            Host.Build(() => {
-                Scenes.Persistent();
-                Scenes.Manager();
-            });
-            Host.Step();
-            SceneManager.LoadScene(scene);
-            Host.Step();
-            var player = GameObject.Find("Player").GetComponent<Player>();
+            var player = StageTests.Stage(scene);
             Assert.True(Host.StepUntil(() => player.ready, 400));
             Host.Hold(KeyCode.RightArrow);
             Assert.True(Host.StepUntil(() => !StageProperties.Instance.CanScroll, 900));
@@ -42,7 +34,6 @@ namespace Game.Tests {
             return Boss<T>("Boss", out player);
         }
 
-        // Steps until the boss has entered each state in turn.
         static void Through(Enemy boss, params object[] states) {
             foreach (var state in states)
                 Assert.True(Host.StepUntil(() => Inspector.Get(boss, "_nowState").Equals(state), 900), "never " + state);

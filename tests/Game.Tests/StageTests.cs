@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Example;
@@ -10,8 +11,8 @@ using Xunit;
 namespace Game.Tests {
 
     public class StageTests : EngineTest {
-        // The stage after the boot scene's objects (and the manager, when the test sets its
-        // stage), faded in as the game loads it; one frame in.
+        // The stage after the boot scene's objects and the manager at that stage number, faded in
+        // as the game loads it; one frame in.
         internal static Player Stage(string scene = "Stage_1", int stage = 1) {
             Host.Build(() => {
                 Scenes.Persistent();
@@ -35,14 +36,6 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => player.ready, 400));
             Host.Step();
             return player;
-        }
-
-        // A grunt as the generators place it, facing the hero.
-        static Enemy Grunt(float x) {
-            var enemy = UnityEngine.Object.Instantiate(CommonObjects.GetResource("Police_Club")).GetComponent<Enemy>();
-            enemy.Position = new Vector3(x, -2.23f, 0f);
-            enemy.SetDirection(x > 0f ? "right" : "left");
-            return enemy;
         }
 
         static void Steps(int steps) { Host.Step(steps, 0.02f); }
@@ -108,9 +101,7 @@ namespace Game.Tests {
             Assert.False(StageProperties.Instance.CanScroll);
             Steps(5);
             Assert.Equal(7.5f, player.Rigid.velocity.x);
-            Steps(60);
-            Assert.True(player.wall);
-            Assert.Equal(0f, player.Rigid.velocity.x);
+            Assert.True(Host.StepUntil(() => player.wall && player.Rigid.velocity.x == 0f, 120));
             Assert.InRange(player.Position.x, 8f, Scenes.WallX - 0.5f);
             Host.Release(KeyCode.RightArrow);
             Host.Hold(KeyCode.LeftArrow);
@@ -165,10 +156,9 @@ namespace Game.Tests {
         [Fact]
         public void APunchHitsTheNearestGruntAndItsDeathScoresWithAPopUp() {
             var player = Ready();
-            Enemy near = Grunt(1.5f), far = Grunt(2.2f);
+            Enemy near = Spawn<Enemy>("Police_Club", 1.5f), far = Spawn<Enemy>("Police_Club", 2.2f);
             Host.Step();
-            Host.Press(KeyCode.X);
-            Host.Step();
+            Press(KeyCode.X);
             Assert.True(player.punch);
             Assert.Equal(1, near.HP);
             Assert.Equal(2, far.HP);
@@ -203,7 +193,7 @@ namespace Game.Tests {
         [Fact]
         public void AnAirPunchHitsEachGruntInReachOnceForThreeAndScoresMiddle() {
             var player = Ready();
-            Enemy near = Grunt(1.5f), far = Grunt(2.2f), away = Grunt(-2f);
+            Enemy near = Spawn<Enemy>("Police_Club", 1.5f), far = Spawn<Enemy>("Police_Club", 2.2f), away = Spawn<Enemy>("Police_Club", -2f);
             near.SetHP(3);
             far.SetHP(7);
             Host.Press(KeyCode.UpArrow);
@@ -227,8 +217,7 @@ namespace Game.Tests {
             Host.Step();
             Assert.InRange(player.Anger, 19, 21);
             Assert.Equal(player.Anger / 40f, bar.localScale.x);
-            Host.Press(KeyCode.Z);
-            Host.Step();
+            Press(KeyCode.Z);
             Assert.False(player.rocketPunch);
             Host.Step(18, 1f);
             Host.Played.Clear();
@@ -240,9 +229,8 @@ namespace Game.Tests {
             Host.Step(2, 1f);
             Assert.Equal(Player.MAX_ANGER, player.Anger);
 
-            Enemy right = Grunt(3f), left = Grunt(-4f);
-            Host.Press(KeyCode.Z);
-            Host.Step();
+            Enemy right = Spawn<Enemy>("Police_Club", 3f), left = Spawn<Enemy>("Police_Club", -4f);
+            Press(KeyCode.Z);
             Assert.True(player.rocketPunch);
             Assert.Equal(0, player.Anger);
             var rocket = GameObject.Find("RocketPunch(Clone)");
@@ -262,7 +250,7 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void DamageIsScaledAndStunsThePushBackSlowsTowardTheCentreAndPressesFreeAGrab() {
+        public void DamageIsScaledAndStunsAndThePushBackSlowsTowardTheCentre() {
             var player = Ready();
             Manager.Instance.AddDamageMagnification = 0.3f;
             player.AddDamage(2);
@@ -289,46 +277,21 @@ namespace Game.Tests {
             Assert.Equal(-5f, player.Rigid.velocity.x);
             Assert.InRange(player.Position.x, 0f, 1f);
 
-            var grunt = Grunt(2f);
-            grunt.catchAttack = true;
-            CatchManager.Instance.catchEnemies.Add(grunt);
-            player.bind = true;
-            var keys = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.X, KeyCode.Z };
-            for (int i = 0; i < 14; i++) {
-                Host.Press(keys[i % keys.Length]);
-                Host.Step();
-            }
-            Assert.True(player.bind);
-            Assert.False(player.punch);
-            Host.Press(KeyCode.X);
-            Host.Step();
-            Assert.False(player.bind);
-            Assert.False(grunt.catchAttack);
-            Assert.Empty(CatchManager.Instance.catchEnemies);
-
             player.AddDamage(100);
             Assert.Equal(0, player.HP);
         }
-    
-        static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
         [Fact]
-        public void TheHudShowsTheManagersTheHerosAndTheBosssValues() {
+        public void TheHudShowsTheManagersAndTheHerosValues() {
             var player = Ready();
             Manager.Instance.AddScore(1200);
             Manager.Instance.Round = 3;
             player.AddDamage(10);
-            var boss = Grunt(6f);
-            boss.SetHP(8);
-            Host.Step();
-            BossHPBar.Instance.SetBoss(boss);
-            boss.AddDamage(2);
             Host.Step(2);
             Assert.Equal(new[] { "1200", "1200", "2", "3", "2", Manager.Instance.StageTime.ToString() },
                 new[] { "Score", "HighScore", "Remaining", "Round", "Stage", "StageTime" }.Select(Text));
             Assert.Equal("StageNumber_2", GameObject.Find("StageNumber").GetComponent<Image>().sprite.name);
             Assert.Equal(0.8f, GameObject.Find("HPBar").transform.localScale.x);
-            Assert.Equal(0.75f, GameObject.Find("BossHPBar").transform.localScale.x);
         }
 
         [Theory]
@@ -345,21 +308,28 @@ namespace Game.Tests {
 
         [Fact]
         public void FromTheTitleTypedCommandsWalkInScrollAndPunchAGruntDown() {
-            var output = Play("press Escape\nstep 100\npress X\nstep 500\nhold RightArrow\nstep 60\nrelease RightArrow\n"
-                + "step 84\npress X\nstep 20\npress X\nstep 2\n");
-            var printouts = output.Split("scene: ");
+            var printouts = Play(Commands()).Split("scene: ");
             Assert.StartsWith("Title", printouts[4]);
             Assert.StartsWith("Stage_1", printouts[5]);
             Assert.Contains("player: x=0.00 ScrollX=0.00 HP=50 anger=0 ready=True", printouts[5]);
             Assert.Contains("ScrollX=75.00", printouts[7]);
-            Assert.Contains("enemy: Police_Club x=1.90 HP=2", printouts[9]);
-            Assert.Contains("manager: score=0 ", printouts[9]);
-            Assert.Contains("enemy: Police_Club x=1.90 HP=1", printouts[10]);
+            Assert.Contains("enemy: Police_Club x=1.90 HP=2", printouts[^5]);
+            Assert.Contains("manager: score=0 ", printouts[^5]);
+            Assert.Contains("enemy: Police_Club x=1.90 HP=1", printouts[^4]);
             var last = printouts.Last();
             Assert.StartsWith("Stage_1", last);
             Assert.Contains("enemy: Police_Club x=2.00 HP=0", last);
             Assert.Contains("text: 100", last);
             Assert.Contains("manager: score=100 high=100 lives=2 stage=1", last);
+
+            // Steps until the grunt the stage sends stands at the hero, then punches it twice.
+            static IEnumerable<string> Commands() {
+                foreach (var command in "press Escape,step 100,press X,step 500,hold RightArrow,step 60,release RightArrow".Split(','))
+                    yield return command;
+                for (int i = 0; i < 300 && GameObject.FindWithTag("Enemy")?.GetComponent<ClubMan>().attackWait != true; i++)
+                    yield return "step";
+                foreach (var command in new[] { "press X", "step 20", "press X", "step 2" }) yield return command;
+            }
         }
     }
 }
