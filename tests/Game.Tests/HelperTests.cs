@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -35,6 +38,27 @@ namespace Game.Tests {
             Assert.Same(GameObject.Find("Police"), CharacterManager.Instance.GetCharacter("Police"));
             Assert.Null(manager.GetCharacter("Characters"));
             Assert.Null(GameObject.Find("Other"));
+        }
+
+        [Fact]
+        public void CreateArrayRepeatsTheValueAndGetMembersLogsTheFields() {
+            Assert.Equal(new[] { 1.5f, 1.5f, 1.5f }, Common.CreateArray(3, 1.5f));
+            Assert.Empty(Common.CreateArray(0, KeyCode.X));
+            Assert.Throws<OverflowException>(() => Common.CreateArray(-1, 0));
+
+            var log = new StringWriter();
+            var error = Console.Error;
+            Console.SetError(log);
+            System.Reflection.MemberInfo[] members;
+            try {
+                members = Common.GetMembers(null, typeof(CreditPerson));
+            } finally {
+                Console.SetError(error);
+            }
+            Assert.Contains(members, m => m.Name == "In");
+            Assert.DoesNotContain(members, m => m.Name == "GetComponent");
+            var lines = log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "Members length : " + members.Length, "Name : _persons", "Name : _index", "Name : _text", "Name : _animator" }, lines);
         }
     }
 }

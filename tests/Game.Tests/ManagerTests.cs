@@ -78,5 +78,22 @@ namespace Game.Tests {
             Assert.Same(manager, Manager.Instance);
             Assert.Single(GameObject.FindGameObjectsWithTag("GameManager"));
         }
+
+        [Fact]
+        public void SettersClamp() {
+            var manager = Start();
+            manager.Round = 120;
+            Assert.Equal(99, manager.Round);
+            manager.Round = -3;
+            Assert.Equal(0, manager.Round);
+            manager.StageNumber = 0;
+            Assert.Equal(1, manager.StageNumber);
+            manager.StageNumber = 9;
+            Assert.Equal(Manager.MAX_STAGE, manager.StageNumber);
+            manager.AddDamageMagnification = -1f;
+            Assert.Equal(0f, manager.AddDamageMagnification);
+            manager.AddDamageMagnification = 3f;
+            Assert.Equal(2f, manager.AddDamageMagnification);
+        }
     }
 }
