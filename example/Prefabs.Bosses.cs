@@ -22,7 +22,6 @@ namespace Example {
         public static GameObject PoliceRBoss() {
             Host.ClipLength("Animations/BUBUKI_PoliceRBoss/PoliceBossR@Attack", BossAttackLength);
             Host.ClipLength("Animations/BUBUKI_PoliceRBoss/PoliceBossR@Throw", BossThrowLength);
-            Host.Prefab("Prefab/Club", () => ThrownClub(1));
             return Host.Prefab("Prefab/PoliceR_Boss", () => {
                 var boss = Boss("PoliceR_Boss", BossAnimator(a => Host.Event(a, "CreateThrowObject")));
                 boss.AddComponent<global::PoliceRBoss>().Set("_boss", true).Set("_onGroundY", BossY).Set("_hitPoint", 20).Set("_minScore", 10000);
@@ -60,8 +59,5 @@ namespace Example {
                 .Transition("Walk", "Throw", boolName: "throw")
                 .Transition("Throw", "Walk", boolName: "throw", boolValue: false);
         }
-
-        // The club a boss throws: it spins as it flies and hurts the player.
-        static GameObject ThrownClub(int damage) { return Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f)).Set("_isClub", true).Set("_damage", damage).gameObject; }
     }
 }

@@ -20,7 +20,8 @@ namespace Example {
             Host.Prefab("Prefab/PoliceR_Catch", () => CatchMan("PoliceR_Catch", 3, 300, 2));
             Host.Prefab("Prefab/KnifeMan", KnifeMan);
             Host.Prefab("Prefab/Knife", () => Thrown<ThrowObject>("Knife", new Vector2(0.8f, 0.2f)).gameObject);
-            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.8f, 0.2f)).Set("_damage", 2).gameObject);
+            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)).gameObject);
+            Host.Prefab("Prefab/Club", () => Thrown<ThrowObject>("Club", new Vector2(0.8f, 0.8f)).Set("_isClub", true).gameObject);
         }
 
         // A grunt with the values its prefab holds; its clips' states end in its death.

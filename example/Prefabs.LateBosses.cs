@@ -41,7 +41,6 @@ namespace Example {
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@UpAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@DownAttack", TsuwabukiSwing);
             Host.ClipLength("Animations/Tsuwabuki/Tsuwabuki@Teleportation", TsuwabukiTeleport);
-            Host.Prefab("Prefab/Club", () => ThrownClub(5));
             Host.Prefab("Prefab/Tsuwabuki_Shadow", () => Effect("Tsuwabuki_Shadow"));
             return Host.Prefab("Prefab/Tsuwabuki", () => {
                 var animator = new RuntimeAnimatorController()
@@ -75,7 +74,6 @@ namespace Example {
         // falls with smoke.
         public static GameObject Matobai(bool fake = false) {
             Host.ClipLength("Animations/Matobai/Matobai@PushBackAttack", MatobaiPushBack);
-            Host.Prefab("Prefab/Bullet", () => Thrown<ThrowObject>("Bullet", new Vector2(0.6f, 0.8f)).gameObject);
             Host.Prefab("Prefab/DiagonallyBullet", () => Thrown<DiagonallyBullet>("DiagonallyBullet", new Vector2(0.5f, 0.2f)).gameObject);
             Host.Prefab("Prefab/BulletShootEffect", () => Effect("BulletShootEffect"));
             Host.Prefab("Prefab/Smoke", () => Effect("Smoke"));
