@@ -19,12 +19,20 @@ namespace Example {
             StageScene("left", 100f);
             Generator(EnemyGenerator.RIGHT, Pattern(2f, "Police_Club", 1f, 3f), Pattern(6f, "Police_Catch", 2f));
             Generator(EnemyGenerator.LEFT, Pattern(5f, "Police_Catch", 1f));
-            // The police chiefs, one a visit, come in with the last of the scroll.
+            // The police chief with his club comes as a grunt comes, by his prefab's name.
+            Prefabs.PoliceBoss();
+            Generator(EnemyGenerator.RIGHT, Pattern(10f, "Police_Boss", 1f));
+            LeadIn(Prefabs.PoliceRBoss());
+        }
+
+        // The lead-in's bosses, one a visit, come in with the last of the scroll; the stand-in
+        // shows the first until the lead-in picks the visit's.
+        public static void LeadIn(params GameObject[] bosses) {
             var stand = new GameObject("BossObject");
-            stand.AddComponent<SpriteRenderer>();
+            stand.AddComponent<SpriteRenderer>().sprite = bosses[0].GetComponent<SpriteRenderer>().sprite;
             stand.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
             var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
-            scroll.bossPrefab = new[] { Prefabs.PoliceBoss(), Prefabs.PoliceRBoss() };
+            scroll.bossPrefab = bosses;
             scroll.bossObject = stand;
             scroll.bossObjectX = 8.5f;
         }

@@ -10,7 +10,7 @@ namespace Game.Tests {
 
     public class BossTests : EngineTest {
         // The stage as the game loads it (with the lead-in's saved order of bosses), the hero ready.
-        static Player Stage(string scene, string pattern = "") {
+        static Player Stage(string scene, string pattern = "", string wave = null) {
             Host.Build(() => {
                 Scenes.Persistent();
                 Scenes.Manager();
@@ -23,8 +23,8 @@ namespace Game.Tests {
             SceneManager.LoadScene(scene);
             FadeController.Instance.FadeIn();
             Host.Step();
-            // The fight alone: the stage's waves and traps are left out.
-            foreach (var go in Host.Objects.Where(go => go.GetComponent<EnemyGenerator>() != null || go.GetComponent<Trap>() != null))
+            // The fight alone: the stage's waves (but the one that brings wave) and traps are left out.
+            foreach (var go in Host.Objects.Where(go => go.GetComponent<EnemyGenerator>()?.data.Any(d => d.enemys.Contains(wave)) == false || go.GetComponent<Trap>() != null))
                 UnityEngine.Object.Destroy(go);
             var player = GameObject.Find("Player").GetComponent<Player>();
             Assert.True(Host.StepUntil(() => player.ready, 400));
@@ -80,7 +80,11 @@ namespace Game.Tests {
 
         [Fact]
         public void NearTheEndTheLeadInScrollsTheHeroAndTheStandInThenBringsTheVisitsBossShuffledOnceARound() {
-            var player = Stage("Stage_2");
+            Host.Scene("LeadIn", () => {
+                Scenes.StageScene("left", 100f);
+                Scenes.LeadIn(Prefabs.PoliceBoss(), Prefabs.PoliceRBoss());
+            });
+            var player = Stage("LeadIn");
             string left = PlayerPrefs.GetString("BPattern0");
             Assert.Contains(left, new[] { "0", "1" });
             var stand = GameObject.Find("BossObject");
@@ -115,11 +119,11 @@ namespace Game.Tests {
             Assert.True(boss.Scale.x < 0f);
 
             // The next visit takes the boss left; the one after shuffles anew.
-            SceneManager.LoadScene("Stage_2");
+            SceneManager.LoadScene("LeadIn");
             Host.Step(2);
             Assert.Equal(left == "0" ? "Police_Boss" : "PoliceR_Boss", GameObject.Find("BossObject").GetComponent<SpriteRenderer>().sprite.name);
             Assert.Equal("", PlayerPrefs.GetString("BPattern0"));
-            SceneManager.LoadScene("Stage_2");
+            SceneManager.LoadScene("LeadIn");
             Host.Step(2);
             Assert.Equal(1, PlayerPrefs.GetString("BPattern0").Length);
         }
@@ -153,12 +157,13 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void TheChiefApproachesGrabsAndDrainsTillStruggledFreeStrikesBacksOffAndFallsToPunchesAsAGrunt() {
-            var player = Stage("Stage_2", "01");
-            Host.Hold(KeyCode.RightArrow);
-            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 200));
-            Host.Release(KeyCode.RightArrow);
+        public void TheChiefComesInStageTwosWavesGrabsAndDrainsTillStruggledFreeStrikesBacksOffAndFallsToPunchesAsAGrunt() {
+            var player = Stage("Stage_2", wave: "Police_Boss");
+            // The lead-in holds the chief who throws, whose death ends the stage.
+            Assert.Equal("PoliceR_Boss", GameObject.Find("BossObject").GetComponent<SpriteRenderer>().sprite.name);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 800));
             var boss = (PoliceBoss)Enemies()[0];
+            Assert.Equal("Police_Boss", boss.name);
             var flags = new[] { "attackWait", "attack", "catchWait", "catchAttack", "back", "backAfterWait" };
             Assert.True(Host.StepUntil(() => player.bind, 300));
             int hp = player.HP;
@@ -173,7 +178,6 @@ namespace Game.Tests {
             Assert.Equal(5000, Manager.Instance.Score);
             Assert.NotNull(GameObject.Find("ScorePopUp(Clone)"));
             Assert.DoesNotContain("04_Dead", Host.Played);
-            Assert.Equal(0f, BossHPBar.Instance.transform.localScale.x);
             Assert.True(Host.StepUntil(() => boss == null, 200));
         }
 
