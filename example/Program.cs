@@ -17,6 +17,8 @@ namespace Example {
 
         public static void Main() {
             Host.Reset();
+            // The engine seeds its random numbers afresh at each launch; the tests keep seed 0.
+            UnityEngine.Random.InitState(Environment.TickCount);
             Scenes.Register();
             // A pad is connected: the commands give its buttons and axes.
             Host.Pads("Gamepad");

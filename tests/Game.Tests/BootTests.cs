@@ -100,5 +100,13 @@ namespace Game.Tests {
             scenes = scenes.Where((scene, i) => i == 0 || scenes[i - 1] != scene).ToList();
             Assert.Equal(new[] { "Logo", "Title", "Manual", "Title", "Init_A" }, scenes);
         }
+
+        [Fact]
+        public void EachLaunchSeedsTheRandomNumbersAfreshNotAsTheTestsDo() {
+            Play("");
+            int drawn = UnityEngine.Random.Range(0, int.MaxValue);
+            UnityEngine.Random.InitState(0);
+            Assert.NotEqual(UnityEngine.Random.Range(0, int.MaxValue), drawn);
+        }
     }
 }
