@@ -21,14 +21,15 @@ namespace Example {
             Generator(EnemyGenerator.LEFT, Pattern(5f, "Police_Catch", 1f));
             // The police chief with his club comes as a grunt comes, by his prefab's name.
             Prefabs.PoliceBoss();
-            Generator(EnemyGenerator.RIGHT, Pattern(10f, "Police_Boss", 1f));
+            Generator(EnemyGenerator.RIGHT, Pattern(4f, "Police_Boss", 2f));
             LeadIn(Prefabs.PoliceRBoss());
         }
 
         // The lead-in's bosses, one a visit, come in with the last of the scroll; the stand-in
-        // shows the first until the lead-in picks the visit's.
+        // shows the first, at its height, until the lead-in picks the visit's.
         public static void LeadIn(params GameObject[] bosses) {
             var stand = new GameObject("BossObject");
+            stand.transform.position = bosses[0].transform.position;
             stand.AddComponent<SpriteRenderer>().sprite = bosses[0].GetComponent<SpriteRenderer>().sprite;
             stand.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
             var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();

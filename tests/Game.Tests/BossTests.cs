@@ -159,11 +159,10 @@ namespace Game.Tests {
         [Fact]
         public void TheChiefComesInStageTwosWavesGrabsAndDrainsTillStruggledFreeStrikesBacksOffAndFallsToPunchesAsAGrunt() {
             var player = Stage("Stage_2", wave: "Police_Boss");
-            // The lead-in holds the chief who throws, whose death ends the stage.
-            Assert.Equal("PoliceR_Boss", GameObject.Find("BossObject").GetComponent<SpriteRenderer>().sprite.name);
             Assert.True(Host.StepUntil(() => Enemies().Length == 1, 800));
             var boss = (PoliceBoss)Enemies()[0];
             Assert.Equal("Police_Boss", boss.name);
+            UnityEngine.Object.Destroy(GameObject.Find("EnemyGenerator"));
             var flags = new[] { "attackWait", "attack", "catchWait", "catchAttack", "back", "backAfterWait" };
             Assert.True(Host.StepUntil(() => player.bind, 300));
             int hp = player.HP;
@@ -179,6 +178,14 @@ namespace Game.Tests {
             Assert.NotNull(GameObject.Find("ScorePopUp(Clone)"));
             Assert.DoesNotContain("04_Dead", Host.Played);
             Assert.True(Host.StepUntil(() => boss == null, 200));
+            Assert.False(Manager.Instance.BossBattle);
+
+            // The stage ends in the lead-in's chief who throws.
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 300));
+            var last = (PoliceRBoss)Enemies()[0];
+            Fight(player, last, () => last.HP == 0, true);
+            Assert.True(Host.StepUntil(() => GameObject.Find("StageClear(Clone)") != null, 200));
         }
 
         [Fact]
