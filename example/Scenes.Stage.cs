@@ -26,11 +26,11 @@ namespace Example {
         }
 
         // The lead-in's bosses, one a visit, come in with the last of the scroll; the stand-in
-        // shows the first, at its height, until the lead-in picks the visit's.
+        // stands at the first one's height until the lead-in picks the visit's.
         public static void LeadIn(params GameObject[] bosses) {
             var stand = new GameObject("BossObject");
             stand.transform.position = bosses[0].transform.position;
-            stand.AddComponent<SpriteRenderer>().sprite = bosses[0].GetComponent<SpriteRenderer>().sprite;
+            stand.AddComponent<SpriteRenderer>();
             stand.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
             var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
             scroll.bossPrefab = bosses;

@@ -9,13 +9,12 @@ using Xunit;
 namespace Game.Tests {
 
     public class BossTests : EngineTest {
-        // The stage as the game loads it (with the lead-in's saved order of bosses), the hero ready.
-        static Player Stage(string scene, string pattern = "", string wave = null) {
+        // The stage as the game loads it, the hero ready.
+        static Player Stage(string scene, string wave = null) {
             Host.Build(() => {
                 Scenes.Persistent();
                 Scenes.Manager();
             });
-            PlayerPrefs.SetString("BPattern0", pattern);
             Manager.Instance.StageNumber = 2;
             Host.Step();
             FadeController.Instance.FadeOut();
@@ -158,7 +157,7 @@ namespace Game.Tests {
 
         [Fact]
         public void TheChiefComesInStageTwosWavesGrabsAndDrainsTillStruggledFreeStrikesBacksOffAndFallsToPunchesAsAGrunt() {
-            var player = Stage("Stage_2", wave: "Police_Boss");
+            var player = Stage("Stage_2", "Police_Boss");
             Assert.True(Host.StepUntil(() => Enemies().Length == 1, 800));
             var boss = (PoliceBoss)Enemies()[0];
             Assert.Equal("Police_Boss", boss.name);
