@@ -332,7 +332,7 @@ public class MessageDraw : MonoBehaviour
         {
             XmlElement item = list[i] as XmlElement;
             _intervalData[i] = default(XML_DATA.Interval);
-            _intervalData[i].speed = float.Parse(item.GetAttribute("speed"));
+            _intervalData[i].speed = float.Parse(item.GetAttribute("speed"), System.Globalization.CultureInfo.InvariantCulture);
             _intervalData[i].messageNum = int.Parse(item.GetAttribute("messageNum"));
             // timing is the 1-based character position where the new speed begins.
             _intervalData[i].timing = int.Parse(item.GetAttribute("timing"));

@@ -28,10 +28,12 @@ public class ScaleChangeEffect : MonoBehaviour
 	private void Awake()
 	{
 		// The scale starts at zero so the effect grows from nothing when scaling is on. If scaling
-		// is off, it stays invisible at zero scale.
+		// is off, it keeps its own scale.
 		_transform = this.transform;
 		// 初期化
-		_transform.localScale = new Vector3(0, 0, 1);
+		if (_canChangeScale) {
+			_transform.localScale = new Vector3(0, 0, 1);
+		}
 	}
 
 	/// <summary>

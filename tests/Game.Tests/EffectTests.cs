@@ -6,12 +6,13 @@ using Xunit;
 namespace Game.Tests {
 
     public class EffectTests : EngineTest {
-        static T Build<T>(string name, System.Action<GameObject> add = null) where T : Component {
+        static T Build<T>(string name, System.Action<GameObject> add = null, System.Action<T> set = null) where T : Component {
             T component = null;
             Host.Build(() => {
                 var go = new GameObject(name);
                 add?.Invoke(go);
                 component = go.AddComponent<T>();
+                set?.Invoke(component);
             });
             return component;
         }
@@ -39,7 +40,8 @@ namespace Game.Tests {
 
         [Fact]
         public void FadingSpritesGrowAndClearOverTheirTimeThenGo() {
-            var scale = Build<ScaleChangeEffect>("Scale", Sprite).Set("_maxScale", 2f).Set("_canChangeScale", true);
+            var scale = Build<ScaleChangeEffect>("Scale", Sprite, s => s.Set("_maxScale", 2f).Set("_canChangeScale", true));
+            var still = Build<ScaleChangeEffect>("Still", Sprite);
             var fade = Build<FadeEffect>("Fade", Sprite).Set("_maxTime", 1f);
             var bare = Build<FadeEffect>("Bare").Set("_maxTime", 1f);
             Assert.Equal(0f, scale.transform.localScale.x);
@@ -47,11 +49,13 @@ namespace Game.Tests {
             Assert.True(bare == null);
             Assert.Equal(1f, scale.transform.localScale.x, 1);
             Assert.Equal(0.5f, scale.GetComponent<SpriteRenderer>().color.a, 1);
+            Assert.Equal(new Vector3(1f, 1f, 1f), still.transform.localScale);
+            Assert.Equal(0.5f, still.GetComponent<SpriteRenderer>().color.a, 1);
             Assert.Equal(0.5f, fade.GetComponent<SpriteRenderer>().color.a, 1);
             Host.Step(28);
             Assert.True(scale != null && fade != null);
             Host.Step(4);
-            Assert.True(scale == null && fade == null);
+            Assert.True(scale == null && fade == null && still == null);
         }
 
         [Fact]

@@ -118,8 +118,15 @@ namespace Game.Tests {
         public void TheStoryTypesItsLinesAndGoesOnToTheStage() {
             var manager = Stage();
             manager.StageNumber = 2;
-            SceneManager.LoadScene("Story_2");
-            Host.Step(2);
+            // The story's speeds are read where a comma marks decimals.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try {
+                SceneManager.LoadScene("Story_2");
+                Host.Step(2);
+            } finally {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             var photo = GameObject.Find("ScenePhoto").GetComponent<SpriteRenderer>();
             var marker = GameObject.Find("NextMarker").GetComponent<UnityEngine.UI.Image>();
             Host.Step(12);
