@@ -59,6 +59,7 @@ public class BoardAction : MonoBehaviour
         _direction = 1;
         _state = set;
         _timer = 0;
+        _count = 0;
         // Each action starts from the resting position, so a new action can interrupt the previous
         // one without drifting.
         transform.position = _initPosition;
@@ -111,7 +112,7 @@ public class BoardAction : MonoBehaviour
         {
             // 処理を終了.
             _state = ACTION_TAG.STOP;
-            // Reset _count here, because StartAction does not clear it.
+            // Reset _count here, so that the next shake starts from its first swing.
             transform.position = _initPosition;
             _timer = 0;
             _count = 0;

@@ -46,9 +46,10 @@ public class FadeEffect : MonoBehaviour
         }
 
         // 残り時間を元に透明値を決める
-        this._color.a = this._timer / this._maxTime;
+        Color color = this._color;
+        color.a *= this._timer / this._maxTime;
 
         // 色情報を代入
-        this._renderer.color = this._color;
+        this._renderer.color = color;
     }
 }

@@ -110,6 +110,7 @@ public class MessageDraw : MonoBehaviour
 
         // 最初の文章を生成.
         CreateOneMessage();
+        ChangeScenePhoto();
 
         switch (_part)
         {
