@@ -202,6 +202,10 @@ public class BossBattleScroll : MonoBehaviour {
 			Time.timeScale = 0f;
 			return; 
 		}
+		// Null object get.
+		if (bossObject == null) {
+			bossObject = GameObject.Find("BossObject");
+		}
 		Vector3 vec = bossObject.transform.position;
 		// Change direction.
 		switch (dir) {

@@ -235,8 +235,8 @@ namespace Game.Tests {
                 var stand = new GameObject("BossObject");
                 stand.AddComponent<Rigidbody2D>();
                 var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
+                // The stand-in is left unassigned: the lead-in finds it by its name.
                 scroll.bossPrefab = new[] { Prefabs.PoliceRBoss() };
-                scroll.bossObject = stand;
                 new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceBoss() })
                     .Set("rightPoint", stand).Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-6f, 0f, 0f) } });
             });
