@@ -318,6 +318,7 @@ public class PoliceRBoss : Enemy
         {
             return;
         }
+        _timer = 0;
         _waitTimer = 0;
         _waitTime = 0.3f;
         catchWait = false;

@@ -229,6 +229,27 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TheThrowingChiefsCatchWaitThatTimesOutLeavesTheNextItsWholeWait() {
+            var player = Stage("Stage_4");
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 200));
+            Host.Release(KeyCode.RightArrow);
+            var boss = (PoliceRBoss)Enemies()[0];
+            // The hero far off at the left wall: each catch wait after the chief backs off ends untouched.
+            Host.Hold(KeyCode.LeftArrow);
+            for (int i = 0; i < 2; i++) {
+                Assert.True(Host.StepUntil(() => boss.backAfterWait, 300));
+                Assert.True(Host.StepUntil(() => !boss.backAfterWait, 100));
+                boss.catchWait = true;
+                float wait = (float)Inspector.Get(boss, "_waitTime");
+                int frames = 0;
+                for (; boss.catchWait && frames < 100; frames++) Host.Step();
+                Assert.InRange(frames, wait * 60f, wait * 60f + 1f);
+                Assert.False(player.bind);
+            }
+        }
+
+        [Fact]
         public void FromARightStartTheGeneratorAndTheLeadInBringTheirBossesOnTheLeftFacingRight() {
             Host.Scene("Right", () => {
                 Scenes.StageScene("right", 30f);
