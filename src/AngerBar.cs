@@ -99,8 +99,8 @@ public class AngerBar : MonoBehaviour
     {
         try
         {
-            // GameObject.Find returns null when Player is absent, which throws a
-            // NullReferenceException that neither catch handles.
+            // GameObject.Find returns null when Player is absent; the NullReferenceException is
+            // caught below and the lookup is tried again next frame.
             _player = GameObject.Find("Player").GetComponent<Player>();
         }
         catch (MissingReferenceException e)
@@ -108,6 +108,10 @@ public class AngerBar : MonoBehaviour
             Custom.Debug.Log(e);
         }
         catch (MissingComponentException e)
+        {
+            Custom.Debug.Log(e);
+        }
+        catch (NullReferenceException e)
         {
             Custom.Debug.Log(e);
         }

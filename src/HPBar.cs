@@ -105,6 +105,10 @@ public class HPBar: MonoBehaviour
         {
             Custom.Debug.Log(e);
         }
+        catch (NullReferenceException e)
+        {
+            Custom.Debug.Log(e);
+        }
     }
 
     //==================================================================== 
