@@ -229,14 +229,35 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void TheThrowingChiefsCatchWaitThatTimesOutLeavesTheNextItsWholeWait() {
+            var player = Stage("Stage_4");
+            Host.Hold(KeyCode.RightArrow);
+            Assert.True(Host.StepUntil(() => Enemies().Length == 1, 200));
+            Host.Release(KeyCode.RightArrow);
+            var boss = (PoliceRBoss)Enemies()[0];
+            // The hero far off at the left wall: each catch wait after the chief backs off ends untouched.
+            Host.Hold(KeyCode.LeftArrow);
+            for (int i = 0; i < 2; i++) {
+                Assert.True(Host.StepUntil(() => boss.backAfterWait, 300));
+                Assert.True(Host.StepUntil(() => !boss.backAfterWait, 100));
+                boss.catchWait = true;
+                float wait = (float)Inspector.Get(boss, "_waitTime");
+                int frames = 0;
+                for (; boss.catchWait && frames < 100; frames++) Host.Step();
+                Assert.InRange(frames, wait * 60f, wait * 60f + 1f);
+                Assert.False(player.bind);
+            }
+        }
+
+        [Fact]
         public void FromARightStartTheGeneratorAndTheLeadInBringTheirBossesOnTheLeftFacingRight() {
             Host.Scene("Right", () => {
                 Scenes.StageScene("right", 30f);
                 var stand = new GameObject("BossObject");
                 stand.AddComponent<Rigidbody2D>();
                 var scroll = new GameObject("BossBattleScroll").AddComponent<BossBattleScroll>();
+                // The stand-in is left unassigned: the lead-in finds it by its name.
                 scroll.bossPrefab = new[] { Prefabs.PoliceRBoss() };
-                scroll.bossObject = stand;
                 new GameObject("BossGenerator").AddComponent<BossGenerator>().Set("_boss", new[] { Prefabs.PoliceBoss() })
                     .Set("rightPoint", stand).Set("leftPoint", new GameObject("LeftPoint") { transform = { position = new Vector3(-6f, 0f, 0f) } });
             });
