@@ -509,8 +509,8 @@ public class BonusStageManager : MonoBehaviour
                         _addScore = 999999 - Manager.Instance.Score;
                     }
 
-                    // 1秒データを移行する規定値をフレームレートで割る.
-                    _oneAddScore = _addScore / (Application.targetFrameRate * _MAX_RESULT_TIME);
+                    // 1秒データを移行する規定値をフレームレートで割る(未設定なら60、1フレーム最低1点).
+                    _oneAddScore = Mathf.Max(1, _addScore / ((Application.targetFrameRate > 0 ? Application.targetFrameRate : _EDITOR_FRAME_RATE) * _MAX_RESULT_TIME));
                 }
                 break;
 

@@ -143,6 +143,17 @@ namespace Game.Tests {
             Assert.Equal(Manager.MAX_SCORE, Manager.Instance.Score);
         }
 
+        [Theory]
+        [InlineData(999950, 60)]
+        [InlineData(0, -1)]
+        public void TheTallyEndsForABonusOfAFewPointsUnderTheCapAndWithoutAFrameRate(int score, int frameRate) {
+            OneLane("Right");
+            Manager.Instance.AddScore(score);
+            Application.targetFrameRate = frameRate;
+            StepTo("NextStage");
+            Assert.Equal(System.Math.Min(score + 50000, Manager.MAX_SCORE), Manager.Instance.Score);
+        }
+
         [Fact]
         public void EachMissCostsAThousandUntilTheBonusIsGone() {
             OneLane("Left", "Right");
