@@ -190,6 +190,9 @@ public class BonusStageManager : MonoBehaviour
     /// </summary>
     public void AddMissCount()
     {
+        // ミス数を加算する.
+        _missCount++;
+
         // 0よりスコアが少ないなら処理しない.
         if (_addScore <= 0)
         {
