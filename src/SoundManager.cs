@@ -60,7 +60,7 @@ public class SoundManager : MonoBehaviour {
 			// SE volume in mixer dB: above 20 becomes 0 and below -40 becomes -80, so -50 gives
 			// -80 and 25 gives 0.
 			_seVolume = value > 20 ? 0 : value < -40 ? -80 : value;
-			// While muted only the stored value changes; it is not written to the mixer.
+			// While muted only the stored value changes; unmuting writes it to the mixer.
 			if(_masterMute)
 				return;
 			_mixer.SetFloat (SE_VOLUME_NAME, _seVolume);
@@ -103,7 +103,11 @@ public class SoundManager : MonoBehaviour {
 				// as it was.
 				_mixer.SetFloat (MASTER_VOLUME_NAME, -80);
 			} else {
+				// Volumes changed while muted were only stored; they reach the mixer now.
 				_mixer.SetFloat (MASTER_VOLUME_NAME, 0);
+				_mixer.SetFloat (SE_VOLUME_NAME, _seVolume);
+				_mixer.SetFloat (BGM_VOLUME_NAME, _bgmVolume);
+				_mixer.SetFloat (VOICE_VOLUME_NAME, _voiceVolume);
 			}
 		}
 	}

@@ -88,6 +88,7 @@ namespace Game.Tests {
             Assert.Equal(-10f, Mixer(mixer, SoundManager.SE_VOLUME_NAME));
             sound.Mute = false;
             Assert.Equal(0f, Mixer(mixer, SoundManager.MASTER_VOLUME_NAME));
+            Assert.Equal(-20f, Mixer(mixer, SoundManager.SE_VOLUME_NAME));
         }
 
         [Fact]
