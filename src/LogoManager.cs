@@ -38,6 +38,8 @@ public class LogoManager : MonoBehaviour {
 		if (_logo.Length <= 0) {
 			// Load to title.
 			SceneManager.LoadScene("Title");
+			// No Update until the title loads: there is no step to run.
+			enabled = false;
 			return;
 		}
 		// Sprite object.

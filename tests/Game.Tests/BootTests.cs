@@ -83,8 +83,6 @@ namespace Game.Tests {
 
         [Fact]
         public void WithoutLogosTheTitleLoadsAtOnce() {
-            // Awake leaves Update nothing to run in the frame before the title loads.
-            expectErrors = true;
             Host.Build(() => new GameObject("LogoManager").AddComponent<LogoManager>().Set("_logo", new Sprite[0]));
             Host.Step();
             Assert.Equal("Title", Host.ActiveScene);
