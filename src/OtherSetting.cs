@@ -51,7 +51,7 @@ public class OtherSetting : MonoBehaviour {
     private void InitializeGamepadSetting() {
 
 
-        // Only Windows and macOS get gamepad defaults; on other platforms nothing is written here.
+        // Only Windows and macOS get gamepad defaults; other platforms get only the build-number key.
         switch ( Application.platform ) {
 
             case RuntimePlatform.WindowsPlayer:
@@ -142,6 +142,17 @@ public class OtherSetting : MonoBehaviour {
                     _canSave = true;
                 }
 
+                if ( !PlayerPrefs.HasKey( Constants.BUILD_NUMBER ) ) { // キー
+                    PlayerPrefs.SetString( Constants.BUILD_NUMBER, "__________" );
+                    _canSave = true;
+                }
+
+                break;
+
+            default:
+
+                // Other platforms get no pad defaults, but the key is still written so the next
+                // launch keeps the saved preferences.
                 if ( !PlayerPrefs.HasKey( Constants.BUILD_NUMBER ) ) { // キー
                     PlayerPrefs.SetString( Constants.BUILD_NUMBER, "__________" );
                     _canSave = true;

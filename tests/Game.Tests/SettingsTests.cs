@@ -63,6 +63,7 @@ namespace Game.Tests {
             Assert.Equal("5", PlayerPrefs.GetString("WindowSize"));
 
             Restart();
+            PlayerPrefs.DeleteAll();
             Host.Display(600, 300, 600, 300, true);
             Launch();
             Assert.Equal((640, 360), (Screen.width, Screen.height));
