@@ -38,6 +38,7 @@ public class AspectController : MonoBehaviour {
 			// Time off.
 			Time.timeScale = 0f;
 		}
+		Setting();
 	}
 
 	/// <summary>
