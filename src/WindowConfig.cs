@@ -46,10 +46,10 @@ public class WindowConfig : MonoBehaviour
         }
         //オプション追加
         AddOptions();
-        //dropDownの値が変更された場合のメソッドを追加
-        _dropDown.onValueChanged.AddListener(ChangeWindowSize);
         //ウィンドウサイズが同じになる配列の要素番号を取得して、dropDownを更新
         _dropDown.value = SameWindowSizeIndex();
+        //dropDownの値が変更された場合のメソッドを追加
+        _dropDown.onValueChanged.AddListener(ChangeWindowSize);
         //フルスクリーンかどうか
         _fullScreen.isOn = Screen.fullScreen;
 
