@@ -201,9 +201,9 @@ public class ConfigInputModule : BaseInputModule
         {
             ExecuteEvents.Execute(_mouseSubmit, new BaseEventData(base.eventSystem),ExecuteEvents.submitHandler);
 
-            if (targetList[RowIndex].objects[ColumnIndex].GetComponent<Dropdown>() != null)
+            if (_mouseSubmit.GetComponent<Dropdown>() != null)
             {
-                _dropdownObject = targetList[RowIndex].objects[ColumnIndex];
+                _dropdownObject = _mouseSubmit;
                 _dropdownIndex = _dropdownObject.GetComponent<Dropdown>().value;
 
                 // dropdown用に変更
