@@ -395,6 +395,9 @@ public class ConfigInputModule : BaseInputModule
                 }
             }
 
+            // A grid item still under the pointer is not a target in the list.
+            _mouseSubmit = null;
+
             // 初期フォーカス
             ExecuteEvents.Execute(dropdownItems[_dropdownIndex], new BaseEventData(base.eventSystem),ExecuteEvents.selectHandler);
         }
