@@ -160,6 +160,20 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void AClickSubmitsTheEntryUnderThePointerWhileKeysFocusAnotherRow() {
+            ToConfig();
+            Host.Mouse(Scenes.ConfigColumnWidth * 3, -Scenes.ConfigRowHeight * 10);
+            Host.Step();
+            Press(KeyCode.DownArrow);
+            Assert.Equal((11, 0), (Menu.RowIndex, Menu.ColumnIndex));
+            Press(KeyCode.Mouse0);
+            Assert.Equal(0.8f, Pad.AxisThreshold);
+            Assert.False(Menu.targetIsDropdown);
+            Press(KeyCode.UpArrow);
+            Assert.Equal((10, 0), (Menu.RowIndex, Menu.ColumnIndex));
+        }
+
+        [Fact]
         public void TheWindowSizeListShowsTheTenSizesAndChoosingOneOrFullScreenResizesTheWindow() {
             ToConfig();
             Assert.Equal(Constants.WINDOW_SIZE.Count, WindowSize.options.Count);
@@ -193,13 +207,32 @@ namespace Game.Tests {
             Assert.Equal(-1, WindowConfig.CheckAspect(1440, 900));
         }
 
+        [Fact]
+        public void ALaunchInFullScreenAtALaterListedSizeKeepsItAndShowsIt() {
+            PlayerPrefs.SetString(Constants.BUILD_NUMBER, "_");
+            PlayerPrefs.SetString("WindowSize", "7");
+            Host.Display(1920, 1080, 1600, 900, true);
+            Host.Build(Scenes.Persistent);
+            SceneManager.LoadScene("GamepadConfig");
+            Host.Step(2);
+            Assert.Equal(7, WindowSize.value);
+            Assert.Equal((1600, 900, true), (Screen.width, Screen.height, Screen.fullScreen));
+            Assert.True(GameObject.Find("FullScreen").GetComponent<Toggle>().isOn);
+        }
+
         [Theory]
         [InlineData(1600, 900, true, 1280, 720, false)]
         [InlineData(1366, 768, true, 1366, 768, true)]
         public void AspectControllerKeepsOnlyItsThreeSizes(int width, int height, bool full, int newWidth, int newHeight, bool newFull) {
             Host.Display(1920, 1080, width, height, full);
-            Host.Build(() => new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<AspectController>());
+            Camera camera = null;
+            Host.Build(() => (camera = new GameObject("Main Camera").AddComponent<Camera>()).gameObject.AddComponent<AspectController>());
             Assert.Equal((newWidth, newHeight, newFull), (Screen.width, Screen.height, Screen.fullScreen));
+            // At its start the camera is letterboxed to its 1:1, half its height high in units of 100 pixels.
+            Host.Step();
+            Assert.Equal(newHeight / (float)newWidth, camera.rect.width, 4);
+            Assert.Equal((1f - camera.rect.width) / 2f, camera.rect.x, 4);
+            Assert.Equal(0.005f, camera.orthographicSize, 4);
         }
 
         [Fact]
