@@ -201,9 +201,9 @@ public class ConfigInputModule : BaseInputModule
         {
             ExecuteEvents.Execute(_mouseSubmit, new BaseEventData(base.eventSystem),ExecuteEvents.submitHandler);
 
-            if (targetList[RowIndex].objects[ColumnIndex].GetComponent<Dropdown>() != null)
+            if (_mouseSubmit.GetComponent<Dropdown>() != null)
             {
-                _dropdownObject = targetList[RowIndex].objects[ColumnIndex];
+                _dropdownObject = _mouseSubmit;
                 _dropdownIndex = _dropdownObject.GetComponent<Dropdown>().value;
 
                 // dropdown用に変更
@@ -394,6 +394,9 @@ public class ConfigInputModule : BaseInputModule
                     dropdownItems.Add(t.gameObject);
                 }
             }
+
+            // A grid item still under the pointer is not a target in the list.
+            _mouseSubmit = null;
 
             // 初期フォーカス
             ExecuteEvents.Execute(dropdownItems[_dropdownIndex], new BaseEventData(base.eventSystem),ExecuteEvents.selectHandler);
