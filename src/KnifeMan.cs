@@ -160,6 +160,7 @@ public class KnifeMan : Enemy
 
 		if (!Manager.Instance.SceneLoad)
 		{	
+			Animator.speed = 1;
 			// Dead runs before the state machine, and once it triggers it disables this script.
 			Dead<KnifeMan>();
 			CheckCollision();
@@ -175,7 +176,8 @@ public class KnifeMan : Enemy
 		}
 		else
 		{
-			// Freezes the animation during a scene load while UpdateAnimator still runs.
+			// Freezes the animation during a scene load while UpdateAnimator still runs; it plays
+			// again once the load ends.
 			Animator.speed = 0;
 		}
 

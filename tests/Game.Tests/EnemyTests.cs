@@ -142,6 +142,14 @@ namespace Game.Tests {
             Assert.True(Host.StepUntil(() => thrower.walk, 30));
             Assert.True(Host.StepUntil(() => thrower.Rigid.velocity.x == 5f, 30));
             Assert.InRange(thrower.Position.x, 2.9f, 3.1f);
+            // Once a scene load has begun and ended, its throws play out and come again.
+            Manager.Instance.SceneLoad = true;
+            Host.Step();
+            Manager.Instance.SceneLoad = false;
+            for (int i = 0; i < 2; i++) {
+                Assert.True(Host.StepUntil(() => GameObject.Find("Knife(Clone)") != null, 200));
+                Assert.True(Host.StepUntil(() => GameObject.Find("Knife(Clone)") == null, 30));
+            }
         }
 
         [Fact]
