@@ -320,9 +320,10 @@ public class KnifeMan : Enemy
 			
 			Animator.SetTrigger(trigger);
 			_waitTimer = 0;
-			// The attack lasts as long as the up-attack clip whichever trigger was chosen, so this
-			// needs the clip to have loaded.
-			_waitTime = _upAttackAnimClip.length;
+			// The attack lasts as long as the chosen attack's clip, so this needs the clips to have
+			// loaded.
+			_waitTime = (trigger == "upAttack") ?
+				_upAttackAnimClip.length : _downAttackAnimClip.length;
 		}
 	}
 
