@@ -58,6 +58,7 @@ public class CatchMan : Enemy
             Animator.speed = 0;
             return;
         }
+        Animator.speed = 1;
 
         if (Manager.Instance.BossBattle && !_boss)
         {

@@ -99,6 +99,7 @@ public class ClubMan : Enemy
         }
         else if (!Manager.Instance.SceneLoad)
         {
+            Animator.speed = 1;
             this.Dead<ClubMan>();
             ChangeState();
             CheckCollision();
