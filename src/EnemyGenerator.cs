@@ -272,7 +272,10 @@ public class EnemyGenerator : MonoBehaviour {
 	public void StopGenerateCoroutine() {
 
 		for (int i = 0; i < _coroutine.Length; i++) {
-			StopCoroutine (_coroutine [i]);
+			// A pattern whose run has not begun has no coroutine to stop.
+			if (_coroutine [i] != null) {
+				StopCoroutine (_coroutine [i]);
+			}
 		}
 
 	}

@@ -97,7 +97,11 @@ namespace UnityEngine {
             return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, null));
         }
 
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
+        // A null routine is an error, as in Unity; it stops nothing.
+        public void StopCoroutine(IEnumerator routine) {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            Engine.StopCoroutines(this, routine);
+        }
 
         public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
     }

@@ -43,6 +43,10 @@ namespace Game.Tests {
         public void WavesKeepUnderTheCapWaitOutASceneLoadStopWhenToldOnlyTheStartSideGoesOnOnceScrollingStopsAndNoneInTheBossBattle() {
             var player = Waves(Scenes.Pattern(0f, "Police_Club", 0.1f), Scenes.Pattern(0f, "Police_Catch", 0.1f), Scenes.Pattern(0f, "KnifeMan", 0.1f));
             Manager.Instance.Set("_maxEnemies", 3);
+            var generator = GameObject.Find("EnemyGenerator").GetComponent<EnemyGenerator>();
+            Host.Step();
+            // Told to stop before its run has begun, it stops nothing and its run comes later.
+            generator.StopGenerateCoroutine();
             Assert.True(Host.StepUntil(() => !player.Play, 400));
             Host.Step(60);
             Assert.Equal(3, Enemies().Length);
@@ -51,7 +55,7 @@ namespace Game.Tests {
             Host.Step(60);
             Assert.Empty(Enemies());
             Manager.Instance.SceneLoad = false;
-            GameObject.Find("EnemyGenerator").GetComponent<EnemyGenerator>().StopGenerateCoroutine();
+            generator.StopGenerateCoroutine();
             StageProperties.Instance.CanScroll = false;
             Host.Step(60);
             // The centre's run under way ends with its spawn.
