@@ -93,10 +93,12 @@ public class Trap : MonoBehaviour
         {
             return;
         }
-        // Latches on; once the battle starts, _canAction stays false and the trap stops for good.
+        // Latches on; once the battle starts, _canAction stays false and the trap stops for good,
+        // from this frame on.
         if (_bossBattle == false && Manager.Instance.BossBattle == true)
         {
             _bossBattle = true;
+            return;
         }
 
         _waitTimer += Time.deltaTime;
