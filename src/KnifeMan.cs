@@ -160,6 +160,7 @@ public class KnifeMan : Enemy
 
 		if (!Manager.Instance.SceneLoad)
 		{	
+			Animator.speed = 1;
 			// Dead runs before the state machine, and once it triggers it disables this script.
 			Dead<KnifeMan>();
 			CheckCollision();
@@ -175,7 +176,8 @@ public class KnifeMan : Enemy
 		}
 		else
 		{
-			// Freezes the animation during a scene load while UpdateAnimator still runs.
+			// Freezes the animation during a scene load while UpdateAnimator still runs; it plays
+			// again once the load ends.
 			Animator.speed = 0;
 		}
 
@@ -318,9 +320,10 @@ public class KnifeMan : Enemy
 			
 			Animator.SetTrigger(trigger);
 			_waitTimer = 0;
-			// The attack lasts as long as the up-attack clip whichever trigger was chosen, so this
-			// needs the clip to have loaded.
-			_waitTime = _upAttackAnimClip.length;
+			// The attack lasts as long as the chosen attack's clip, so this needs the clips to have
+			// loaded.
+			_waitTime = (trigger == "upAttack") ?
+				_upAttackAnimClip.length : _downAttackAnimClip.length;
 		}
 	}
 
