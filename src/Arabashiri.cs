@@ -523,6 +523,7 @@ public class Arabashiri : Enemy
 
         if (IsDead())
         {
+            _movePower = 0;
             Rigid.velocity = Vector2.zero;
             return;
         }

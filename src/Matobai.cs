@@ -406,6 +406,7 @@ public class Matobai : Enemy {
         }
 
         if(this.IsDead()) {
+            this._movePower = 0;
             this.Rigid.velocity = Vector2.zero;
             return;
         }

@@ -602,8 +602,7 @@ public class Tsuwabuki : Enemy
         // 死んでいたら移動できない
         if (this.IsDead())
         {
-            // Sets velocity directly and leaves _movePower as it was. FixedUpdate then assigns
-            // velocity from _movePower anyway.
+            this._movePower = 0.0f;
             this.Rigid.velocity = Vector2.zero;
             return;
         }

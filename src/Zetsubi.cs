@@ -476,6 +476,7 @@ public class Zetsubi : Enemy
         // 死んでいたら移動できない
         if (this.IsDead()) 
         {
+            this._movePower = 0.0f;
             this.Rigid.velocity = Vector2.zero;
             return;
         }
