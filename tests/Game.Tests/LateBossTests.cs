@@ -40,8 +40,9 @@ namespace Game.Tests {
         }
 
         // Low on HP, the boss is punched down by the hero, who walks up to it and punches from
-        // just out of its reach; BossDead scores, sounds, ends the battle, stops the timer, clears
-        // what was thrown and the bar; once its body has fallen away, the stage is clear.
+        // just out of its reach; felled, it stops where it stood; BossDead scores, sounds, ends the
+        // battle, stops the timer, clears what was thrown and the bar; once its body has fallen
+        // away, the stage is clear.
         static void PunchDown(Enemy boss, Player player, int score) {
             boss.SetHP(2);
             for (int i = 0; i < 1200 && boss.HP > 0; i++) {
@@ -56,8 +57,10 @@ namespace Game.Tests {
             }
             Host.Release(KeyCode.LeftArrow);
             Host.Release(KeyCode.RightArrow);
+            float x = boss.Position.x;
             Host.Step();
             Assert.Equal(0, boss.HP);
+            Assert.Equal(x, boss.Position.x);
             Assert.Equal(score, Manager.Instance.Score);
             Assert.NotNull(GameObject.Find("ScorePopUp(Clone)"));
             Assert.Contains("04_Dead", Host.Played);
