@@ -559,13 +559,15 @@ public class Arabashiri : Enemy
             }
         }
         
+        // Last frame's speed is signed already and is not kept, so a step on the ground stands.
+        _movePower = 0;
         if (_stop || _nowState == ActionState.ThrowAttack || _nowState == ActionState.Wait)
         {
             _movePower = 0;
         }
         else if (_nowState == ActionState.BackStep)
         {
-            // Step speed is only set while airborne. On the ground the last _movePower is kept.
+            // Step speed is only set while airborne. On the ground the boss stands.
             if (Rigid.velocity.y != 0)
             {
                 _movePower = -_maxMovePower * _STEP_MOVE_POWER_RATE;

@@ -216,10 +216,11 @@ public class Matobai : Enemy {
     }
 
     private void SetStateTime() {
-        // The half-time value set here is overwritten by the next assignment, so every state,
-        // including a wall-side push-back, gets its full configured duration.
+        // A real boss's push-back from the wall lasts half its configured time; every other
+        // state gets its full configured duration.
         if(!_isFake && this._nowState == State.PushBackAttack && this._collidedWall) {
             _stateTimer = this._stateTimes[(int)_nowState] / 2;
+            return;
         }
 
         _stateTimer = _stateTimes[(int)_nowState];
@@ -246,7 +247,7 @@ public class Matobai : Enemy {
 
                 break;
             case State.FrontStep:
-                if(this.IsPlayerNearerThan(3.5f)) {
+                if(this.IsPlayerNearerThan(2.5f)) {
                     return;
                 }
 
@@ -453,6 +454,9 @@ public class Matobai : Enemy {
                 return;
             }
         }
+
+        // Last frame's speed is signed already and is not kept, so a step on the ground stands.
+        this._movePower = 0;
 
         // 止まる時
         if(this._stop || this._nowState == State.ThrowAttack || this._nowState == State.Wait ||
