@@ -49,12 +49,12 @@ public class BossBattleScroll : MonoBehaviour {
 		// Needs a "Player" object with Player at start, and StageProperties, Background and
 		// Manager instances ready.
 		_player = GameObject.Find("Player").GetComponent<Player>();
-		// Setting.
-		SetStartDirection(StageProperties.Instance.startPosition);
 		// Null object get.
 		if (bossObject == null) {
 			bossObject = GameObject.Find("BossObject");
 		}
+		// Setting.
+		SetStartDirection(StageProperties.Instance.startPosition);
 		// Boss data setting.
 		SettingBossObject();
 		// Get component.
@@ -201,10 +201,6 @@ public class BossBattleScroll : MonoBehaviour {
 			Custom.Debug.LogError("Not direction");
 			Time.timeScale = 0f;
 			return; 
-		}
-		// Null object get.
-		if (bossObject == null) {
-			bossObject = GameObject.Find("BossObject");
 		}
 		Vector3 vec = bossObject.transform.position;
 		// Change direction.
