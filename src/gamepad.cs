@@ -29,12 +29,12 @@ public class Gamepad : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Destroy only takes effect at the end of the frame, so the next lines still run and throw
-	/// when no GamepadManager exists.
+	/// Without a GamepadManager the object removes itself and reads nothing.
 	/// </summary>
 	private void Start() {
 		if (GamepadManager.Instance == null) {
 			Destroy(gameObject);
+			return;
 		}
 
 		_manager = GamepadManager.Instance;
@@ -115,7 +115,7 @@ public class Gamepad : MonoBehaviour {
 	/// <param name="code">Code.</param>
 	public static float GetAxis(string code) {
 		// Returns only -1, 0 or 1. With AxisThreshold 0.5, a raw 0.7 gives 1, -0.6 gives -1 and
-		// 0.3 gives 0. With threshold 0, a raw 0 also gives 1.
+		// 0.3 gives 0. With threshold 0, any tilt counts and a raw 0 gives 0.
 		if (!_manager.useAxis || !IsAxis(code)) {
 			return 0f;
 		}
@@ -127,8 +127,8 @@ public class Gamepad : MonoBehaviour {
 		float ret = 0;
 		try {
 			float f = Input.GetAxisRaw(_manager.Pair[code].name);
-			ret = (f >= _manager.AxisThreshold) ? 1 : 
-			(f <= -_manager.AxisThreshold) ? -1 : 0;
+			ret = (f > 0 && f >= _manager.AxisThreshold) ? 1 : 
+			(f < 0 && f <= -_manager.AxisThreshold) ? -1 : 0;
 		} catch(System.ArgumentException e) {
 			Custom.Debug.LogError(e.ToString() + " : " + code.ToString());
 		}
@@ -136,14 +136,15 @@ public class Gamepad : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// True only when the code is mapped and its stored type is KeyOrMouseButton.
+	/// True only when the code is mapped, its stored type is KeyOrMouseButton and the manager has a
+	/// button list.
 	/// </summary>
 	private static bool IsButton(string code) {
 		if (!_manager.Pair.ContainsKey(code)) {
 			return false;
 		}
 		// ボタンでない.
-		if (_manager.Pair[code].type != AxisType.KeyOrMouseButton) {
+		if (_manager.Pair[code].type != AxisType.KeyOrMouseButton || _manager.Button == null) {
 			return false;
 		}
 		return true;

@@ -56,12 +56,13 @@ public class GamepadManager : MonoBehaviour {
 
 	private void Awake() {
 		if (inputCodeList == null) {
-			// The checks below still run after this call and the object can still become the
-			// instance, because Destroy is deferred.
+			// Without the code list the object removes itself and never becomes the instance.
 			Destroy(gameObject);
+			return;
 		}
 		if (_button == null && _axis == null) {
 			Destroy(gameObject);
+			return;
 		}
 		// The first manager survives scene loads; later ones remove themselves.
 		if (_instance == null) {
@@ -185,7 +186,7 @@ public class GamepadManager : MonoBehaviour {
 	/// polled every frame while waiting for a rebind.
 	/// </summary>
 	public string GetInputButtonName() {
-		for (int i = 0; i < _button.name.Length; i++) {
+		for (int i = 0; _button != null && i < _button.name.Length; i++) {
 			var buttonName = _button.name[i];
 			// Get button.
 			if (Input.GetButtonDown(buttonName)) {
@@ -196,7 +197,7 @@ public class GamepadManager : MonoBehaviour {
 	}
 	
 	public string GetInputAxisName() {
-		for (int i = 0; i < _axis.name.Length; i++) {
+		for (int i = 0; _axis != null && i < _axis.name.Length; i++) {
 			var axisName = _axis.name[i];
 			// Get axis rate.
 			if (Mathf.Abs(Input.GetAxis(axisName)) > 0.8f) {
@@ -231,10 +232,10 @@ public class GamepadManager : MonoBehaviour {
 	/// code as neither a button nor an axis.
 	/// </summary>
 	public AxisType GetType(string name) {
-		if (System.Array.IndexOf(_button.name, name) >= 0) {
+		if (_button != null && System.Array.IndexOf(_button.name, name) >= 0) {
 			return AxisType.KeyOrMouseButton;
 		}
-		if (System.Array.IndexOf(_axis.name, name) >= 0) {
+		if (_axis != null && System.Array.IndexOf(_axis.name, name) >= 0) {
 			return AxisType.JoystickAxis;
 		}
 		Custom.Debug.LogError("Not input code : " + name);

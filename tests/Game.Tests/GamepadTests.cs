@@ -7,6 +7,12 @@ namespace Game.Tests {
     public class GamepadTests : EngineTest {
         static GamepadManager Pad { get { return GamepadManager.Instance; } }
 
+        static StringList List(string[] names) {
+            var list = ScriptableObject.CreateInstance<StringList>();
+            list.name = names;
+            return list;
+        }
+
         // The objects that live on, on Windows, where the pad's defaults are written.
         static void Boot() {
             Host.Platform(RuntimePlatform.WindowsPlayer);
@@ -120,6 +126,48 @@ namespace Game.Tests {
             Host.Step();
             Assert.Single(Host.Objects, go => go.name == "GamepadManager");
             Assert.Same(first, Pad);
+        }
+
+        [Fact]
+        public void APadWithoutAManagerRemovesItself() {
+            // As at launch: no manager was ever made.
+            typeof(GamepadManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Host.Build(() => new GameObject("Gamepad").AddComponent<Gamepad>());
+            Host.Step();
+            Assert.Empty(Host.Objects);
+        }
+
+        [Fact]
+        public void AManagerWithAxesOnlyLoadsAndBindsThem() {
+            PlayerPrefs.SetString(Constants.ANALOG_INPUT_X, "X Axis");
+            Host.Build(() => {
+                var manager = new GameObject("GamepadManager").AddComponent<GamepadManager>().Set("_axis", List(Scenes.PadAxes));
+                manager.inputCodeList = List(Scenes.InputCodes);
+                manager.useAxis = true;
+                new GameObject("Gamepad").AddComponent<Gamepad>().transform.SetParent(manager.transform);
+            });
+            Host.Step();
+            Assert.Equal(AxisType.JoystickAxis, Pad.Pair[Constants.ANALOG_INPUT_X].type);
+            Assert.False(Gamepad.GetButtonDown(Constants.PUNCH_BUTTON));
+            Host.Axis("Y Axis", 0.9f);
+            Assert.True(Pad.SetPair(Constants.ANALOG_INPUT_Y));
+            Assert.Equal("Y Axis", Pad.Pair[Constants.ANALOG_INPUT_Y].name);
+        }
+
+        [Fact]
+        public void WhereNoThresholdIsWrittenAStickAtRestReadsNothing() {
+            Host.Platform(RuntimePlatform.LinuxPlayer);
+            Host.Build(Scenes.Persistent);
+            Host.Step();
+            Assert.Equal(0f, Pad.AxisThreshold);
+            Pad.useAxis = true;
+            Host.Axis("X Axis", 0.9f);
+            Assert.True(Pad.SetAxisPair(Constants.ANALOG_INPUT_X));
+            Host.Axis("X Axis", 0f);
+            Host.Step();
+            Assert.Equal(0f, Gamepad.GetAxis(Constants.ANALOG_INPUT_X));
+            Host.Axis("X Axis", -0.1f);
+            Assert.Equal(-1f, Gamepad.GetAxis(Constants.ANALOG_INPUT_X));
         }
     }
 }
