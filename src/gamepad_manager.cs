@@ -51,8 +51,8 @@ public class GamepadManager : MonoBehaviour {
 	/// ゲームパッドが接続されていた場合true
 	/// </summary>
 	public bool MoreThanOneConnections { get { 
-			// Counts the entries from Input.GetJoystickNames, which may include empty names.
-			return Input.GetJoystickNames().Length > 0; } }
+			// An unplugged pad leaves an empty name in Input.GetJoystickNames; only named ones count.
+			return Input.GetJoystickNames().Any(n => !string.IsNullOrEmpty(n)); } }
 
 	private void Awake() {
 		if (inputCodeList == null) {
