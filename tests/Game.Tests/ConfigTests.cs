@@ -192,32 +192,23 @@ namespace Game.Tests {
             Assert.Equal((960, 540), (Screen.width, Screen.height));
         }
 
-        [Fact]
-        public void AnUnlistedWindowSelectsTheFirstSizeAndCheckAspectFindsOnlyListedSizes() {
+        // A launch keeps its window: a listed size, in full screen too, is selected, an unlisted one selects the first.
+        [Theory]
+        [InlineData(1000, 700, false, 0)]
+        [InlineData(1600, 900, true, 7)]
+        public void ALaunchKeepsItsWindowSelectsItsListedSizeOrTheFirstAndCheckAspectFindsOnlyListedSizes(int width, int height, bool full, int index) {
             PlayerPrefs.SetString(Constants.BUILD_NUMBER, "_");
             PlayerPrefs.SetString("WindowSize", "5");
-            Host.Display(1920, 1080, 1000, 700, false);
+            Host.Display(1920, 1080, width, height, full);
             Host.Build(Scenes.Persistent);
             SceneManager.LoadScene("GamepadConfig");
             Host.Step(2);
-            Assert.Equal(0, WindowSize.value);
-            Assert.Equal((1000, 700), (Screen.width, Screen.height));
+            Assert.Equal(index, WindowSize.value);
+            Assert.Equal((width, height, full), (Screen.width, Screen.height, Screen.fullScreen));
+            Assert.Equal(full, GameObject.Find("FullScreen").GetComponent<Toggle>().isOn);
             Assert.Equal(0, WindowConfig.CheckAspect(640, 360));
             Assert.Equal(6, WindowConfig.CheckAspect(1366, 768));
             Assert.Equal(-1, WindowConfig.CheckAspect(1440, 900));
-        }
-
-        [Fact]
-        public void ALaunchInFullScreenAtALaterListedSizeKeepsItAndShowsIt() {
-            PlayerPrefs.SetString(Constants.BUILD_NUMBER, "_");
-            PlayerPrefs.SetString("WindowSize", "7");
-            Host.Display(1920, 1080, 1600, 900, true);
-            Host.Build(Scenes.Persistent);
-            SceneManager.LoadScene("GamepadConfig");
-            Host.Step(2);
-            Assert.Equal(7, WindowSize.value);
-            Assert.Equal((1600, 900, true), (Screen.width, Screen.height, Screen.fullScreen));
-            Assert.True(GameObject.Find("FullScreen").GetComponent<Toggle>().isOn);
         }
 
         [Theory]
