@@ -712,7 +712,7 @@ public class Player : BaseCharacter
 	
 	// スクロールできるかどうか
 	private bool CanScroll (Direction dir) {
-		bool cancanScroll = false;
+		bool canScroll = false;
 		
 		// Scrolling only happens while the hero is exactly at x = 0; at an edge it is allowed only
 		// when moving away from that edge.
@@ -720,13 +720,13 @@ public class Player : BaseCharacter
 			if (IsStageRightEdge() && (int)dir < -0.1f || 
 				IsStageLeftEdge() && (int)dir > 0.1f || 
 				(!IsStageRightEdge() && !IsStageLeftEdge())) {
-				cancanScroll=true;
+				canScroll=true;
 			} else {
-				cancanScroll=false;
+				canScroll=false;
 			}
 		}
 		
-		return cancanScroll;
+		return canScroll;
 	}
 	
 	// スタート時の移動判定
