@@ -294,10 +294,10 @@ public class CatchMan : Enemy
             _player.AddAngerPoint(_angerPoint);
             this.gameObject.AddComponent<Dead>();
             gameObject.GetComponent<Dead>().direction = deadDir;
-            T t = gameObject.GetComponent<T>();
+            T enemy = gameObject.GetComponent<T>();
             // The behaviour is turned off and the collider made a trigger, so the corpse no longer
             // runs or blocks.
-            t.enabled = false;
+            enemy.enabled = false;
             Collider.isTrigger = true;
             Animator.SetTrigger("dead");
 
