@@ -107,9 +107,9 @@ public class WaitFollower : MonoBehaviour
         {
             // Takes one third off each time, so three followers empty a full bar of 1. The clamp
             // stops the width going below zero.
-            float num = BossHPBar.Instance.Width - (float)1 / (float)3;
-            if (num < 0.0f) BossHPBar.Instance.Width = 0.0f;
-            else BossHPBar.Instance.Width = num;
+            float width = BossHPBar.Instance.Width - (float)1 / (float)3;
+            if (width < 0.0f) BossHPBar.Instance.Width = 0.0f;
+            else BossHPBar.Instance.Width = width;
         }
     }
 }
