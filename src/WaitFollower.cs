@@ -107,7 +107,7 @@ public class WaitFollower : MonoBehaviour
         {
             // Takes one third off each time, so three followers empty a full bar of 1. The clamp
             // stops the width going below zero.
-            float width = BossHPBar.Instance.Width - (float)1 / (float)3;
+            float width = BossHPBar.Instance.Width - 1f / 3f;
             if (width < 0.0f) BossHPBar.Instance.Width = 0.0f;
             else BossHPBar.Instance.Width = width;
         }
