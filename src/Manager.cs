@@ -139,9 +139,9 @@ public class Manager : MonoBehaviour
         {
             // Clamped to MIN_STAGE..MAX_STAGE (1..7); StageNumber.cs uses this value minus 1 as an
             // index into its sprite array.
-            if(value < 1)
+            if(value < MIN_STAGE)
             {
-                _stageNumber = 1;
+                _stageNumber = MIN_STAGE;
             }
             else if(value > MAX_STAGE)
             {
