@@ -294,7 +294,7 @@ public class Player : BaseCharacter
 			float velocityY = 0f;
 			// Adds gravity by hand each physics step (scale × dt × 9.8) on top of the Rigidbody's
 			// own velocity.
-			velocityY = Rigid.velocity.y - Rigid.gravityScale * Time.deltaTime * 9.8f;
+			velocityY = Rigid.velocity.y - Rigid.gravityScale * Time.deltaTime * Manager.GRAVITY;
 			Rigid.velocity = new Vector3( Rigid.velocity.x, velocityY, 0 );
 			if (!IsDead) {
 				// Backup for the trigger: if the hero falls below ground height without hitting
@@ -325,7 +325,7 @@ public class Player : BaseCharacter
 		}
 		
 		// しゃがみ判定
-		if (Input.GetKey(KeyCode.DownArrow) || Gamepad.GetAxis("Y") <= -1 || Gamepad.GetButton("DownArrow")) {
+		if (Input.GetKey(KeyCode.DownArrow) || Gamepad.GetAxis("Y") <= _MIN_INPUT_THRESHOLD || Gamepad.GetButton("DownArrow")) {
 			crouch = true;
 		}
 	}
@@ -339,7 +339,7 @@ public class Player : BaseCharacter
 		Rigid.velocity = Vector3.zero;
 		// The gamepad axis must read fully -1 to hold a crouch; any value above it releases the
 		// crouch.
-		if ( !Input.GetKey(KeyCode.DownArrow) && Gamepad.GetAxis("Y") > -1 && !Gamepad.GetButton("DownArrow")) {
+		if ( !Input.GetKey(KeyCode.DownArrow) && Gamepad.GetAxis("Y") > _MIN_INPUT_THRESHOLD && !Gamepad.GetButton("DownArrow")) {
 			crouch = false;
 		}
 	}
@@ -436,7 +436,7 @@ public class Player : BaseCharacter
 		}
 
 		// ボタンを離したらフラグを立てる
-		if (!Input.GetKey(KeyCode.UpArrow) && Gamepad.GetAxis("Y") < 1 && !Gamepad.GetButton("UpArrow")) {
+		if (!Input.GetKey(KeyCode.UpArrow) && Gamepad.GetAxis("Y") < _MAX_INPUT_THRESHOLD && !Gamepad.GetButton("UpArrow")) {
 			_JumpKeyReleased = true;
 		}
 	}
@@ -746,13 +746,13 @@ public class Player : BaseCharacter
 
 	// ゲームパッドの方向キー判定
 	private bool GamepadInputUp() {
-		return Gamepad.GetButtonDown("UpArrow") || Gamepad.GetAxis("Y") >= 1;
+		return Gamepad.GetButtonDown("UpArrow") || Gamepad.GetAxis("Y") >= _MAX_INPUT_THRESHOLD;
 	}
 	private bool GamepadInputRight() {
-		return Gamepad.GetButton("RightArrow") || Gamepad.GetAxis("X") >= 1;
+		return Gamepad.GetButton("RightArrow") || Gamepad.GetAxis("X") >= _MAX_INPUT_THRESHOLD;
 	}
 	private bool GamepadInputLeft() {
-		return Gamepad.GetButton("LeftArrow") || Gamepad.GetAxis("X") <= -1;
+		return Gamepad.GetButton("LeftArrow") || Gamepad.GetAxis("X") <= _MIN_INPUT_THRESHOLD;
 	}
 	private void PlayStartSE() {
 		SoundManager.Instance.PlaySE(_START_SE_KOGANETAN);
@@ -799,7 +799,7 @@ public class Player : BaseCharacter
 		if (!onGround) {
 			// Replaces all velocity with one step of gravity, so a hit in the air stops horizontal
 			// motion and starts a fall.
-			Rigid.velocity = new Vector3(0, -9.8f * Rigid.gravityScale * Time.deltaTime);
+			Rigid.velocity = new Vector3(0, -Manager.GRAVITY * Rigid.gravityScale * Time.deltaTime);
 		}
 		
 		HP = hp;
