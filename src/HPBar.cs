@@ -83,7 +83,7 @@ public class HPBar: MonoBehaviour
             if(!cutting)
             {
                 // 50 counts as full HP; for example, HP 25 draws half of _maxWidth.
-                _transform.localScale = new Vector2(_maxWidth * _player.HP / 50f, _transform.localScale.y);
+                _transform.localScale = new Vector2(_maxWidth * _player.HP / Player.MAX_HP, _transform.localScale.y);
             }
         }
     }
@@ -120,9 +120,9 @@ public class HPBar: MonoBehaviour
     public void ChangeWidth(int hp)
     {
         // Only applies while cutting is set and hp is within 0..50; other values are ignored.
-        if(cutting && !(hp > 50 || hp < 0))
+        if(cutting && !(hp > Player.MAX_HP || hp < 0))
         {
-            float rate = hp / 50f;
+            float rate = hp / (float)Player.MAX_HP;
             _transform.localScale = new Vector2(_maxWidth * rate, _transform.localScale.y);
         }
     }
