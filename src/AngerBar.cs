@@ -76,14 +76,14 @@ public class AngerBar : MonoBehaviour
         else
         {
             // 40 counts as full anger; for example, anger 20 gives half of _maxWidth.
-            _transform.localScale = new Vector2(_maxWidth * _player.Anger / 40f, _transform.localScale.y);
+            _transform.localScale = new Vector2(_maxWidth * _player.Anger / Player.MAX_ANGER, _transform.localScale.y);
             // The flash turns on exactly at 40 and off below 40; the CanDraw checks stop On and
             // Off from being called again every frame.
-            if(_player.Anger == 40 && !_effect.CanDraw)
+            if(_player.Anger == Player.MAX_ANGER && !_effect.CanDraw)
             {
                 _effect.On();
             }
-            else if(_player.Anger < 40 && _effect.CanDraw)
+            else if(_player.Anger < Player.MAX_ANGER && _effect.CanDraw)
             {
                 _effect.Off();
             }
