@@ -215,7 +215,7 @@ public class Enemy : BaseCharacter
 		if (!_onGround)
 		{
 			float y = Rigid.velocity.y - Time.deltaTime * 
-				Rigid.gravityScale * 9.8F;
+				Rigid.gravityScale * Manager.GRAVITY;
 			Rigid.velocity = new Vector3(Rigid.velocity.x, y, 0);
 		}
 		else
@@ -316,7 +316,7 @@ public class Enemy : BaseCharacter
 	protected virtual void CheckCollision()
 	{
 		// レイヤーが10//のものにあったら
-		if (Collider.IsTouchingLayers(1 << 10))
+		if (Collider.IsTouchingLayers(Manager.PLAYER_LAYER_MASK))
 		{
 			_collidedPlayer = true;
 		}
