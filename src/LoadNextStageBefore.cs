@@ -11,10 +11,10 @@ public class LoadNextStageBefore : MonoBehaviour {
 	private void Start() {
 
 		// ループしたか
-		if (Manager.Instance.StageNumber < 7) {
+		if (Manager.Instance.StageNumber < Manager.MAX_STAGE) {
 			Manager.Instance.StageNumber++;
 		} else {
-			Manager.Instance.StageNumber = 1;
+			Manager.Instance.StageNumber = Manager.MIN_STAGE;
 			Manager.Instance.Round++;
 			Manager.Instance.AddDamageMagnification += 0.2f;
 		}
