@@ -110,9 +110,8 @@ public class StageProperties : MonoBehaviour
         if(startPosition == "right")
         {
             // エレベーター用シーンの左端まで移動したらスクロール禁止
-            float x = _player.ScrollX;
             // A right-start stage scrolls toward 0, and scrolling locks once it gets there.
-            if(x == 0)
+            if(_player.ScrollX == 0)
             {
                 _canScroll = false;
             }
@@ -120,9 +119,8 @@ public class StageProperties : MonoBehaviour
         else
         {
             // 右端までスクロールしたらキャンセル
-            float x = _player.ScrollX;
             // This requires ScrollX to equal the background width exactly before scrolling stops.
-            if (x == Width)
+            if (_player.ScrollX == Width)
             {
                 _canScroll = false;
             }
@@ -153,11 +151,11 @@ public class StageProperties : MonoBehaviour
         {
             // A left start puts the player at x = -5.8 with scroll 0; a right start puts the
             // player at x = 5.8 with scroll Width.
-            player.Position = new Vector3(-_INIT_PLAYER_POS_X, -2.4f, 0);
+            player.Position = new Vector3(-_INIT_PLAYER_POS_X, Player.ON_GROUND_Y, 0);
         }
         else if(startPosition == "right")
         {
-            player.Position = new Vector3(_INIT_PLAYER_POS_X, -2.4f, 0);
+            player.Position = new Vector3(_INIT_PLAYER_POS_X, Player.ON_GROUND_Y, 0);
         }
         
         _initialize = true;
