@@ -23,8 +23,7 @@ public class LineController : MonoBehaviour
 
 	private void Start()
 	{
-		var gameObject = GameObject.Find("Player");
-		_player = gameObject.GetComponent <Player>();
+		_player = GameObject.Find("Player").GetComponent <Player>();
 
 		_playerLineAnchor = GameObject.Find("LineAnchor");
 
