@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class StageClear : MonoBehaviour {
 
-	private bool _flag = false;
+	private bool _cleared = false;
 
 	/// <summary>
 	/// オブジェクトがトリガーに入っている間の処理
@@ -28,12 +28,12 @@ public class StageClear : MonoBehaviour {
 		}
 
 		// The stay event fires every frame, so this flag makes the clear run once.
-		if (_flag) {
+		if (_cleared) {
 			return;
 		}
 
 		// 判定開始
-		_flag = true;
+		_cleared = true;
 
 		Manager.Instance.SceneLoad = true;
 
