@@ -231,7 +231,7 @@ public class Tsuwabuki : Enemy
             this.StateTimer();
 
             // アニメーションパラメータを設定
-            this.Animator.SetFloat("movement", (float)(Mathf.Abs(this._movePower) > 0.0f ? 1 : 0));
+            this.Animator.SetFloat("movement", Mathf.Abs(this._movePower) > 0.0f ? 1 : 0);
         }
     }
     #endregion
@@ -420,8 +420,7 @@ public class Tsuwabuki : Enemy
             this._direction = Direction.Left;
             this.Animator.SetFloat("dir", (float)this._direction);
             // スケールがマイナスだと左を向く
-            float tmpNum = -Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(tmpNum, this.Scale.y);
+            this.Scale = new Vector2(-Mathf.Abs(this.Scale.x), this.Scale.y);
         }
         // プレイヤーが右にいたら
         else if (this.IsPlayerToRight() && (this._direction == Direction.Left))
@@ -430,8 +429,7 @@ public class Tsuwabuki : Enemy
             this._direction = Direction.Right;
             this.Animator.SetFloat("dir", (float)this._direction);
             // スケールがプラスだと右を向く
-            float tmpNum = Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(tmpNum, this.Scale.y);
+            this.Scale = new Vector2(Mathf.Abs(this.Scale.x), this.Scale.y);
         }
     }
     #endregion
