@@ -489,7 +489,7 @@ public class Arabashiri : Enemy
         // Safety limit: a dash reaching |x| >= 11 snaps the boss back to x = 0 and ends.
         if (Mathf.Abs(Position.x) >= 11.0f)
         {
-            PosX = 0.0f;
+            PosX = _STOP_POSITION_X;
             Animator.SetTrigger(_MOVE_END_TRIGGER);
             _canFastMove = false;
             _fastMoveDirection = Direction.None;
@@ -685,7 +685,7 @@ public class Arabashiri : Enemy
 
         Vector3 pos = Position;
         // 0.6 below the straight throw height of -1.25.
-        pos.y = -1.25f - 0.6f;
+        pos.y = _THROW_OBJECT_Y - 0.6f;
         pos.x += (int)_direction * _DIAGONALLY_THROW_OBJECT_X;
         throwObj.transform.position = pos;
 
