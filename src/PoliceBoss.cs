@@ -305,7 +305,7 @@ public class PoliceBoss : Enemy {
 		Animator.SetBool( "attack", attack );
 		Animator.SetBool( "catch", catchAttack );
 		Animator.SetBool( "catchWait", catchWait );
-		Animator.SetFloat( "movement", (float)(run ? 1 : 0 ));
+		Animator.SetFloat( "movement", run ? 1 : 0 );
 		// アニメータのステートの速度を取得
 		_animatorStateSpeed = Animator.GetCurrentAnimatorStateInfo(0).speed;
 	}
