@@ -283,14 +283,14 @@ public class Matobai : Enemy {
             this.Animator.SetFloat("dir", (int)this._direction);
 
             // Flipping the sign of the x scale mirrors the sprite; the magnitude is kept.
-            var yScale = -Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(yScale, this.Scale.y);
+            var xScale = -Mathf.Abs(this.Scale.x);
+            this.Scale = new Vector2(xScale, this.Scale.y);
         } else if(this.IsPlayerToRight() && this._direction != Direction.Right) {
             this._direction = Direction.Right;
             this.Animator.SetFloat("dir", (int)this._direction);
 
-            var yScale = Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(yScale, this.Scale.y);
+            var xScale = Mathf.Abs(this.Scale.x);
+            this.Scale = new Vector2(xScale, this.Scale.y);
         }
     }
 
