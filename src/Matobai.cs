@@ -632,7 +632,7 @@ public class Matobai : Enemy {
         var x = this.Position.x + (int)this._direction * stepPower;
         // The kick step is cancelled rather than clamped if it would move outside x between -10
         // and 10.
-        if(x < -10 || x > _MOVE_POWER) {
+        if(x < -10 || x > 10) {
             return;
         }
 
@@ -642,7 +642,7 @@ public class Matobai : Enemy {
     private void KickEnd() {
         var stepPower = -0.63f;
         var x = this.Position.x + (int)this._direction * stepPower;
-        if(x < -10 || x > _MOVE_POWER) {
+        if(x < -10 || x > 10) {
             return;
         }
 
