@@ -200,9 +200,9 @@ public class StageResult : MonoBehaviour {
 		_finishScore = _manager.Score + _totalAddScore;
 
 		// The score is capped at 999999; the bonus shrinks to whatever room is left below the cap.
-		if (_finishScore > 999999) {
-			_finishScore = 999999;
-			_totalAddScore = 999999 - Manager.Instance.Score;
+		if (_finishScore > Manager.MAX_SCORE) {
+			_finishScore = Manager.MAX_SCORE;
+			_totalAddScore = Manager.MAX_SCORE - Manager.Instance.Score;
 		}
 	}
 
