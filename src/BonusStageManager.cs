@@ -506,10 +506,10 @@ public class BonusStageManager : MonoBehaviour
                     // fit under it.
                     _totalScore = Manager.Instance.Score + _addScore;
                     
-                    if (_totalScore > 999999)
+                    if (_totalScore > Manager.MAX_SCORE)
                     {
-                        _totalScore = 999999;
-                        _addScore = 999999 - Manager.Instance.Score;
+                        _totalScore = Manager.MAX_SCORE;
+                        _addScore = Manager.MAX_SCORE - Manager.Instance.Score;
                     }
 
                     // 1秒データを移行する規定値をフレームレートで割る(未設定なら60、1フレーム最低1点).
