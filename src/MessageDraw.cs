@@ -119,7 +119,7 @@ public class MessageDraw : MonoBehaviour
                 break;
             case StagePart.After:
                 // Stage 7 ends the run; every fifth round goes to the secret ending instead.
-                if (Manager.Instance.StageNumber == 7)
+                if (Manager.Instance.StageNumber == Manager.MAX_STAGE)
                 {
                     _nextSceneName = (Manager.Instance.Round + 1) % 5 == 0 ? 
                         "Finish_Secret" : "Finish";
