@@ -430,11 +430,11 @@ public class MessageDraw : MonoBehaviour
         int number = -1;
         for (int i = 0; i < _intervalData.Length; i++)
         {
-            XML_DATA.Interval interval = _intervalData[i];
+            XML_DATA.Interval entry = _intervalData[i];
             // Both fields are 1-based: messageNum 2 with timing 3 applies after the third
             // character of the second message.
-            if (interval.messageNum == _messageNumber + 1 &&
-                interval.timing == _oneMessageIndex + 1)
+            if (entry.messageNum == _messageNumber + 1 &&
+                entry.timing == _oneMessageIndex + 1)
             {
                 number = i;
                 break;
