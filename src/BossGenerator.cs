@@ -3,7 +3,7 @@ using System;
 
 public class BossGenerator : MonoBehaviour {
 
-	bool _flag;
+	bool _generated;
 
 	[SerializeField]
 	private GameObject[] _boss;
@@ -22,7 +22,7 @@ public class BossGenerator : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-		if (_flag) {
+		if (_generated) {
 			return;
 		}
 
@@ -51,7 +51,7 @@ public class BossGenerator : MonoBehaviour {
 			CatchManager.Instance.Release();
 
 			// Ensures the boss is spawned only once.
-			_flag = true;
+			_generated = true;
 		}		
 	}
 }
