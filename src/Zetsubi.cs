@@ -581,9 +581,9 @@ public class Zetsubi : Enemy
         // 後方ワープ座標値
         float add = this.Position.x;
         // 壁までのベクトルを取得
-        float dir = _direction == Direction.Right ? this._leftWallX : this._rightWallX;
+        float wallX = _direction == Direction.Right ? this._leftWallX : this._rightWallX;
         // 壁までの距離を求める
-        float dis = Mathf.Abs(add - dir);
+        float dis = Mathf.Abs(add - wallX);
 
         // テレポートする
         add += UnityEngine.Random.Range(0f, dis) * -(float)_direction;
