@@ -240,7 +240,7 @@ public class BossBattleScroll : MonoBehaviour {
 			return;
 		}
 		// Create instance.
-		GameObject clone = (GameObject)Instantiate(bossPrefab[_index]);
+		GameObject clone = Instantiate(bossPrefab[_index]);
 		// Position on bossObject.
 		clone.transform.position = bossObject.transform.position;
 		// Player direction.
