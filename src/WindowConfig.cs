@@ -18,7 +18,7 @@ public class WindowConfig : MonoBehaviour
     int _maxSize = -1;
 
     //アスペクト比（1366 / 768）
-    public static readonly float ASPECT_1366_768 = (float)(1366.0f / 768.0f);
+    public static readonly float ASPECT_1366_768 = 1366.0f / 768.0f;
     //アスペクト比（16:9）
     public static readonly float ASPECT_16_9 = 16 / (float)9;
 
@@ -76,8 +76,7 @@ public class WindowConfig : MonoBehaviour
     static public int CheckAspect(int w, int h)
     {
         //-1 => w, hが windowsize配列の中に存在しない
-        int index = Constants.WINDOW_SIZE.FindIndex(size => size.width == w && size.height == h);
-        return index;
+        return Constants.WINDOW_SIZE.FindIndex(size => size.width == w && size.height == h);
     }
 
     void AddOptions()
