@@ -283,14 +283,12 @@ public class Matobai : Enemy {
             this.Animator.SetFloat("dir", (int)this._direction);
 
             // Flipping the sign of the x scale mirrors the sprite; the magnitude is kept.
-            var xScale = -Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(xScale, this.Scale.y);
+            this.Scale = new Vector2(-Mathf.Abs(this.Scale.x), this.Scale.y);
         } else if(this.IsPlayerToRight() && this._direction != Direction.Right) {
             this._direction = Direction.Right;
             this.Animator.SetFloat("dir", (int)this._direction);
 
-            var xScale = Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(xScale, this.Scale.y);
+            this.Scale = new Vector2(Mathf.Abs(this.Scale.x), this.Scale.y);
         }
     }
 
@@ -632,7 +630,7 @@ public class Matobai : Enemy {
         var x = this.Position.x + (int)this._direction * stepPower;
         // The kick step is cancelled rather than clamped if it would move outside x between -10
         // and 10.
-        if(x < -10 || x > 10) {
+        if(x < -10 || x > _MOVE_POWER) {
             return;
         }
 
@@ -642,7 +640,7 @@ public class Matobai : Enemy {
     private void KickEnd() {
         var stepPower = -0.63f;
         var x = this.Position.x + (int)this._direction * stepPower;
-        if(x < -10 || x > 10) {
+        if(x < -10 || x > _MOVE_POWER) {
             return;
         }
 
