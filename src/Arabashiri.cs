@@ -351,14 +351,12 @@ public class Arabashiri : Enemy
         if (IsPlayerToLeft() && _direction == Direction.Right)
         {
             _direction = Direction.Left;
-            float x = -Mathf.Abs(Scale.x);
-            Scale = new Vector2(x,Scale.y);
+            Scale = new Vector2(-Mathf.Abs(Scale.x),Scale.y);
         }
         else if (IsPlayerToRight() && _direction == Direction.Left)
         {
             _direction = Direction.Right;
-            float x = Mathf.Abs(Scale.x);
-            Scale = new Vector2(x,Scale.y);
+            Scale = new Vector2(Mathf.Abs(Scale.x),Scale.y);
         }
     }
 

@@ -427,14 +427,12 @@ public class PoliceRBoss : Enemy
         if (Position.x > Enemy._player.Position.x && _direction == Direction.Right)
         {
             _direction = Direction.Left;
-            float x = -Mathf.Abs(Scale.x);
-            Scale = new Vector2(x, Scale.y);
+            Scale = new Vector2(-Mathf.Abs(Scale.x), Scale.y);
         }
         else if (Position.x < Enemy._player.Position.x && _direction == Direction.Left)
         {
             _direction = Direction.Right;
-            float x = Mathf.Abs(Scale.x);
-            Scale = new Vector2(x, Scale.y);
+            Scale = new Vector2(Mathf.Abs(Scale.x), Scale.y);
         }
         // A zero direction defaults to Right so the sign multiply in ChangeMovePower is never
         // zero.

@@ -361,8 +361,7 @@ public class Zetsubi : Enemy
             this._direction = Direction.Left;
             this.Animator.SetFloat("dir", (float)this._direction);
             // スケールがマイナスだと左を向く
-            float tmpNum = -Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(tmpNum, this.Scale.y);
+            this.Scale = new Vector2(-Mathf.Abs(this.Scale.x), this.Scale.y);
         }
         // プレイヤーが右にいたら
         else if (this.IsPlayerToRight() && (this._direction == Direction.Left))
@@ -371,8 +370,7 @@ public class Zetsubi : Enemy
             this._direction = Direction.Right;
             this.Animator.SetFloat("dir", (float)this._direction);
             // スケールがプラスだと右を向く
-            float tmpNum = Mathf.Abs(this.Scale.x);
-            this.Scale = new Vector2(tmpNum, this.Scale.y);
+            this.Scale = new Vector2(Mathf.Abs(this.Scale.x), this.Scale.y);
         }
     }
     #endregion
