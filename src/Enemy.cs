@@ -447,7 +447,7 @@ public class Enemy : BaseCharacter
 			return;
 		}
 
-		GameObject tmpObject = Instantiate(_popUp) as GameObject;
+		GameObject tmpObject = Instantiate(_popUp);
 		tmpObject.GetComponent<ScorePopUp>().Position =
 			new Vector2(Position.x, Position.y + 2);
 		tmpObject.GetComponent<ScorePopUp>().Score = score;

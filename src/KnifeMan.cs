@@ -342,7 +342,7 @@ public class KnifeMan : Enemy
 	/// </summary>
 	public void CreateThrowObject()
 	{
-		GameObject obj = Instantiate(_knife) as GameObject;
+		GameObject obj = Instantiate(_knife);
 		Vector3 pos = Position;
 		// Knife height depends on the animator state that is playing when the clip calls this
 		// method.
