@@ -49,8 +49,9 @@ namespace Example {
 
         // What the hero's clips do: each turns him to the way he faces (the punch's reach with
         // him); the punch, its sound and punch set while it plays; the rocket punch (Kick) fires
-        // the rocket and holds rocketPunch until he catches it; damage and pushBack hold their
-        // flags, and the push back pushes each frame.
+        // the rocket and holds rocketPunch until he catches it, dropping a hit or push back
+        // still pending from before it fired; damage and pushBack hold their flags, and the push
+        // back pushes each frame.
         static RuntimeAnimatorController PlayerAnimator() {
             Action<Animator> face = a => a.transform.localScale = new Vector3((int)Hero(a).direction, 1f, 1f);
             return new RuntimeAnimatorController()
@@ -61,6 +62,8 @@ namespace Example {
                     hero.rocketPunch = true;
                     hero.CreateRocketShootEffect();
                     hero.CreateRocket();
+                    a.ResetTrigger("damage");
+                    a.ResetTrigger("pushBack");
                 }, playing: face)
                 .State("RocketCatch", 0.3f, a => Hero(a).CreateRocketCatchEffect(), a => Hero(a).rocketPunch = false, playing: face)
                 .State("Damage", 0.3f, a => Hero(a).damage = true, a => Hero(a).damage = false, playing: face)

@@ -250,6 +250,24 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void AHitInTheFrameTheRocketFiresDoesNotKeepTheHeroFromCatchingIt() {
+            var player = Ready();
+            player.AddAngerPoint(Player.MAX_ANGER);
+            player.DamageAction();
+            Press(KeyCode.Z);
+            Assert.True(player.rocketPunch);
+            Assert.True(Host.StepUntil(() => GameObject.Find("RocketPunch(Clone)") == null, 240));
+            Assert.True(Host.StepUntil(() => !player.rocketPunch, 30));
+            float scroll = player.ScrollX;
+            Host.Hold(KeyCode.RightArrow);
+            Steps(3);
+            Assert.True(player.ScrollX > scroll);
+            Host.Release(KeyCode.RightArrow);
+            Press(KeyCode.X);
+            Assert.True(player.punch);
+        }
+
+        [Fact]
         public void DamageIsScaledAndStunsAndThePushBackSlowsTowardTheCentre() {
             var player = Ready();
             Manager.Instance.AddDamageMagnification = 0.3f;
